@@ -1,0 +1,7 @@
+namespace WeldeMex.WelleRix
+{
+  public interface IHtmlParser
+  {
+    IHtmlParseResult Parse(string html);
+  }
+}

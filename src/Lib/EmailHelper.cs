@@ -1,0 +1,17 @@
+using System.Net.Mail;
+
+namespace WeldeMex.WelleRix.Lib {
+  public class EmailHelper {
+    public static void SendEmail(string subject, string body, string to, string from, string smtpServer) {
+      try {
+        MailMessage message = new MailMessage(from, to, subject, body);
+        message.IsBodyHtml = true;
+        if (smtpServer != string.Empty) {
+          SmtpClient client = new SmtpClient(smtpServer);
+          client.Send(message);
+        }
+      } catch {
+      }
+    }
+  }
+}

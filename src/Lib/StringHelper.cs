@@ -1,0 +1,19 @@
+using System;
+using System.Text;
+
+namespace WeldeMex.WelleRix.Lib {
+  public class StringHelper {
+    public StringHelper() {
+
+    }
+
+    public static string StringToBase64(string src) { 
+      return Convert.ToBase64String(Encoding.Unicode.GetBytes(src));
+    }
+
+    public static string Base64ToString(string src) { 
+      byte[] bytes=Convert.FromBase64String(src);
+      return Encoding.Unicode.GetString(bytes);
+    }
+  }
+}

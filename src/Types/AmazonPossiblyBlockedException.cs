@@ -1,0 +1,13 @@
+using System;
+
+
+namespace WeldeMex.WelleRix.Types
+{
+    public class AmazonPossiblyBlockedException : Exception
+    {
+        public AmazonPossiblyBlockedException(string message) :base(message)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace WeldeMex.WelleRix.Types {
+  public enum DiscountTypes {
+    RETAILERINSTANTDISCOUNT = 1
+  }
+}

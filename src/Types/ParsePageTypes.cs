@@ -1,0 +1,11 @@
+namespace WeldeMex.WelleRix.Types
+{
+    public enum ParsePageTypes
+    {
+        Unknown,
+        Product,
+        SearchResult,
+        Home,
+        Category
+    }
+}
