@@ -20,16 +20,13 @@ using System.Web;
 
 using InternetDataAccess;
 using WeldeMex.PSCommonLib.Log;
-using WeldeMex.PSCommonLib.LogProviders;
 using WeldeMex.PSCommonLib;
 using WeldeMex.PSCommonLib.Types;
 using WeldeMex.WelleRix.Types;
-using WeldeMex.WelleRix.Items;
-using WeldeMex.WelleRix.Parse;
-using WeldeMex.WelleRix.Builders;
 using WeldeMex.WelleRix.Lib;
 using WeldeMex.PSCommonLib.PSWS;
 using WeldeMex.PSCommonLib.Lib;
+using CountryTypes = WeldeMex.PSCommonLib.PSWS.CountryTypes;
 
 public partial class ParseManager
 {

@@ -19,6 +19,7 @@ using WeldeMex.PSCommonLib.Lib;
 using WeldeMex.PSCommonLib.Log;
 using WeldeMex.PSCommonLib.PSWS;
 using WeldeMex.PSCommonLib.Types;
+using CountryTypes = WeldeMex.PSCommonLib.PSWS.CountryTypes;
 
 namespace WeldeMex.WelleRix
 {

@@ -389,7 +389,7 @@ namespace WeldeMex.WelleRix
                                 // pages.
                                 if (sellerName != string.Empty && sellerID <= 0 && retailer != string.Empty)
                                 {
-                                    sellerID = IdentifyAmazonMarketplaceSellerID(sellerName, retailer, AMPRCache, PriteRel.ZENRIVIA.CountryTypes.eSA);
+                                    sellerID = IdentifyAmazonMarketplaceSellerID(sellerName, retailer, AMPRCache, (PSCommonLib.PSWS.CountryTypes)PriteRel.ZENRIVIA.CountryTypes.eSA);
                                 }
 
                                 // When only the token was found, the token also serves as the
@@ -401,7 +401,7 @@ namespace WeldeMex.WelleRix
                                         retailer = sellerName;
                                     }
 
-                                    sellerID = IdentifyAmazonMarketplaceSellerID(sellerName, retailer, AMPRCache, PriteRel.ZENRIVIA.CountryTypes.eSA);
+                                    sellerID = IdentifyAmazonMarketplaceSellerID(sellerName, retailer, AMPRCache, (PSCommonLib.PSWS.CountryTypes)PriteRel.ZENRIVIA.CountryTypes.eSA);
                                 }
                                 else if (sellerID == 0)
                                 {
@@ -572,7 +572,7 @@ namespace WeldeMex.WelleRix
                                 if (0 >= basketPrice)
                                 {
                                     basketPrice =
-                                        SafeCast.GetValue(ParseOutProductData(basketResponse, 2, WeldeMex.PriteRel.Types.RegularExpressionTypes.DynamicPriceIndicatorPostResponse),
+                                        SafeCast.GetValue(ParseOutProductData(basketResponse, 2, (PSCommonLib.Types.RegularExpressionTypes)WeldeMex.PriteRel.Types.RegularExpressionTypes.DynamicPriceIndicatorPostResponse),
                                             0M);
                                 }
 

@@ -17,7 +17,6 @@ using System.Text.RegularExpressions;
 using System.IO.Compression;
 using System.Security;
 using PSWS = WeldeMex.PSCommonLib.PSWS;
-using AngleSharp.Parser.Html;
 using System.IO.Ports;
 
 using System.Linq;

@@ -21,7 +21,6 @@ using WeldeMex.WelleRix.Types;
 using WeldeMex.PSCommonLib.Lib;
 using WeldeMex.PSCommonLib.Log;
 using WeldeMex.PSCommonLib.PSWS;
-using WeldeMex.PSCommonLib.ScraperLib;
 
 namespace WeldeMex.WelleRix {
     public partial class ParseManager {

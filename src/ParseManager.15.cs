@@ -458,7 +458,7 @@ namespace WeldeMex.WelleRix
 
                                     if (ebaySellerID != string.Empty)
                                     {
-                                        sellerID = IdentifyeBayMarketplaceSellerID(ebaySellerID, ebaySellerName, AMPRCache);
+                                        sellerID = IdentifyeBayMarketplaceSellerID(ebaySellerID, ebaySellerName, AMPRCache, CountryTypes.US);
                                     }
                                 }
                                 catch

@@ -16,16 +16,8 @@ using WeldeMex.PSCommonLib.Log;
 
 namespace WeldeMex.WelleRix
 {
-    public class ParseManager
+    public partial class ParseManager
     {
-        /// <summary>
-        /// Result store shared by every Parse method. Its Misc entries are searched for an existing
-        /// ':id|name^' token (':name^' in the Reverb parser) before a seller is added. It is passed
-        /// by ref to HandleAddMarketplaceParsedContent. It must be non-null before any Parse method
-        /// runs, because Misc is read for every seller block.
-        /// </summary>
-        private ParsedContent _parsedContent;
-
         /// <summary>
         /// Handles two page layouts. When the page has one or more marker-delimited seller blocks,
         /// each block becomes an offer. Only when there are none but the sticky buy box is present

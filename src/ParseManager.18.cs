@@ -20,6 +20,7 @@ using WeldeMex.WelleRix.Types;
 using WeldeMex.PSCommonLib.Lib;
 using WeldeMex.PSCommonLib.PSWS;
 using WeldeMex.PSCommonLib.Types;
+using CountryTypes = WeldeMex.PSCommonLib.PSWS.CountryTypes;
 
 namespace WeldeMex.WelleRix
 {

@@ -15,7 +15,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
-using InternetDataAccess;
+using WeldeMex.PSCommonLib.Types;
 using WeldeMex.WelleRix.ReviewCrawlers;
 using WeldeMex.WelleRix.ReviewCrawlers.BE;
 using WeldeMex.WelleRix.ReviewCrawlers.CA;

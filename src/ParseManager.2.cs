@@ -12,16 +12,10 @@
  */
 using WeldeMex.InternetDataAccess;
 using WeldeMex.WelleRix.Lib;
-using WeldeMex.WelleRix.ParseManagerLib;
-using WeldeMex.WelleRix.Queries;
 using WeldeMex.WelleRix.Types;
-using WeldeMex.WeldeMex_MySQL_308;
-using WeldeMex.WeldeMex308;
-using WeldeMex.SelveRia;
 using WeldeMex.PSCommonLib.Lib;
 using WeldeMex.PSCommonLib.Log;
 using WeldeMex.PSCommonLib.PSWS;
-using WeldeMex.PSCommonLib.Types.Caches;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

@@ -29,7 +29,6 @@ using WeldeMex.PSCommonLib.Log;
 using WeldeMex.PSCommonLib.Types;
 
 using WeldeMex.InternetDataAccess;
-using WeldeMex.InternetDataAccess.Lib;
 
 using WeldeMex.WelleRix.Types;
 using WeldeMex.WelleRix.Lib;
@@ -37,6 +36,10 @@ using WeldeMex.WelleRix.Lib;
 using WeldeMex.PSCommonLib.PSWS;
 using System.Runtime.Serialization.Json;
 using Scrapper = WeldeMex.WelleRix;
+using ParseError = WeldeMex.WelleRix.Types.ParseError;
+using ParseDefinition = WeldeMex.WelleRix.Types.ParseDefinition;
+using ParseDefinitionRecord = WeldeMex.WelleRix.Types.ParseDefinitionRecord;
+using Offer = WeldeMex.WelleRix.Types.Offer;
 
 
 namespace WeldeMex.WelleRix

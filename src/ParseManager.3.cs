@@ -21,6 +21,7 @@ using WeldeMex.WelleRix.Lib;
 using WeldeMex.PSCommonLib.Types;
 using System.Collections.Concurrent;
 using System.Configuration;
+using CountryTypes = WeldeMex.PSCommonLib.PSWS.CountryTypes;
 
 namespace WeldeMex.WelleRix
 {

@@ -13,17 +13,14 @@ using System.Collections.Concurrent;
 using System.Text.RegularExpressions;
 
 using WeldeMex.InternetDataAccess;
-using WeldeMex.WelleRix.Device;
 using WeldeMex.WelleRix.Lib;
-using WeldeMex.WelleRix.Pages;
 using WeldeMex.WelleRix.Types;
 using WeldeMex.PSCommonLib;
 using WeldeMex.PSCommonLib.Lib;
 using WeldeMex.PSCommonLib.Log;
 using WeldeMex.PSCommonLib.PSWS;
 using WeldeMex.PSCommonLib.Types;
-using WeldeMex.PSCommonLib.Utility;
-using PTXML = WeldeMex.WelleRix.Types.PLXML.Types;
+using CountryTypes = WeldeMex.PSCommonLib.PSWS.CountryTypes;
 
 namespace WeldeMex.WelleRix
 {

@@ -17,20 +17,15 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
-using AngleSharp.Parser.Html;
 using AngleSharp.Dom;
 using System.Data.Sql;
 using System.Data.SqlClient;
 using Newtonsoft.Json.Linq;
-using WeldeMex.WelleRix.Web;
 using PSWS = WeldeMex.PSCommonLib.PSWS;
-using HelperFunctions = WeldeMex.WelleRix.Lib.HelperFunctions;
-using FileHelper = WeldeMex.WelleRix.Lib.FileHelper;
 using EmailHelper = WeldeMex.WelleRix.Lib.EmailHelper;
 using SafeCast = WeldeMex.PSCommonLib.Lib.SafeCast;
 
 using WeldeMex.PSCommonLib.Log;
-using WeldeMex.InternetDataAccess.Web;
 
 using Types = WeldeMex.WelleRix.Types;
 

@@ -24,12 +24,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 using WeldeMex.InternetDataAccess;
-using WeldeMex.WelleRix.ObjectMappings;
 using WeldeMex.WelleRix;
 using WeldeMex.WelleRix.Types;
-using WeldeMex.WelleRix.Exceptions;
-using WeldeMex.WelleRix.ParseCommands;
-using WeldeMex.WelleRix.Shared;
 using WeldeMex.PSCommonLib.Lib;
 using WeldeMex.PSCommonLib.PSWS;
 using WeldeMex.WelleRix.Lib;
@@ -37,7 +33,6 @@ using WeldeMex.WelleRix.Lib;
 
 using AngleSharp;
 using AngleSharp.Dom;
-using AngleSharp.Parser.Html;
 
 
 

@@ -10,13 +10,10 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using AngleSharp;
 using WeldeMex.InternetDataAccess;
-using WeldeMex.InternetDataAccess.Lib;
 using WeldeMex.WelleRix.Lib;
-using WeldeMex.WelleRix.PLDataSetTableAdapters;
 using WeldeMex.WelleRix.Types;
 using WeldeMex.PSCommonLib;
 using WeldeMex.PSCommonLib.Lib;
-using WeldeMex.PSCommonLib.Lib.ADO;
 using WeldeMex.PSCommonLib.PSWS;
 using WeldeMex.PSCommonLib.Types;
 

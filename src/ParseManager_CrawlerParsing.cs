@@ -23,6 +23,7 @@ using WeldeMex.WelleRix.Types;
 using WeldeMex.PSCommonLib.Log;
 using WeldeMex.PSCommonLib.PSWS;
 using WeldeMex.PSCommonLib.Types;
+using CountryTypes = WeldeMex.PSCommonLib.PSWS.CountryTypes;
 
 namespace WeldeMex.WelleRix
 {

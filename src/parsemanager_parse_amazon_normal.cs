@@ -478,7 +478,7 @@ namespace WeldeMex.WelleRix
                                     // The primary lookup runs only when both a logo and a name
                                     // were found and no ID is set yet; AMPRCache is passed through
                                     // to the identification routine with the country type.
-                                    iTempSellerID = IdentifyAmazonMarketplaceSellerID(merchantLogo, merchantLogoName, AMPRCache, CountryTypes.AMAZON_NL);
+                                    iTempSellerID = IdentifyAmazonMarketplaceSellerID(merchantLogo, merchantLogoName, AMPRCache, (PSCommonLib.PSWS.CountryTypes)CountryTypes.AMAZON_NL);
                                 }
 
                                 // 2015-01-09 Status: Current crawler fails to identify known seller with valid rating information. This portion added to assure existing mapped sellers are identified for normal observation.
@@ -489,7 +489,7 @@ namespace WeldeMex.WelleRix
                                     {
                                         merchantLogoName = merchantLogo;
                                     }
-                                    iTempSellerID = IdentifyAmazonMarketplaceSellerID(merchantLogo, merchantLogoName, AMPRCache, CountryTypes.AMAZON_NL_SECONDARY);
+                                    iTempSellerID = IdentifyAmazonMarketplaceSellerID(merchantLogo, merchantLogoName, AMPRCache, (PSCommonLib.PSWS.CountryTypes)CountryTypes.AMAZON_NL_SECONDARY);
                                 }
                                 else if (iTempSellerID == 0)
                                 {
@@ -620,7 +620,7 @@ namespace WeldeMex.WelleRix
                                 }
                                 if (pTempPrice <= 0)
                                 {
-                                    pTempPrice = SafeCast.GetValue(ParseOutProductData(spostResults, 2, RegularExpressionTypes.CDATA_TAG_CompleteData), (decimal)0);
+                                    pTempPrice = SafeCast.GetValue(ParseOutProductData(spostResults, 2, (PSCommonLib.Types.RegularExpressionTypes)RegularExpressionTypes.CDATA_TAG_CompleteData), (decimal)0);
                                 }
 
                                 // When every pattern fails, an alert mail is sent with the seller

@@ -15,5 +15,10 @@ namespace WeldeMex.WelleRix.Lib {
       byte[] bytes=Convert.FromBase64String(src);
       return Encoding.Unicode.GetString(bytes);
     }
+
+    /// <summary>One store key from two parts (address and postal code, name and city, ...).</summary>
+    public static string NormalizeStoreID(string part1, string part2) {
+      return LocalStoreHelper.GetNormalizedStoreID(part1, part2);
+    }
   }
 }

@@ -1,5 +1,4 @@
 using WeldeMex.WelleRix.Types;
-using WeldeMex.WelleRix.Utility;
 using WeldeMex.PSCommonLib.Lib;
 using WeldeMex.PSCommonLib.PSWS;
 using System;
@@ -11,6 +10,7 @@ using AngleSharp.Html.Dom;
 using AngleSharp;
 using AngleSharp.Xhtml;
 using AngleSharp.Common;
+using Retailer = WeldeMex.WelleRix.Types.Retailer;
 
 namespace WeldeMex.WelleRix.MarketPlaceCrawlers
 {

@@ -5,7 +5,6 @@ using System.Xml.XPath;
 using System.Security.Principal;
 using Microsoft.Win32;
 
-using PSCommonLib.InternetDataAccess;
 
 namespace WeldeMex.WelleRix.Types
 {

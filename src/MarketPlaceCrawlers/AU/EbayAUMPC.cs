@@ -11,6 +11,7 @@ using WeldeMex.WelleRix.Types;
 using WeldeMex.PSCommonLib.Log;
 using WeldeMex.PSCommonLib.Lib;
 using WeldeMex.PSCommonLib.PSWS;
+using Retailer = WeldeMex.WelleRix.Types.Retailer;
 #endregion
 
 namespace WeldeMex.WelleRix.MarketPlaceCrawlers.AU

@@ -10,6 +10,7 @@ using WeldeMex.PSCommonLib.Lib;
 using WeldeMex.PSCommonLib.Log;
 using WeldeMex.PSCommonLib.PSWS;
 using SafeCast = WeldeMex.PSCommonLib.Lib.SafeCast;
+using Retailer = WeldeMex.WelleRix.Types.Retailer;
 
 namespace WeldeMex.WelleRix.MarketPlaceCrawlers.CA
 {

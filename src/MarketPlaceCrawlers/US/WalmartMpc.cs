@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using System.Web.UI;
 
 using WeldeMex.InternetDataAccess;
-using WeldeMex.InternetDataAccess.Lib;
 using WeldeMex.WelleRix.Types;
 
 namespace WeldeMex.WelleRix.MarketPlaceCrawlers.US

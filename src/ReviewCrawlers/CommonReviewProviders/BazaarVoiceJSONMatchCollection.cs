@@ -1,5 +1,4 @@
 using WeldeMex.WelleRix.Types;
-using WeldeMex.PSCommonLib.Interfaces;
 using WeldeMex.PSCommonLib.Lib;
 using WeldeMex.PSCommonLib.Types;
 using System;

@@ -19,7 +19,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
 
         public override List<ProductReview> Parse()
         {
-            List<Match> genericRegexMatches = ExecuteSellerGenericMatchCollectionRegexes();
+            var genericRegexMatches = ExecuteSellerGenericMatchCollectionRegexes();
 
             foreach (Match match in genericRegexMatches)
             {

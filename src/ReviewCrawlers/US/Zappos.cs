@@ -1,5 +1,4 @@
 using WeldeMex.WelleRix.Types;
-using WeldeMex.WelleRix.Utility;
 using WeldeMex.PSCommonLib.Types;
 using System;
 using System.Collections.Generic;
