@@ -103,6 +103,7 @@ namespace WeldeMex.WelleRix.Lib
 
             if (contentStoreId <= 0)
             {
+                errorOccured = true;
                 lh.LogErrorToCentralizedLogging(String.Format("Could not save Alexandria Content! Content Lost! ProcessID: {0}<br />Ext IP: {5}<br />ProductMatchID: {1}<br />{2}<br />RetryCount: {3}<br />errorMessage:{4}", processID, productMatchID, DateTime.Now, retryCount, logSb.ToString(),ipAddress));
             }
             return contentStoreId;
