@@ -6,18 +6,18 @@
 using System;
 using System.Data;
 using System.Linq;
-using System.Web.Services.Protocols;
 using WeldeMex.PSCommonLib.Lib;
 
 namespace WeldeMex.PSCommonLib.PSWS
 {
-    [System.Web.Services.WebServiceBinding(Name = "PLWSSoap", Namespace = "http://tempuri.org/")]
-    public class PLWS : SoapHttpClientProtocol
+    public class PLWS
     {
-        public PLWS()
-        {
-            Url = "http://data.example/pswsv4/plws.asmx";
-        }
+        /// <summary>
+        /// The service address, kept as on the proxy. The stand-in does not derive from
+        /// SoapHttpClientProtocol: under Mono, creating one switches ConfigurationManager to the
+        /// web configuration, after which appSettings read as empty.
+        /// </summary>
+        public string Url { get; set; } = "http://data.example/pswsv4/plws.asmx";
 
         public int LookupAmazonMarketplaceSellerID2(Guid webServiceKey, string amazonSellerID, string sellerName, CountryTypes country)
             => LookupSeller("Amazon", amazonSellerID, sellerName, country);
