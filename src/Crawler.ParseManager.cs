@@ -655,7 +655,7 @@ public partial class ParseManager
         newSellerID = IdentifyAmazonMarketplaceSellerID(sellerLogo, sellerType, AMPRCache, CountryTypes.JP);
       }
 
-      if (decimal.TryParse(Regex.Match(webData, @"<div id=""ddmDeliveryMessage"" class=""[^""]+"">\s*<span class=""[^""]+"">(?<result>[^<]+)").Groups["result"].Value.Replace(",", "."), out shippingCost)) shippingCost = -1.0M;
+      if (!decimal.TryParse(Regex.Match(webData, @"<div id=""ddmDeliveryMessage"" class=""[^""]+"">\s*<span class=""[^""]+"">(?<result>[^<]+)").Groups["result"].Value.Replace(",", "."), out shippingCost)) shippingCost = -1.0M;
 
       // The buy-box condition is always recorded as "NEW", unlike the "New" used for the other
       // offers.

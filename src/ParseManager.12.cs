@@ -290,7 +290,7 @@ namespace WeldeMex.WelleRix
                         //seller has marketplace id and sold by Amazon.com, and sold by amazon.com
                         amazonSellerName = Regex.Match( webData, "Venduto e spedito da\\s*(<b>)*<a href=(\"|')/gp/help/seller/.+?\\.html.+?&amp;seller=(?<result>.+?)(\"|')>(?<storeName>.+?)</a>", RegexOptions.IgnoreCase ).Groups[ "storeName" ].Value.ToString();
 
-                        _sellerID = IdentifyAmazonMarketplaceSellerID( amazonSellerID, amazonSellerName, AMPSCache, PSWS.CountryTypes.ES );
+                        _sellerID = IdentifyAmazonMarketplaceSellerID( amazonSellerID, amazonSellerName, AMPSCache, PSWS.CountryTypes.AMAZONITALY );
                     }
                     else
                     {

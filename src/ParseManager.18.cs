@@ -424,7 +424,7 @@ namespace WeldeMex.WelleRix
                         buyMarketPlaceSellerID = 679660;
                     }
 
-                    if (buyMarketPlaceSellerUniqueID != string.Empty)
+                    else if (buyMarketPlaceSellerUniqueID != string.Empty)
                     {
                         buyMarketPlaceSellerID = IdentifyBuyMarketplaceSellerID(buyMarketPlaceSellerUniqueID, buyMarketPlaceSellerName, AMPSCache, CountryTypes.Germany);
                     }

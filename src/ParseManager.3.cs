@@ -229,7 +229,7 @@ namespace WeldeMex.WelleRix
                         }
                         // This records one offer for the marketplace seller with the JSON price
                         // and any availability found.
-                        HandleAddParsedContent(ref _parsedContent, localprice, localShipping, localAvailability, localWareHouseDeals, warranty, strLocalSerialNumber, localRebate, localSalesTax, localSellerID);
+                        HandleAddParsedContent(ref _parsedContent, localprice, localWareHouseDeals, localAvailability, localShipping, warranty, strLocalSerialNumber, localRebate, localSalesTax, localSellerID);
 
                         // The return keeps control away from the throwing else branch.
                         return;

@@ -545,10 +545,10 @@ namespace WeldeMex.WelleRix
                 // Reached only when the seller was identified and no step threw. It passes
                 // _parsedContent by reference, along with the page price (-1 when hidden or
                 // missing), the cart subtotal (0 unless the cart step read one), availability,
-                // shipping (-1 when unknown), condition, currency code, rebate, offering price and
-                // seller ID.
+                // shipping (-1 when unknown), condition, no ship-from location, rebate, offering
+                // price and seller ID.
                 HandleAddParsedContent(ref _parsedContent, price, _basket_price, availability, shippingValue,
-                    buyingOptionType, "usd", _mailInRebateValue, _offeringPrice, _sellerID);
+                    buyingOptionType, string.Empty, _mailInRebateValue, _offeringPrice, _sellerID);
                 #endregion
             }
             catch (Exception ex)

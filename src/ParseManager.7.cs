@@ -138,7 +138,7 @@ namespace WeldeMex.WelleRix
 						// resolves the seller ID.
 						if (merchantId != string.Empty && sellerID <= 0 && sellerName != string.Empty)
 						{
-							sellerID = IdentifyAmazonMarketplaceSellerID(merchantId, sellerName, AMPRCache, WeldeMex.PSCommonLib.PSWS.CountryTypes.Germany);
+							sellerID = IdentifyAmazonMarketplaceSellerID(merchantId, sellerName, AMPRCache, WeldeMex.PSCommonLib.PSWS.CountryTypes.FR);
 						}
 						// With an ID but no name, the merchant ID itself is used as the name for
 						// the lookup.
@@ -148,7 +148,7 @@ namespace WeldeMex.WelleRix
 							{
 								sellerName = merchantId;
 							}
-							sellerID = IdentifyAmazonMarketplaceSellerID(merchantId, sellerName, AMPRCache, WeldeMex.PSCommonLib.PSWS.CountryTypes.Germany);
+							sellerID = IdentifyAmazonMarketplaceSellerID(merchantId, sellerName, AMPRCache, WeldeMex.PSCommonLib.PSWS.CountryTypes.FR);
 						}
 						else if (sellerID == 0)
 						{

@@ -212,7 +212,7 @@ namespace WeldeMex.WelleRix
                 if (AmazonPrice <= decimal.Zero && Regex.IsMatch(AmazonData, @"(?<result><span>Add to cart to see price\.<span class=""tiny"">)", RegexOptions.IgnoreCase))
                 {
                     // Set the url and receiving vars
-                    String url = "http://www.amazon.es/gp/legacy-handle-buy-box.html";
+                    String url = "http://www.amazon.it/gp/legacy-handle-buy-box.html";
                     // This block runs only when the price is 0 or -1 and the page shows the
                     // add-to-cart hint. The hidden field names are taken from the double-quoted
                     // markup first and the single-quoted markup second.
