@@ -1,9 +1,11 @@
 /*
  * Stand-in for the Alexandria content store web service (not to be had) that
- * AlexandriaHelper.SaveDataToAlexandriaDataStore posts pages to. An HTTP listener on 127.0.0.1
- * that takes POST .../SaveContentCompressedAsync?..., decompresses the body (compressionType=1,
- * GZip), keeps it in memory with its query fields, and answers the next item id in a
- * <ContentStoreItemID> element. Start: new ContentStoreStandIn("http://127.0.0.1:28081/alexandria/").Start().
+ * AlexandriaHelper.SaveDataToAlexandriaDataStore posts pages to. A small HTTP server on
+ * 127.0.0.1 (a TcpListener: Mono's HttpListener proved unreliable under load) that takes
+ * POST .../SaveContentCompressedAsync?..., decompresses the body (compressionType=1, GZip), keeps
+ * it in memory with its query fields, and answers the next item id in a <ContentStoreItemID>
+ * element. Start: new ContentStoreStandIn(28081).Start(), then point appSettings
+ * "alexandriaServiceURL" at http://127.0.0.1:28081/alexandria/.
  */
 using System;
 using System.Collections.Concurrent;
@@ -12,19 +14,21 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Web;
 
 namespace WeldeMex.Alexandria
 {
     public class ContentStoreStandIn : IDisposable
     {
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly TcpListener _listener;
         private long _lastId;
 
-        public ContentStoreStandIn(string prefix)
+        public ContentStoreStandIn(int port)
         {
-            _listener.Prefixes.Add(prefix);
+            _listener = new TcpListener(IPAddress.Loopback, port);
         }
 
         /// <summary>The stored items by id: the page text and the query fields it came with.</summary>
@@ -38,37 +42,71 @@ namespace WeldeMex.Alexandria
 
         private void Serve()
         {
-            while (_listener.IsListening)
+            while (true)
             {
-                HttpListenerContext context;
+                TcpClient client;
                 try
                 {
-                    context = _listener.GetContext();
+                    client = _listener.AcceptTcpClient();
                 }
                 catch (Exception)
                 {
                     return;
                 }
-                Answer(context);
+                using (client)
+                {
+                    try
+                    {
+                        Answer(client.GetStream());
+                    }
+                    catch (IOException)
+                    {
+                    }
+                }
             }
         }
 
-        private void Answer(HttpListenerContext context)
+        private void Answer(NetworkStream stream)
         {
-            var request = context.Request;
-            string reply;
-            var status = 200;
-            if (request.HttpMethod != "POST" || !request.Url.AbsolutePath.EndsWith("/SaveContentCompressedAsync", StringComparison.OrdinalIgnoreCase))
+            var head = new StringBuilder();
+            while (!head.ToString().EndsWith("\r\n\r\n"))
             {
-                status = 404;
+                var b = stream.ReadByte();
+                if (b < 0)
+                {
+                    return;
+                }
+                head.Append((char)b);
+            }
+            var lines = head.ToString().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            var requestLine = lines[0].Split(' ');
+            var headers = lines.Skip(1).Where(l => l.Contains(':'))
+                               .ToDictionary(l => l.Substring(0, l.IndexOf(':')).Trim(), l => l.Substring(l.IndexOf(':') + 1).Trim(), StringComparer.OrdinalIgnoreCase);
+            if (headers.TryGetValue("Expect", out var expect) && expect.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
+            {
+                Write(stream, "HTTP/1.1 100 Continue\r\n\r\n");
+            }
+            var body = new byte[headers.TryGetValue("Content-Length", out var length) ? int.Parse(length) : 0];
+            for (var read = 0; read < body.Length;)
+            {
+                var n = stream.Read(body, read, body.Length - read);
+                if (n <= 0)
+                {
+                    return;
+                }
+                read += n;
+            }
+            var target = new Uri(new Uri("http://127.0.0.1/"), requestLine[1]);
+            string status = "200 OK", reply;
+            if (requestLine[0] != "POST" || !target.AbsolutePath.EndsWith("/SaveContentCompressedAsync", StringComparison.OrdinalIgnoreCase))
+            {
+                status = "404 Not Found";
                 reply = "<Error>unknown operation</Error>";
             }
             else
             {
-                var fields = request.QueryString;
-                var body = new MemoryStream();
-                request.InputStream.CopyTo(body);
-                var content = fields["compressionType"] == "1" ? Decompress(body.ToArray()) : Encoding.UTF8.GetString(body.ToArray());
+                var fields = HttpUtility.ParseQueryString(target.Query);
+                var content = fields["compressionType"] == "1" ? Decompress(body) : Encoding.UTF8.GetString(body);
                 var id = Interlocked.Increment(ref _lastId);
                 Items[id] = new StoredContent
                 {
@@ -78,10 +116,14 @@ namespace WeldeMex.Alexandria
                 reply = $"<SaveContentResult><ContentStoreItemID>{id}</ContentStoreItemID></SaveContentResult>";
             }
             var bytes = Encoding.UTF8.GetBytes(reply);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "text/xml";
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            Write(stream, $"HTTP/1.1 {status}\r\nContent-Type: text/xml; charset=utf-8\r\nContent-Length: {bytes.Length}\r\nConnection: close\r\n\r\n");
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
+        private static void Write(Stream stream, string text)
+        {
+            var bytes = Encoding.ASCII.GetBytes(text);
+            stream.Write(bytes, 0, bytes.Length);
         }
 
         private static string Decompress(byte[] data)
@@ -95,7 +137,7 @@ namespace WeldeMex.Alexandria
 
         public void Dispose()
         {
-            _listener.Close();
+            _listener.Stop();
         }
     }
 

@@ -19,7 +19,7 @@ namespace WelleRix.Tests
         [Fact]
         public void SaveDataToAlexandriaDataStoreStoresThePageAndReturnsItsId()
         {
-            using (var store = new ContentStoreStandIn("http://127.0.0.1:28081/alexandria/"))
+            using (var store = new ContentStoreStandIn(28081))
             {
                 store.Start();
                 const string page = "<html><body>Widget – 19,99 €</body></html>";
