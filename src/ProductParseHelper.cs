@@ -2968,7 +2968,7 @@ namespace WeldeMex.WelleRix
                         foreach (string valuetoCheck in parsedValues)
                         {
                             
-                            if (Regex.IsMatch(valuetoCheck, @"\d+\^.+", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+                            if (Regex.IsMatch(valuetoCheck, @"(\d|\|[^^]*)\^.+", RegexOptions.IgnoreCase | RegexOptions.Singleline))
                             {
                                 marketPlaceHolderShippingCost.Add(valuetoCheck);
                             }
@@ -3203,7 +3203,7 @@ namespace WeldeMex.WelleRix
                         case "BASKETPRICE":
                             try
                             {
-                                if (Regex.IsMatch(nameValueSplitter[1], @"\d\^.+", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+                                if (Regex.IsMatch(nameValueSplitter[1], @"(\d|\|[^^]*)\^.+", RegexOptions.IgnoreCase | RegexOptions.Singleline))
                                 {
                                     marketPlaceHolderBasketPrice.Add(nameValueSplitter[1]);
                                 }
@@ -3380,7 +3380,7 @@ namespace WeldeMex.WelleRix
                             break;
                         case "AMRATING":
                         case "PRODUCTCONDITION":
-                            if (Regex.IsMatch(nameValueSplitter[1], @"\d\^.+", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+                            if (Regex.IsMatch(nameValueSplitter[1], @"(\d|\|[^^]*)\^.+", RegexOptions.IgnoreCase | RegexOptions.Singleline))
                             {
                                 marketPlaceHolderProductCondition.Add(nameValueSplitter[1]);
                             }
@@ -3813,7 +3813,7 @@ namespace WeldeMex.WelleRix
                     tempDecimal2 = -1;
                 }
 
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -3861,7 +3861,7 @@ namespace WeldeMex.WelleRix
 
                 tempDecimal = decimal.Parse(theNameValues[1]);
 
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -3894,7 +3894,7 @@ namespace WeldeMex.WelleRix
 
                 tempDecimal = decimal.Parse(theNameValues[1]);
 
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -3943,7 +3943,7 @@ namespace WeldeMex.WelleRix
 
                 tempDecimal2 = decimal.Parse(theNameValues[1]);
 
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -3993,7 +3993,7 @@ namespace WeldeMex.WelleRix
 
                 theSellerStockEstimateText = theNameValues[1].ToString().Trim();
                 
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -4039,7 +4039,7 @@ namespace WeldeMex.WelleRix
 
                 currentRebate1 = decimal.Parse(theNameValues[1].ToString().Trim());
 
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -4088,7 +4088,7 @@ namespace WeldeMex.WelleRix
 
                 tempDecimal2 = decimal.Parse(theNameValues[1]);
 
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (tempDecimal2 > 0 && currentRebate1 > 0)
                 {
@@ -4177,7 +4177,7 @@ namespace WeldeMex.WelleRix
 
                 productConditionTypes = productHelper.LookupProductConditionType(productCondition, country);
 
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -4228,7 +4228,7 @@ namespace WeldeMex.WelleRix
 
                 theLocation = LookupState(shipFromLocation);
 
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -4279,7 +4279,7 @@ namespace WeldeMex.WelleRix
 
                 completeURL = theNameValues[1].ToString().Trim();
 
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -4324,7 +4324,7 @@ namespace WeldeMex.WelleRix
                 found = false;
                 
                 currentSellerRating = SafeCast.GetValue(theNameValues[1], -1M);
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -4369,7 +4369,7 @@ namespace WeldeMex.WelleRix
                 found = false;
 
                 currentSellerRatingCount = SafeCast.GetValue(theNameValues[1],-1);
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -4415,7 +4415,7 @@ namespace WeldeMex.WelleRix
 
                 currentSellerEmail = string.Empty;
                 currentSellerEmail = theNameValues[1].ToString().Trim();
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -4460,7 +4460,7 @@ namespace WeldeMex.WelleRix
 
                 currentSellerPhone = string.Empty;
                 currentSellerPhone = theNameValues[1].ToString().Trim();
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -4505,7 +4505,7 @@ namespace WeldeMex.WelleRix
 
                 currentSellerAboutUs = string.Empty;
                 currentSellerAboutUs = theNameValues[1].ToString().Trim();
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (WeldeMex.PSCommonLib.Lib.SellerHelper.IsAmazon(avalonSellerID) || avalonSellerID == 1 || avalonSellerID == 167 || avalonSellerID == 198 || avalonSellerID == 248 || avalonSellerID == 245991 || avalonSellerID == 679660)
                 {
@@ -4552,7 +4552,7 @@ namespace WeldeMex.WelleRix
 
                 currentContentStoreID = long.Parse(theNameValues[1]);
 
-                int avalonSellerID = Int32.Parse(theNameValues[0]);
+                int avalonSellerID = GetMarketPlaceSellerID(theNameValues[0]);
 
                 if (marketPlaceSellers.Count == 0)
                 {
@@ -4581,6 +4581,30 @@ namespace WeldeMex.WelleRix
                     }
                 }
             }
+        }
+
+        // A seller key is a numeric seller ID, or "uniqueId|name" for a marketplace seller the
+        // parser did not look up. Such a seller is held under that key as its unique ID, with an
+        // ID below -1 that only tells this page's sellers apart.
+        private int GetMarketPlaceSellerID(string sellerKey)
+        {
+            int avalonSellerID;
+            if (Int32.TryParse(sellerKey, out avalonSellerID))
+            {
+                return avalonSellerID;
+            }
+            foreach (MarketPlaceSeller seller in this.marketPlaceSellers)
+            {
+                if (seller.MarketPlaceSellerUniqueID == sellerKey.Trim())
+                {
+                    return seller.MarketPlaceAvalonSellerID;
+                }
+            }
+            MarketPlaceSeller newSeller = new MarketPlaceSeller();
+            newSeller.MarketPlaceAvalonSellerID = -2 - this.marketPlaceSellers.Count;
+            newSeller.MarketPlaceSellerUniqueID = sellerKey;
+            this.marketPlaceSellers.Add(newSeller);
+            return newSeller.MarketPlaceAvalonSellerID;
         }
 
         private int LookupCategoryID(string[] parsedCategoryList, int sellerID, ref string errorDescription)

@@ -15,7 +15,7 @@ using Utility = WeldeMex.PSCommonLib.Lib.Utility;
 
 namespace WeldeMex.WelleRix.MarketPlaceCrawlers.AU
 {
-    public class AmazonAUMPC : MarketplaceCrawler
+    public class AmazonAUMPC : MarketplaceCrawler, IMarketplaceCrawler
     {
         private readonly List<string> _stockOptions;
         private readonly WebAccess _webAccess;

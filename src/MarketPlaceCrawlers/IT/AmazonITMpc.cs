@@ -13,7 +13,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.IT
    /// <summary>
    /// Manages marketplace parsing logic
    /// </summary>
-   public class AmazonITMpc : MarketplaceCrawler
+   public class AmazonITMpc : MarketplaceCrawler, IMarketplaceCrawler
    {
       private readonly List<string> _stockOptions;
       /// <summary>

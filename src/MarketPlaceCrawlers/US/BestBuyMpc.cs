@@ -8,7 +8,7 @@ using WeldeMex.WelleRix.Types;
 
 namespace WeldeMex.WelleRix.MarketPlaceCrawlers.US
 {
-    public class BestBuyMpc : MarketplaceCrawler
+    public class BestBuyMpc : MarketplaceCrawler, IMarketplaceCrawler
     {
         public BestBuyMpc(int sellerId) : base(sellerId)
         {

@@ -6,7 +6,7 @@ using WeldeMex.PSCommonLib.PSWS;
 
 namespace WeldeMex.WelleRix.MarketPlaceCrawlers.US
 {
-    public class BingShoppingMpc : MarketplaceCrawler
+    public class BingShoppingMpc : MarketplaceCrawler, IMarketplaceCrawler
     {
         private readonly PLWS quaneLorWebService;
 

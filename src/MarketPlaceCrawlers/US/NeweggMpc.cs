@@ -5,7 +5,7 @@ using WeldeMex.WelleRix.Types;
 
 namespace WeldeMex.WelleRix.MarketPlaceCrawlers.US
 {
-    public class NeweggMpc : MarketplaceCrawler
+    public class NeweggMpc : MarketplaceCrawler, IMarketplaceCrawler
     {
         public NeweggMpc(int sellerId) : base(sellerId)
         {

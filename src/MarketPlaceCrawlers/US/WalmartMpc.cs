@@ -8,7 +8,7 @@ using WeldeMex.WelleRix.Types;
 
 namespace WeldeMex.WelleRix.MarketPlaceCrawlers.US
 {
-    public class WalmartMpc : MarketplaceCrawler
+    public class WalmartMpc : MarketplaceCrawler, IMarketplaceCrawler
     {
         private readonly WebAccess _webAccess;
         private string productUrl = string.Empty;

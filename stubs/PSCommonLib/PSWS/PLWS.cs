@@ -1,23 +1,25 @@
 /*
  * Stand-in for the PLWS web-service proxy (WeldeMex.PSCommonLib.PSWS, not to be had). It answers
  * in-process from the local stand-in data file (StandInData, appSettings "standInDataFile") and
- * makes no network call; Url stays settable as on the proxy.
+ * makes no network call; Url stays settable as on the proxy. It does not derive from
+ * SoapHttpClientProtocol: under Mono that base constructor swaps in the web configuration system,
+ * after which ConfigurationManager.AppSettings reads empty for the rest of the process.
  */
 using System;
 using System.Data;
 using System.Linq;
-using System.Web.Services.Protocols;
 using WeldeMex.PSCommonLib.Lib;
 
 namespace WeldeMex.PSCommonLib.PSWS
 {
-    [System.Web.Services.WebServiceBinding(Name = "PLWSSoap", Namespace = "http://tempuri.org/")]
-    public class PLWS : SoapHttpClientProtocol
+    public class PLWS
     {
         public PLWS()
         {
             Url = "http://data.example/pswsv4/plws.asmx";
         }
+
+        public string Url { get; set; }
 
         public int LookupAmazonMarketplaceSellerID2(Guid webServiceKey, string amazonSellerID, string sellerName, CountryTypes country)
             => LookupSeller("Amazon", amazonSellerID, sellerName, country);
