@@ -3,11 +3,16 @@ using System.Collections.Concurrent;
 using System.Configuration;
 using System.Data;
 using System.Globalization;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using WeldeMex.WelleRix;
 using WeldeMex.WelleRix.MarketPlaceCrawlers;
 using WeldeMex.WelleRix.MarketPlaceCrawlers.US;
+using WeldeMex.WelleRix.Lib;
 using WeldeMex.WelleRix.Types;
 using Xunit;
 
@@ -95,6 +100,126 @@ namespace WelleRix.Tests
 
             Assert.Equal(string.Empty, errStack);
             Assert.Equal(new[] { "AMPRICE:GH77|Gadget Hub^59.00", "AMSTOCK:GH77|Gadget Hub^Get it by Friday", "PRODUCTCONDITION:GH77|Gadget Hub^New" }, content._ParsedContentData.MiscData);
+        }
+    }
+
+    /// <summary>Serves the given pages by path over HTTP on a free 127.0.0.1 port until disposed.</summary>
+    public sealed class LoopbackPages : IDisposable
+    {
+        private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+
+        public LoopbackPages(IDictionary<string, string> pages)
+        {
+            _listener.Start();
+            Root = $"http://127.0.0.1:{((IPEndPoint)_listener.LocalEndpoint).Port}";
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using (var client = _listener.AcceptTcpClient())
+                        using (var stream = client.GetStream())
+                        {
+                            var request = new StringBuilder();
+                            var buffer = new byte[4096];
+                            while (!request.ToString().Contains("\r\n\r\n"))
+                            {
+                                var read = stream.Read(buffer, 0, buffer.Length);
+                                if (read == 0)
+                                {
+                                    break;
+                                }
+                                request.Append(Encoding.ASCII.GetString(buffer, 0, read));
+                            }
+                            var path = request.ToString().Split(' ').ElementAtOrDefault(1) ?? "/";
+                            var found = pages.TryGetValue(path, out var page);
+                            var body = Encoding.UTF8.GetBytes(page ?? string.Empty);
+                            var head = Encoding.ASCII.GetBytes($"HTTP/1.1 {(found ? "200 OK" : "404 Not Found")}\r\nContent-Type: text/html; charset=utf-8\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n");
+                            stream.Write(head, 0, head.Length);
+                            stream.Write(body, 0, body.Length);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    // The listener was stopped.
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public string Root { get; }
+
+        public void Dispose() => _listener.Stop();
+    }
+
+    [Collection("StandInData")]
+    public class EbayMatchTests
+    {
+        public EbayMatchTests()
+        {
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        }
+
+        private static string Listing(string title, string mpn, string price, string seller)
+            => "<html><body><h1 class=x-item-title__mainTitle><span class=\"ux-textspans ux-textspans--BOLD\">" + title + "</span></h1>"
+               + "<div id=\"mpn\">" + mpn + "</div><div id=\"price\">US $" + price + "</div><div id=\"stock\">More than 10 available</div>"
+               + "<div>Seller information <a href=\"https://www.ebay.com/usr/" + seller + "?_trksid=1\"><span class=\"mbg-nw\">" + seller + "</span></a></div></body></html>";
+
+        private static string Feed(string root, params string[] paths)
+            => "<rss><channel>" + string.Concat(paths.Select(p => "<item><title>x</title><rx:AuctionType>Buy It Now</rx:AuctionType><link><![CDATA[" + root + p + "]]></link></item>")) + "</channel></rss>";
+
+        private static Retailer EbayRetailer()
+        {
+            var retailer = new Retailer { RetailerID = StandInDataFixture.EbayId, RetailerName = "eBay" };
+            retailer.SetActiveParseDefinitions(new[]
+            {
+                new ParseDefinition
+                {
+                    ParseDefinitionName = "listing",
+                    ParseDefinitionRecords = new[]
+                    {
+                        new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.PRICE, FieldEnrollment = FieldEnrollmentTypes.Required, ContentSourceID = 1, RegularExpression = "<div id=\"price\">US \\$(?<result>[\\d.]+)</div>" },
+                        new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.MFGPARTNUMBER, FieldEnrollment = FieldEnrollmentTypes.Optional, ContentSourceID = 1, RegularExpression = "<div id=\"mpn\">(?<result>[^<]+)</div>" },
+                        new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.STOCK, FieldEnrollment = FieldEnrollmentTypes.Optional, ContentSourceID = 1, RegularExpression = "<div id=\"stock\">(?<result>[^<]+)</div>" }
+                    }
+                }
+            });
+            return retailer;
+        }
+
+        private static string[] ParseFeed(IDictionary<string, string> pages, ConcurrentDictionary<string, MarketPlaceSeller> cache)
+        {
+            using (var server = new LoopbackPages(pages))
+            {
+                var manager = new ParseManager();
+                manager.ParseEbayMarketplaceRetailers(Feed(server.Root, pages.Keys.ToArray()), out var error, cache, StandInDataFixture.ProductId, EbayRetailer(), false, "tests", "127.0.0.1", new List<AutoMatchRegularExpression>());
+                Assert.Equal(string.Empty, error);
+                return manager.GetParsedContent._ParsedContentData.MiscData ?? new string[0];
+            }
+        }
+
+        [Fact]
+        public void MatchingListingIsRecordedForItsSeller()
+        {
+            var misc = ParseFeed(new Dictionary<string, string> { ["/itm/1"] = Listing("Acme Drill X100 cordless", "X100", "59.99", "goodshop") },
+                new ConcurrentDictionary<string, MarketPlaceSeller>());
+
+            Assert.Contains("AMPRICE:7001^59.99", misc);
+            Assert.Contains("AMSTOCK:7001^More than 10 available", misc);
+            Assert.Contains("PRODUCTCONDITION:7001^NEW", misc);
+            Assert.Contains("AMPSELLERID:7001", misc);
+        }
+
+        [Fact]
+        public void ListingOfAnotherProductIsNotRecorded()
+        {
+            var cache = new ConcurrentDictionary<string, MarketPlaceSeller>();
+            cache["othershopEMS"] = new MarketPlaceSeller { MarketPlaceAvalonSellerID = 7002 };
+
+            var misc = ParseFeed(new Dictionary<string, string> { ["/itm/2"] = Listing("Bolt Saw Z999", "Z999", "59.99", "othershop") }, cache);
+
+            Assert.DoesNotContain(misc, entry => entry.Contains("7002"));
         }
     }
 }
