@@ -720,8 +720,8 @@ namespace WeldeMex.WelleRix
 
                             // Merchant URL and name go into the seller-id and seller-name
                             // positions that the eBay path fills with the eBay seller id and name,
-                            // and the internal id position is left empty.
-                            HandleAddMarketplaceParsedContent(ref _parsedContent, AMPrice, BasketPrice, AMStock, AMShipping, refurb, shipLoc, AMRebate, AMRebate2, -1, merchantUrl, merchantName, string.Empty, string.Empty, string.Empty);
+                            // and the looked-up internal id keys the entries.
+                            HandleAddMarketplaceParsedContent(ref _parsedContent, AMPrice, BasketPrice, AMStock, AMShipping, refurb, shipLoc, AMRebate, AMRebate2, -1, merchantUrl, merchantName, sellerID.ToString(), string.Empty, string.Empty);
                         }
                         catch (Exception ex)
                         {

@@ -624,7 +624,7 @@ namespace WeldeMex.WelleRix
                         // The if has no braces, and the blank line does not end it: the add call
                         // below is its body. A name already present as ':name^' in Misc is
                         // skipped, but every field above has already been parsed by then.
-                        if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", reSellerName))))
+                        if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", mpId, reSellerName))))
 
                             HandleAddMarketplaceParsedContent(ref _parsedContent, priceExclShipping, -1, mpStockMessage, shipping, mpSellerCondition, mpSellerCity, -1, -1, -1, mpId, reSellerName, reSellerPreferred, mpSellerUrl, string.Empty);
                     }

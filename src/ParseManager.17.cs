@@ -27,7 +27,7 @@ namespace WeldeMex.WelleRix
 #pragma warning disable 612, 618
 		/// <summary>
 		/// Reads Bing blocks, which carry only a seller name, price and stock, so the duplicate key
-		/// is built from the name alone. Every offer is recorded as "New" with "United States" in
+		/// is "name|name", the name in both places. Every offer is recorded as "New" with "United States" in
 		/// the sixth argument, and -1 is passed for basket price and shipping.
 		/// </summary>
 		public void ParseBingMarketplaceRetailers(string webData, out string errorDescription, ConcurrentDictionary<string, MarketPlaceSeller> WalmartRCache, int plpID, int sellerId)
@@ -56,9 +56,9 @@ namespace WeldeMex.WelleRix
 						bSellerName = Regex.Match(mpEntry, "\"sellerName\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 						parsedMarketPlaceSellerName = bSellerName;
 
-						// Skips a seller when any Misc string contains ":" + name + "^", for
-						// example ":ShopA^" for a seller named ShopA.
-						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", bSellerName))))
+						// Skips a seller when any Misc string contains ":" + name + "|" + name +
+						// "^", for example ":ShopA|ShopA^" for a seller named ShopA.
+						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{0}^", bSellerName))))
 						{
 							continue;
 						}
@@ -98,7 +98,7 @@ namespace WeldeMex.WelleRix
 
 		/// <summary>
 		/// Reads Kmart blocks using both a seller name and a sellerId. It also reads condition,
-		/// basket price and shipping cost, and the duplicate key is ":name^id".
+		/// basket price and shipping cost, and the duplicate key is ":id|name^".
 		/// </summary>
 		public void ParseKmartMarketplaceRetailers(string webData, out string errorDescription, ConcurrentDictionary<string, MarketPlaceSeller> kmartCache, int plpID, int sellerId)
 		{
@@ -119,8 +119,8 @@ namespace WeldeMex.WelleRix
 						string parsedMarketPlaceSellerId2 = Regex.Match(mpEntry, "\"sellerId\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 
 						// Example: name "Acme" with id "77" is skipped if any Misc string contains
-						// ":Acme^77".
-						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^{1}", parsedMarketPlaceSellerName, parsedMarketPlaceSellerId2))))
+						// ":77|Acme^".
+						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", parsedMarketPlaceSellerId2, parsedMarketPlaceSellerName))))
 						{
 							continue;
 						}
@@ -200,7 +200,7 @@ namespace WeldeMex.WelleRix
 						parsedMarketPlaceSellerName = Regex.Match(mpEntry, "\"mpSellerName\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 						string parsedMarketPlaceSellerId2 = Regex.Match(mpEntry, "\"mpSellerId\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 
-						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^{1}", parsedMarketPlaceSellerName, parsedMarketPlaceSellerId2))))
+						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", parsedMarketPlaceSellerId2, parsedMarketPlaceSellerName))))
 						{
 							continue;
 						}
@@ -246,7 +246,7 @@ namespace WeldeMex.WelleRix
 		}
 
 		/// <summary>
-		/// Reads Google Express blocks the same way as Kmart, with a ":name^id" duplicate key and
+		/// Reads Google Express blocks the same way as Kmart, with a ":id|name^" duplicate key and
 		/// no basket price. Unlike Kmart, a missing condition stays empty instead of becoming
 		/// "New".
 		/// </summary>
@@ -267,7 +267,7 @@ namespace WeldeMex.WelleRix
 						parsedMarketPlaceSellerName = Regex.Match(mpEntry, "\"sellerName\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 						string parsedMarketPlaceSellerId2 = Regex.Match(mpEntry, "\"sellerId\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 
-						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^{1}", parsedMarketPlaceSellerName, parsedMarketPlaceSellerId2))))
+						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", parsedMarketPlaceSellerId2, parsedMarketPlaceSellerName))))
 						{
 							continue;
 						}
@@ -333,9 +333,9 @@ namespace WeldeMex.WelleRix
 						parsedMarketPlaceSellerName = Regex.Match(mpEntry, "\"sellerName\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 						string parsedMarketPlaceSellerId2 = Regex.Match(mpEntry, "\"sellerId\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 
-						// The duplicate check uses ":name^id", so one seller name listed with two
+						// The duplicate check uses ":id|name^", so one seller name listed with two
 						// different ids is kept as two offers.
-						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^{1}", parsedMarketPlaceSellerName, parsedMarketPlaceSellerId2))))
+						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", parsedMarketPlaceSellerId2, parsedMarketPlaceSellerName))))
 						{
 							continue;
 						}

@@ -131,13 +131,13 @@ namespace WeldeMex.WelleRix
                         parsedMarketPlaceSellerId = Regex.Match(webContent, "\"sellerId\":\\s*\"(?<result>[^\"]+)\"",
                             RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value;
                         // Duplicate guard: for seller name "Acme" and ID "42", any Misc entry
-                        // containing ":Acme^42" means this seller was already added, whether from
+                        // containing ":42|Acme^" means this seller was already added, whether from
                         // an earlier block or an earlier call on the same _parsedContent.
                         if (
                             !_parsedContent.Misc.Any(
                                 x =>
-                                    x.Contains(string.Format(":{0}^{1}", parsedMarketPlaceSellerName,
-                                        parsedMarketPlaceSellerId)))
+                                    x.Contains(string.Format(":{0}|{1}^", parsedMarketPlaceSellerId,
+                                        parsedMarketPlaceSellerName)))
                         )
                         {
                             condition = Regex.Match(webContent, "\"condition\":\\s*\"(?<result>[^\"]+)\"",
@@ -259,9 +259,9 @@ namespace WeldeMex.WelleRix
                             {
                             }
 
-                            // A non-positive sellerID ends this block through the per-block catch,
-                            // which logs it together with the parsed name.
-                            if (sellerID <= 0)
+                            // A block without a store name ends through the per-block catch, which
+                            // logs it.
+                            if (currentMarketPlaceSellerId == string.Empty)
                             {
                                 throw new Exception("Seller could not be identified!");
                             }
@@ -1037,11 +1037,10 @@ namespace WeldeMex.WelleRix
                             itemCondition = "New";
 
                             // storeID is passed in the seller ID slot and currentMPName as the
-                            // name, matching how the duplicate and seller lookups identify this
-                            // offer.
+                            // name, and the looked-up sellerID keys the entries.
                             HandleAddMarketplaceParsedContent(ref _parsedContent, price, pAR, stockStatus, handlingCharges,
                                 itemCondition, comments, buyPriceRebate, instantRebate, -1, storeID, currentMPName,
-                                manufacturerRebate, string.Empty, string.Empty);
+                                sellerID.ToString(), string.Empty, string.Empty);
                         }
                         catch (Exception ex)
                         {

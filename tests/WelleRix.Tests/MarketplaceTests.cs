@@ -222,4 +222,82 @@ namespace WelleRix.Tests
             Assert.DoesNotContain(misc, entry => entry.Contains("7002"));
         }
     }
+
+    [Collection("StandInData")]
+    public class MarketplaceRuleTests
+    {
+        public MarketplaceRuleTests()
+        {
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        }
+
+        private static string Twice(string body) => "{\"ps-mp1\": {" + body + "}, \"ps-mp2\": {" + body + "}}";
+
+        [Theory]
+        [InlineData("Kmart", "\"sellerName\": \"Acme\", \"sellerId\": \"77\", \"price\": \"$24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("Target", "\"mpSellerName\": \"Acme\", \"mpSellerId\": \"77\", \"inStock\": true, \"price\": \"$24.50\"")]
+        [InlineData("GoogleExpress", "\"sellerName\": \"Acme\", \"sellerId\": \"77\", \"price\": \"$24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("SlickDeals", "\"sellerName\": \"Acme\", \"sellerId\": \"77\", \"price\": \"$24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("RakutenUS", "\"sellerName\": \"Acme\", \"sellerId\": \"77\", \"price\": \"$24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("Bing", "\"sellerName\": \"Acme\", \"price\": \"24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("Reverb", "\"mpSellerName\": \"Acme\", \"mpPrice\": \"$24.50\", \"mpStock\": \"3 in stock\"")]
+        public void SellerListedTwiceIsRecordedOnce(string parser, string block)
+        {
+            var manager = new ParseManager();
+            var page = Twice(block);
+            string error;
+            switch (parser)
+            {
+                case "Kmart": manager.ParseKmartMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "Target": manager.ParseTargetMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "GoogleExpress": manager.ParseGoogleExpressMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "SlickDeals": manager.ParseSlickDealsMarketplaceRetailers(page, out error, null, 1); break;
+                case "RakutenUS": manager.ParseRakutenUSMarketplaceRetailers(page, out error, null, 1); break;
+                case "Bing": manager.ParseBingMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                default: manager.ParseReverbMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+            }
+
+            Assert.Equal(string.Empty, error);
+            Assert.Single(manager.GetParsedContent.Misc.Cast<string>(), entry => entry.StartsWith("AMPRICE:") && entry.EndsWith("^24.50"));
+        }
+
+        [Theory]
+        [InlineData("KMart", "[{\"id\":\"o1\",\"rank\":1,\"sellerId\":\"S77\",\"sellerName\":\"Acme\",\"totalPrice\":34.99,\"availability\":1,\"catalog\":{}}]", "S77", "8801^34.99")]
+        [InlineData("PriceGrabber", "<ul><li itemprop=\"offers\" itemscope=\"\" itemtype=\"http://schema.org/Offer\"><img alt=\"Gizmo Store\" /><span itemprop=\"price\">34.99</span> free shipping</li></ul>", "PG-Gizmo Store", "8801^34.99")]
+        public void LookedUpSellerIdKeysTheOffer(string parser, string page, string cacheKey, string expectedPrice)
+        {
+            var cache = new ConcurrentDictionary<string, MarketPlaceSeller>();
+            cache[cacheKey] = new MarketPlaceSeller { MarketPlaceAvalonSellerID = 8801 };
+            var manager = new ParseManager();
+            string error;
+
+            if (parser == "KMart")
+            {
+                manager.ParseKMartMarketplaceRetailers(page, out error, cache, 1);
+            }
+            else
+            {
+                manager.ParsePriceGrabberSellers(page, out error, cache, 1);
+            }
+
+            var misc = manager.GetParsedContent._ParsedContentData.MiscData;
+            Assert.Equal(string.Empty, error);
+            Assert.Contains("AMPRICE:" + expectedPrice, misc);
+            Assert.Contains("AMPSELLERID:8801", misc);
+        }
+
+        [Fact]
+        public void YahooStoreOfferIsRecordedUnderTheStoreName()
+        {
+            var page = "<!-- SELVERIA START MP SELLER <a class=\"price\" target=\"_blank\" upstrackindex=\"1\"><strong>$24.99</strong></a> {\"shippingPrice\":4.99} Go to Acme Store SELVERIA END MP SELLER -->";
+            var content = new ParsedContent();
+
+            new ParseManager().ParseYahooMarketplaceSellers(page, out var error, null, 1, ref content);
+
+            Assert.Equal(string.Empty, error);
+            Assert.Equal(new[] { "AMPRICE:Acme Store|Acme Store^20.00", "AMSTOCK:Acme Store|Acme Store^In stock", "PRODUCTCONDITION:Acme Store|Acme Store^New", "AMPSELLERID:Acme Store|Acme Store" },
+                content._ParsedContentData.MiscData);
+            Assert.Equal(new[] { "Acme Store|Acme Store^4.99" }, content._ParsedContentData.ShippingCosts);
+        }
+    }
 }
