@@ -175,6 +175,9 @@ namespace WeldeMex.WelleRix.Lib {
     #region WebSite_Parser Conversion
     public PSCommonLib.PSWS.ParseError[] ConvertWelleRixParseErrorArray(ParseError[] parseErrors) {
       ArrayList array = new ArrayList();
+      foreach (ParseError parseError in parseErrors) {
+        array.Add(ConvertWelleRixParseError(parseError));
+      }
       return (PSCommonLib.PSWS.ParseError[])array.ToArray(typeof(PSCommonLib.PSWS.ParseError));
     }
     public PSCommonLib.PSWS.ParseStatistics ConvertParseStatistics(ParseStatistics input) {

@@ -14,7 +14,7 @@ namespace WeldeMex.WelleRix.Types
         private string endDate;
         private string landingPage;
         private string restrictions;
-        private List<string> tags;
+        private List<string> tags = new List<string>();
         private bool isProductSpecific;
         private string linkToOfferDetails;
         #endregion

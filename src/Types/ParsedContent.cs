@@ -978,7 +978,7 @@ namespace WeldeMex.WelleRix.Types
                     break;
                 case ParseDefinitionFieldTypes.NEWWITHNEWCONTRACT:
                     newWithNewContract.Add(parsedContent);
-                    parsedContentData.NewWithContractExtension = newWithNewContract;
+                    parsedContentData.NewWithNewContract = newWithNewContract;
                     this.misc.Add(fieldType.ToString() + ":" + parsedContent.Trim());
                     parsedContentData.MiscData = (string[])this.misc.ToArray(typeof(string));
                     break;
