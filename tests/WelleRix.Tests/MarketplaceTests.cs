@@ -11,6 +11,8 @@ using System.Text;
 using System.Threading;
 using WeldeMex.WelleRix;
 using WeldeMex.WelleRix.MarketPlaceCrawlers;
+using WeldeMex.WelleRix.MarketPlaceCrawlers.AU;
+using WeldeMex.WelleRix.MarketPlaceCrawlers.CA;
 using WeldeMex.WelleRix.MarketPlaceCrawlers.US;
 using WeldeMex.WelleRix.Lib;
 using WeldeMex.WelleRix.Types;
@@ -220,6 +222,31 @@ namespace WelleRix.Tests
             var misc = ParseFeed(new Dictionary<string, string> { ["/itm/2"] = Listing("Bolt Saw Z999", "Z999", "59.99", "othershop") }, cache);
 
             Assert.DoesNotContain(misc, entry => entry.Contains("7002"));
+        }
+
+        [Theory]
+        [InlineData("AU")]
+        [InlineData("CA")]
+        public void CrawlerLeavesTheRetailersDefinitionsUntouched(string market)
+        {
+            var retailer = EbayRetailer();
+            var content = new ParsedContent();
+            var pages = new Dictionary<string, string> { ["/itm/3"] = Listing("Bolt Saw Z999", "Z999", "59.99", "othershop") };
+            using (var server = new LoopbackPages(pages))
+            {
+                var feed = Feed(server.Root, "/itm/3");
+                var cache = new ConcurrentDictionary<string, MarketPlaceSeller>();
+                if (market == "AU")
+                {
+                    new EbayAUMPC(StandInDataFixture.EbayId).ProcessMpSellers(feed, StandInDataFixture.ProductId, ref content, cache, retailer, new List<AutoMatchRegularExpression>(), "tests", "127.0.0.1");
+                }
+                else
+                {
+                    new EbayCaMpc(StandInDataFixture.EbayId).ProcessMpSellers(feed, StandInDataFixture.ProductId, ref content, cache, retailer, new List<AutoMatchRegularExpression>(), "tests", "127.0.0.1");
+                }
+            }
+
+            Assert.All(retailer.ActiveParseDefinitions[0].ParseDefinitionRecords, record => Assert.Equal(string.Empty, record.ParsedData2));
         }
     }
 

@@ -117,7 +117,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.AU
                         {
                             continue;
                         }
-                        var p = new ParseManager(sellerId, currentRetailer.RetailerName) { ParseDefinitions = currentRetailer.ActiveParseDefinitions };
+                        var p = new ParseManager(sellerId, currentRetailer.RetailerName) { ParseDefinitions = currentRetailer.GetClonedActiveParseDefinitions() };
                         p.Parse(mpData);
                         ParsedContent parsed = p.GetParsedContent;
                         var lph = new ProductParseHelper();

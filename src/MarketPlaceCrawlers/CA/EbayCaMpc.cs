@@ -118,7 +118,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.CA
                         {
                             _parseHelper = new ParseManager(this.sellerId, currentRetailer.RetailerName)
                             {
-                                ParseDefinitions = currentRetailer.ActiveParseDefinitions
+                                ParseDefinitions = currentRetailer.GetClonedActiveParseDefinitions()
                             };
                             _parseHelper.Parse(productWebData);
                             var productParsedContent = _parseHelper.GetParsedContent;
