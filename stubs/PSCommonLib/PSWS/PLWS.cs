@@ -1,7 +1,9 @@
 /*
  * Stand-in for the PLWS web-service proxy (WeldeMex.PSCommonLib.PSWS, not to be had). It answers
  * in-process from the local stand-in data file (StandInData, appSettings "standInDataFile") and
- * makes no network call; Url stays settable as on the proxy.
+ * makes no network call; Url stays settable as on the proxy. It does not derive from
+ * SoapHttpClientProtocol: under Mono that base constructor swaps in the web configuration system,
+ * after which ConfigurationManager.AppSettings reads empty for the rest of the process.
  */
 using System;
 using System.Data;
@@ -18,6 +20,8 @@ namespace WeldeMex.PSCommonLib.PSWS
         /// web configuration, after which appSettings read as empty.
         /// </summary>
         public string Url { get; set; } = "http://data.example/pswsv4/plws.asmx";
+
+        public string Url { get; set; }
 
         public int LookupAmazonMarketplaceSellerID2(Guid webServiceKey, string amazonSellerID, string sellerName, CountryTypes country)
             => LookupSeller("Amazon", amazonSellerID, sellerName, country);
