@@ -14,14 +14,8 @@ namespace WeldeMex.PSCommonLib.PSWS
 {
     public class PLWS
     {
-        /// <summary>
-        /// The service address, kept as on the proxy. The stand-in does not derive from
-        /// SoapHttpClientProtocol: under Mono, creating one switches ConfigurationManager to the
-        /// web configuration, after which appSettings read as empty.
-        /// </summary>
+        /// <summary>The service address, kept as on the proxy.</summary>
         public string Url { get; set; } = "http://data.example/pswsv4/plws.asmx";
-
-        public string Url { get; set; }
 
         public int LookupAmazonMarketplaceSellerID2(Guid webServiceKey, string amazonSellerID, string sellerName, CountryTypes country)
             => LookupSeller("Amazon", amazonSellerID, sellerName, country);
