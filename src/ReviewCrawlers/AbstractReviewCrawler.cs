@@ -129,10 +129,18 @@ namespace WeldeMex.WelleRix.ReviewCrawlers
             IDocument document = new AngleSharp.Html.Parser.HtmlParser().ParseDocument(webData ?? string.Empty);
             foreach (IElement review in document.QuerySelectorAll("[itemprop~=review]"))
             {
+                // A property belongs to the nearest item around it: the review's own, or those of
+                // its reviewRating item; not those of its author, itemReviewed or other items.
+                Func<IElement, IElement> owner = e => e.ParentElement?.Closest("[itemscope], [itemprop~=review]");
                 Func<string, string> read = property =>
                 {
                     IElement element = review.QuerySelectorAll("[itemprop~=" + property + "]")
-                        .FirstOrDefault(e => e.ParentElement.Closest("[itemprop~=review]") == review && (property == "author" || e.ParentElement.Closest("[itemprop~=author]") == null));
+                        .FirstOrDefault(e => owner(e) == review || (owner(e)?.Matches("[itemprop~=reviewRating]") == true && owner(owner(e)) == review));
+                    if (element != null && element.HasAttribute("itemscope"))
+                    {
+                        // An author given as a Person item: its name.
+                        element = element.QuerySelectorAll("[itemprop~=name]").FirstOrDefault(e => owner(e) == element) ?? element;
+                    }
                     return element == null ? null : (element.GetAttribute("content") ?? element.GetAttribute("datetime") ?? element.TextContent).Trim();
                 };
                 AddSchemaOrgReview(review.GetAttribute("itemid") ?? review.Id, read("ratingValue"), read("bestRating"), read("author"), read("datePublished"), read("name"), read("reviewBody") ?? read("description"));

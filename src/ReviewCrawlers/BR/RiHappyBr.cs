@@ -27,7 +27,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.BR
 
                     ReviewTitle = Regex.Match(matchit, @"name"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewerName = Regex.Match(matchit, @"name"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
-                    ReviewDate = DateTime.Parse(Regex.Match(matchit, @"""created_at"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, new CultureInfo("br-BR")),
+                    ReviewDate = DateTime.Parse(Regex.Match(matchit, @"""created_at"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, new CultureInfo("pt-BR")),
                     UniqueReviewId = Regex.Match(matchit, @"id"":(?<result>[^,]+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewBodyHtml = Regex.Match(matchit, @"opinion"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     UsersFoundReviewHelpfulCount = int.TryParse(Regex.Match(matchit, @"upvotes_count"":(?<result>\d+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int count) ? count : 0,

@@ -14,7 +14,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CA
 
         public override List<ProductReview> Parse()
         {
-            var arrMatches = Regex.Matches(Regex.Unescape(webData.Trim()), "<div class=\"rating bold\">(?s).*Bottom", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            var arrMatches = Regex.Matches(Regex.Unescape(webData.Trim()), "<div class=\"rating bold\">(?s).*?Bottom", RegexOptions.Singleline | RegexOptions.IgnoreCase);
 
             foreach (Match match in arrMatches)
             {

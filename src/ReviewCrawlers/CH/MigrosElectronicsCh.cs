@@ -31,7 +31,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CH
                     UniqueReviewId = Regex.Match(matchedReview, "\"id\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewTitle = Regex.Match(matchedReview, "\"alias\":(\")?(?<result>[^\"]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewBodyHtml = HttpUtility.HtmlDecode(Regex.Match(matchedReview, "\"content\":\"(?<result>.+?)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value).Trim(),
-                    ReviewDate = DateTime.Parse(Regex.Match(matchedReview, "\"updated\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, new CultureInfo("ch-CH")),
+                    ReviewDate = DateTime.Parse(Regex.Match(matchedReview, "\"updated\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, new CultureInfo("de-CH")),
                     ReviewerName = Regex.Match(matchedReview, "\"alias\":(\")?(?<result>[^\"]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(matchedReview, "\"aggregated\":{\"likes\":{\"count\":(?<result>\\d+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out reviewHelpfulSampleCount) ? reviewHelpfulSampleCount : 0,
                     ReviewRatingPoints = decimal.TryParse(Regex.Match(matchedReview, "\"rating\":(?<result>[\\d\\.]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out reviewRatingPoints) ? reviewRatingPoints : 0,

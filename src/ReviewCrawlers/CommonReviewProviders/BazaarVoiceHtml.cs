@@ -19,7 +19,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CommonReviewProviders
             _syndicatedSearchText = SyndicatedSearchText;
             _genericRegexMatchCollection = new List<string>() {
                 "(?<result><div id=\"BVRRDisplayContentReviewID_\\d+?\".+?<div class=\"BVRRSeparator BVRRSeparatorContentBodyBottom\">)",
-                "id=\"BVRRDisplayContentReviewID_\\d+?\".+?<div class=\"BVRRSeparator BVRRSeparatorContentBodyBottom\""
+                "(?<result>id=\"BVRRDisplayContentReviewID_\\d+?\".+?<div class=\"BVRRSeparator BVRRSeparatorContentBodyBottom\")"
             };
         }
         public override List<ProductReview> Parse()

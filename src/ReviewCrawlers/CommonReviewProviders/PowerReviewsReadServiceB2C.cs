@@ -1,16 +1,106 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using WeldeMex.WelleRix.Types;
 using WeldeMex.PSCommonLib.Types;
 
 namespace WeldeMex.WelleRix.ReviewCrawlers.CommonReviewProviders
 {
     /// <summary>
-    /// Reads the schema.org reviews of the page.
+    /// The PowerReviews read service answer ({"paging":…,"results":[{"rollup":…,"reviews":[…]}]}):
+    /// every "reviews" array in it.
     /// </summary>
     internal class PowerReviewsReadServiceB2C : AbstractReviewCrawler
     {
         public PowerReviewsReadServiceB2C(string webData, Retailer seller, string url, int plpId) : base(webData, seller, url, plpId) { }
 
-        public override List<ProductReview> Parse() => ParseSchemaOrgReviews();
+        public override List<ProductReview> Parse()
+        {
+            string data = webData ?? string.Empty;
+
+            foreach (Match m in Regex.Matches(data, "\"reviews\"\\s*:\\s*(?=\\[)", RegexOptions.IgnoreCase))
+            {
+                List<Review> reviews;
+                try
+                {
+                    // Reads the one array that starts here and nothing after it.
+                    reviews = JArray.Load(new JsonTextReader(new StringReader(data.Substring(m.Index + m.Length)))).ToObject<List<Review>>();
+                }
+                catch (JsonException)
+                {
+                    continue;
+                }
+
+                foreach (Review reviewEntry in reviews)
+                {
+                    if (reviewEntry?.details == null || reviewEntry.metrics == null)
+                    {
+                        continue;
+                    }
+
+                    var productReview = new ProductReview
+                    {
+                        ProductId = plpId,
+                        UniqueReviewId = reviewEntry.review_id,
+                        ReviewRatingPoints = reviewEntry.metrics.rating,
+                        ReviewRatingPointsPossible = 5,
+                        ReviewTitle = reviewEntry.details.headline?.Trim(),
+                        ReviewDate = ParseManager.ConvertFromMillisecondsToDate(reviewEntry.details.created_date),
+                        ReviewBodyHtml = reviewEntry.details.comments?.Trim(),
+                        ReviewerName = reviewEntry.details.nickname?.Trim(),
+                        UsersFoundReviewHelpfulCount = reviewEntry.metrics.helpful_votes,
+                        UsersFoundReviewHelpfulSampleCount = reviewEntry.metrics.helpful_votes + reviewEntry.metrics.not_helpful_votes
+                    };
+
+                    if (!string.Equals(reviewEntry.details.location, "undisclosed", StringComparison.OrdinalIgnoreCase))
+                    {
+                        productReview.ReviewerLocation = reviewEntry.details.location;
+                    }
+
+                    CheckParsedReviewData(productReview);
+
+                    if (!ReviewFound(productReview, _productReviews))
+                    {
+                        productReview.SellerId = seller.RetailerID;
+                        productReview.ProductReviewType = ProductReviewTypes.ReviewDetailPage;
+                        productReview.ReviewDetailLink = url;
+
+                        _productReviews.Add(productReview);
+                    }
+                }
+            }
+
+            return _productReviews;
+        }
+
+        #region Classes
+
+        public class Details
+        {
+            public string comments { get; set; }
+            public string headline { get; set; }
+            public string nickname { get; set; }
+            public string location { get; set; }
+            public double created_date { get; set; }
+        }
+
+        public class Metrics
+        {
+            public int helpful_votes { get; set; }
+            public int not_helpful_votes { get; set; }
+            public decimal rating { get; set; }
+        }
+
+        public class Review
+        {
+            public string review_id { get; set; }
+            public Details details { get; set; }
+            public Metrics metrics { get; set; }
+        }
+
+        #endregion
     }
 }

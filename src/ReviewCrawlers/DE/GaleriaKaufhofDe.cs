@@ -12,7 +12,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.DE
         public GaleriaKaufhofDe(string webData, Retailer seller, string url, int plpId) : base(webData, seller, url, plpId) { }
         public override List<ProductReview> Parse()
         {
-            foreach (Match m in Regex.Matches(webData, "[\\{\"variantId\":\"[^\"]+\".+?\"dimensions\":\\{\"[^\"]+\":\"[^\"]+\"\\}\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+            foreach (Match m in Regex.Matches(webData, "\\{\"variantId\":\"[^\"]+\".+?\"dimensions\":\\{\"[^\"]+\":\"[^\"]+\"\\}\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline))
             {
                 string data = m.Value.Trim();
                 string date = Regex.Match(data, "\"date\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;

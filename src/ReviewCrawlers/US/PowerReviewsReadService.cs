@@ -41,7 +41,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
             {
                 RootObject reviewData = JsonConvert.DeserializeObject<RootObject>(jsonData);
 
-                foreach (Review reviewEntry in reviewData.reviews)
+                foreach (Review reviewEntry in reviewData.reviews ?? reviewData.results[0].reviews)
                 {
                     var productReview = new ProductReview
                     {
@@ -128,6 +128,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
         public class RootObject
         {
             public List<Review> reviews { get; set; }
+            public List<RootObject> results { get; set; }
         }
 
         #endregion
