@@ -56,7 +56,7 @@ namespace WelleRix.Tests
     }
 
     [CollectionDefinition("StandInData")]
-    public class StandInDataCollection : ICollectionFixture<StandInDataFixture>
+    public class MarketplaceDataCollection : ICollectionFixture<StandInDataFixture>
     {
     }
 
