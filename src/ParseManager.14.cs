@@ -171,8 +171,8 @@ namespace WeldeMex.WelleRix {
                             try {
 
                                 // encodedURL receives the 3 to 16 digit sellerid value followed by
-                                // '&' anywhere in the listing, not a URL, and that value is later
-                                // passed on as the seller key. With no match the group value is an
+                                // '&' anywhere in the listing, not a URL, and that value is the
+                                // unique ID looked up below. With no match the group value is an
                                 // empty string, not null.
                                 encodedURL = Regex.Match(listingData, @"sellerid=(?<result>\d{3,16})&", RegexOptions.IgnoreCase).Groups["result"].ToString().Trim();
                                 mpSellerName = Regex.Match(listingData, @"<b>Seller: </b><a href=""/listing/sellersummary.asp\?sellerID=.+?"" class=""blueText"">(?<result>.+?)</a>", RegexOptions.IgnoreCase).Groups["result"].ToString().Trim();
@@ -527,9 +527,10 @@ namespace WeldeMex.WelleRix {
                             #endregion Process MailInRebates
 
                             // Passes the listing on with -1 for the unknown amount in the tenth
-                            // position, and with encodedURL holding the numeric sellerid.
+                            // position, encodedURL holding the numeric sellerid, and the
+                            // identified buySellerID keying the entries.
                             // sellerPrice can be 0 or -1 here when no price was found.
-                            HandleAddMarketplaceParsedContent(ref _parsedContent, sellerPrice, dealPrice, sellerInfoURL, shippingCharge, shippingInformation, sellerStockLevel, mailInRebateAmount, totalDealAmount, decimal.MinusOne, encodedURL, mpSellerName, string.Empty, string.Empty, string.Empty);
+                            HandleAddMarketplaceParsedContent(ref _parsedContent, sellerPrice, dealPrice, sellerInfoURL, shippingCharge, shippingInformation, sellerStockLevel, mailInRebateAmount, totalDealAmount, decimal.MinusOne, encodedURL, mpSellerName, buySellerID.ToString(), string.Empty, string.Empty);
                         } catch (Exception exc) {
                             // Logs the failing listing with plpID and the seller name found so
                             // far, then continues with the next listing.

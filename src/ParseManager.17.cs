@@ -581,9 +581,9 @@ namespace WeldeMex.WelleRix
 				string mpConditionId = string.Empty;
 
 				// Unlike the other parsers, the duplicate check runs after all fields are read and
-				// uses the raw sellerId, not the name. Example: an id of 123 is skipped when any
-				// Misc string contains ":123^".
-				if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", mpSellerId))))
+				// looks for the key written below. Example: id 123 named Shop is skipped when any
+				// Misc string contains ":123|Shop^", and APC when one contains ":4833752^".
+				if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", string.IsNullOrEmpty(parsedMarketPlaceSellerId) ? mpSellerId + "|" + parsedMarketPlaceSellerName : parsedMarketPlaceSellerId))))
 				{
 					// Passes the empty mpConditionId as the sixth argument, -1 for basket price,
 					// and the raw sellerId as the seller id.

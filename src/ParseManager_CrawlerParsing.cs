@@ -812,12 +812,12 @@ namespace WeldeMex.WelleRix
 
                             #endregion standard parsing pattern
 
-                            // Only the SKU and store name identify the seller in the stored
-                            // result; sellerId itself is not passed. listPrice takes the slot that
-                            // follows the price.
+                            // An identified sellerId keys the stored result; an unidentified
+                            // seller is keyed by its SKU and store name. listPrice takes the slot
+                            // that follows the price.
                             HandleAddMarketplaceParsedContent(ref _parsedContent, buyPrice, listPrice, stockStatus,
                                 handlingCharges, itemCondition, stockDates, rebateAmount,
-                                buyPriceRebate, -1, currentMarketplaceSKU, storeName, manufacturerRebate,
+                                buyPriceRebate, -1, currentMarketplaceSKU, storeName, sellerId > 0 ? sellerId.ToString() : string.Empty,
                                 string.Empty, string.Empty);
                         }
                         catch (Exception ex)
