@@ -92,7 +92,7 @@ namespace WeldeMex.WelleRix
                 {
                     foreach (ParseDefinitionLogicRecord l in p.ParseDefinitionLogicRecords)
                     {
-                        dbHelper.SaveParseDefinitionLogicRecord(l, p.ParseDefinitionID, ref cn, ref tran);
+                        dbHelper.SaveParseDefinitionLogicRecord(l, id, ref cn, ref tran);
                     }
                 }
                 if (this.errorManager.HasErrors())
@@ -174,6 +174,7 @@ namespace WeldeMex.WelleRix
 
             d.ParseDefinitionID = new Guid(r["parseDefinitionID"].ToString());
             d.ParseDefinitionName = r["parseDefinitionName"].ToString();
+            d.RetailerID = int.Parse(r["retailerID"].ToString());
             d.Rank = int.Parse(r["rank"].ToString());
             d.Genre = (GenreTypes)Enum.Parse(typeof(GenreTypes), r["genreTypeID"].ToString(), true);
 
