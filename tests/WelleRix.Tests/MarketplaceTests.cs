@@ -183,19 +183,20 @@ namespace WelleRix.Tests
                     {
                         new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.PRICE, FieldEnrollment = FieldEnrollmentTypes.Required, ContentSourceID = 1, RegularExpression = "<div id=\"price\">US \\$(?<result>[\\d.]+)</div>" },
                         new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.MFGPARTNUMBER, FieldEnrollment = FieldEnrollmentTypes.Optional, ContentSourceID = 1, RegularExpression = "<div id=\"mpn\">(?<result>[^<]+)</div>" },
-                        new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.STOCK, FieldEnrollment = FieldEnrollmentTypes.Optional, ContentSourceID = 1, RegularExpression = "<div id=\"stock\">(?<result>[^<]+)</div>" }
+                        new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.STOCK, FieldEnrollment = FieldEnrollmentTypes.Optional, ContentSourceID = 1, RegularExpression = "<div id=\"stock\">(?<result>[^<]+)</div>" },
+                        new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.SHORTDESCRIPTION, FieldEnrollment = FieldEnrollmentTypes.Optional, ContentSourceID = 1, RegularExpression = "--BOLD\">(?<result>[^<]+)</span>" }
                     }
                 }
             });
             return retailer;
         }
 
-        private static string[] ParseFeed(IDictionary<string, string> pages, ConcurrentDictionary<string, MarketPlaceSeller> cache)
+        private static string[] ParseFeed(IDictionary<string, string> pages, ConcurrentDictionary<string, MarketPlaceSeller> cache, params AutoMatchRegularExpression[] rules)
         {
             using (var server = new LoopbackPages(pages))
             {
                 var manager = new ParseManager();
-                manager.ParseEbayMarketplaceRetailers(Feed(server.Root, pages.Keys.ToArray()), out var error, cache, StandInDataFixture.ProductId, EbayRetailer(), false, "tests", "127.0.0.1", new List<AutoMatchRegularExpression>());
+                manager.ParseEbayMarketplaceRetailers(Feed(server.Root, pages.Keys.ToArray()), out var error, cache, StandInDataFixture.ProductId, EbayRetailer(), false, "tests", "127.0.0.1", rules.ToList());
                 Assert.Equal(string.Empty, error);
                 return manager.GetParsedContent._ParsedContentData.MiscData ?? new string[0];
             }
@@ -211,6 +212,17 @@ namespace WelleRix.Tests
             Assert.Contains("AMSTOCK:7001^More than 10 available", misc);
             Assert.Contains("PRODUCTCONDITION:7001^NEW", misc);
             Assert.Contains("AMPSELLERID:7001", misc);
+        }
+
+        [Fact]
+        public void AutoMatchRuleOnTheTitleRejectsAListing()
+        {
+            var forParts = new AutoMatchRegularExpression { ParseDefinitionFieldName = "SHORTDESCRIPTION", regularExpression = "for parts", appliedRankOnTrueEvaluation = 100, noMatchConditionOnTrueEvaluation = true };
+
+            var misc = ParseFeed(new Dictionary<string, string> { ["/itm/4"] = Listing("Acme Drill X100 for parts", "X100", "59.99", "goodshop") },
+                new ConcurrentDictionary<string, MarketPlaceSeller>(), forParts);
+
+            Assert.DoesNotContain(misc, entry => entry.Contains("7001"));
         }
 
         [Fact]
