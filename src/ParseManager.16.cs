@@ -72,11 +72,11 @@ namespace WeldeMex.WelleRix
                             walmartMPSellerID = walmartMPSellerID.Contains("false") || walmartMPSellerID.Equals("0")
                                 ? walmartSellerName
                                 : walmartMPSellerID;
-                            // Skips any seller whose id|name pair already appears in a Misc entry,
-                            // whether it came from an earlier block or an earlier call on the same
-                            // _parsedContent.
+                            // Skips any seller whose key (its id|name pair, or sellerId for
+                            // walmart.com) already appears in a Misc entry, whether it came from an
+                            // earlier block or an earlier call on the same _parsedContent.
                             if (!_parsedContent.Misc.Any(x =>
-                                x.Contains(string.Format(":{0}|{1}^", walmartMPSellerID, walmartSellerName))))
+                                x.Contains(string.Format(":{0}^", walmartSellerName.ToLower().Equals("walmart.com") ? sellerId.ToString() : walmartMPSellerID + "|" + walmartSellerName))))
                             {
                                 // ToLower followed by an exact comparison makes the test
                                 // case-insensitive; only the exact retailer name sets the
@@ -321,7 +321,7 @@ namespace WeldeMex.WelleRix
 
                         // The duplicate check runs before the retailer-name test and before any
                         // price is read, so a repeated id|name pair costs only two regex matches.
-                        if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", searsParsedMpSellerId, searsParsedMpSellerName))))
+                        if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", searsParsedMpSellerName.ToLower().Equals("sears") ? sellerId.ToString() : searsParsedMpSellerId + "|" + searsParsedMpSellerName))))
                         {
                             if (searsParsedMpSellerName.ToLower().Equals("sears"))
                                 searsParsedMpSellerPreferred = sellerId.ToString();
@@ -622,8 +622,8 @@ namespace WeldeMex.WelleRix
                             .Groups["result"].Value;
 
                         // The if has no braces, and the blank line does not end it: the add call
-                        // below is its body. A name already present as ':name^' in Misc is
-                        // skipped, but every field above has already been parsed by then.
+                        // below is its body. A name already present as ':name|name^' in Misc
+                        // is skipped, but every field above has already been parsed by then.
                         if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", mpId, reSellerName))))
 
                             HandleAddMarketplaceParsedContent(ref _parsedContent, priceExclShipping, -1, mpStockMessage, shipping, mpSellerCondition, mpSellerCity, -1, -1, -1, mpId, reSellerName, reSellerPreferred, mpSellerUrl, string.Empty);

@@ -27,8 +27,9 @@ namespace WeldeMex.WelleRix
 #pragma warning disable 612, 618
 		/// <summary>
 		/// Reads Bing blocks, which carry only a seller name, price and stock, so the duplicate key
-		/// is "name|name", the name in both places. Every offer is recorded as "New" with "United States" in
-		/// the sixth argument, and -1 is passed for basket price and shipping.
+		/// is "name|name", the name in both places (for Bing itself, the name alone). Every offer is
+		/// recorded as "New" with "United States" in the sixth argument, and -1 is passed for basket
+		/// price and shipping.
 		/// </summary>
 		public void ParseBingMarketplaceRetailers(string webData, out string errorDescription, ConcurrentDictionary<string, MarketPlaceSeller> WalmartRCache, int plpID, int sellerId)
 		{
@@ -56,9 +57,9 @@ namespace WeldeMex.WelleRix
 						bSellerName = Regex.Match(mpEntry, "\"sellerName\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 						parsedMarketPlaceSellerName = bSellerName;
 
-						// Skips a seller when any Misc string contains ":" + name + "|" + name +
-						// "^", for example ":ShopA|ShopA^" for a seller named ShopA.
-						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{0}^", bSellerName))))
+						// Skips a seller when any Misc string contains its key, for example
+						// ":ShopA|ShopA^" for a seller named ShopA and ":Bing^" for Bing itself.
+						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", bSellerName.ToLower().Equals("bing") ? bSellerName : bSellerName + "|" + bSellerName))))
 						{
 							continue;
 						}
@@ -120,7 +121,7 @@ namespace WeldeMex.WelleRix
 
 						// Example: name "Acme" with id "77" is skipped if any Misc string contains
 						// ":77|Acme^".
-						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", parsedMarketPlaceSellerId2, parsedMarketPlaceSellerName))))
+						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", parsedMarketPlaceSellerName.ToLower().Equals("kmart") ? sellerId.ToString() : parsedMarketPlaceSellerId2 + "|" + parsedMarketPlaceSellerName))))
 						{
 							continue;
 						}
@@ -200,7 +201,7 @@ namespace WeldeMex.WelleRix
 						parsedMarketPlaceSellerName = Regex.Match(mpEntry, "\"mpSellerName\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 						string parsedMarketPlaceSellerId2 = Regex.Match(mpEntry, "\"mpSellerId\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 
-						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", parsedMarketPlaceSellerId2, parsedMarketPlaceSellerName))))
+						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", parsedMarketPlaceSellerName.ToLower().Equals("target") ? sellerId.ToString() : parsedMarketPlaceSellerId2 + "|" + parsedMarketPlaceSellerName))))
 						{
 							continue;
 						}
@@ -267,7 +268,7 @@ namespace WeldeMex.WelleRix
 						parsedMarketPlaceSellerName = Regex.Match(mpEntry, "\"sellerName\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 						string parsedMarketPlaceSellerId2 = Regex.Match(mpEntry, "\"sellerId\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 
-						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", parsedMarketPlaceSellerId2, parsedMarketPlaceSellerName))))
+						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", parsedMarketPlaceSellerName.ToLower().Equals("googleexpress") ? sellerId.ToString() : parsedMarketPlaceSellerId2 + "|" + parsedMarketPlaceSellerName))))
 						{
 							continue;
 						}
@@ -397,7 +398,7 @@ namespace WeldeMex.WelleRix
 						parsedMarketPlaceSellerId = Regex.Match(mpEntry, "\"mpSellerId\":\\s*\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 
 						// Added "|" to avoid splitting problems
-						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", parsedMarketPlaceSellerId, parsedMarketPlaceSellerName))))
+						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", parsedMarketPlaceSellerName.ToLower().Equals("walmart") ? sellerId.ToString() : parsedMarketPlaceSellerId + "|" + parsedMarketPlaceSellerName))))
 						{
 							continue;
 						}
@@ -465,7 +466,7 @@ namespace WeldeMex.WelleRix
 						parsedMarketPlaceSellerId = parsedMarketPlaceSellerName;
 
 						// Added "|" to avoid splitting problems
-						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", parsedMarketPlaceSellerId, parsedMarketPlaceSellerName))))
+						if (_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", parsedMarketPlaceSellerName.ToLower().Equals("overstock") ? sellerId.ToString() : parsedMarketPlaceSellerId + "|" + parsedMarketPlaceSellerName))))
 						{
 							continue;
 						}

@@ -247,7 +247,15 @@ namespace WeldeMex.WelleRix
             }
             if (pdr.ConvertCurrency)
             {
-                value = CurrencyHelper.ConvertEuroToDollar(value).ToString(CultureInfo.InvariantCulture);
+                try
+                {
+                    value = CurrencyHelper.ConvertEuroToDollar(value).ToString(CultureInfo.InvariantCulture);
+                }
+                catch (FormatException)
+                {
+                    // Not a plain amount: the empty value fails the record's checks.
+                    value = string.Empty;
+                }
             }
             return value.Trim();
         }

@@ -107,11 +107,8 @@ namespace WeldeMex.WelleRix.ImageService {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetTopProductImageCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
         
-        private object[] results;
-        
-        internal GetTopProductImageCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+        internal GetTopProductImageCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
         }
     }
     
@@ -121,11 +118,8 @@ namespace WeldeMex.WelleRix.ImageService {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public partial class GetProductImagesCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
         
-        private object[] results;
-        
-        internal GetProductImagesCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+        internal GetProductImagesCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : 
                 base(exception, cancelled, userState) {
-            this.results = results;
         }
     }
 }

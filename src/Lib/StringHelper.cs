@@ -16,7 +16,6 @@ namespace WeldeMex.WelleRix.Lib {
       return Encoding.Unicode.GetString(bytes);
     }
 
-    /// <summary>One store key from two parts (address and postal code, name and city, ...).</summary>
     public static string NormalizeStoreID(string part1, string part2) {
       return LocalStoreHelper.GetNormalizedStoreID(part1, part2);
     }

@@ -165,8 +165,8 @@ namespace WeldeMex.WelleRix.ReviewCrawlers
                 ReviewTitle = parseManager.CleanRemoveHtmlTags(title ?? string.Empty).Trim(),
                 ReviewBodyHtml = parseManager.CleanRemoveHtmlTags(body ?? string.Empty).Trim(),
                 ReviewDate = reviewDate,
-                ReviewRatingPoints = decimal.TryParse(rating, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal points) ? points : 0,
-                ReviewRatingPointsPossible = decimal.TryParse(bestRating, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal best) ? best : 5
+                ReviewRatingPoints = decimal.TryParse(rating?.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal points) ? points : 0,
+                ReviewRatingPointsPossible = decimal.TryParse(bestRating?.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal best) ? best : 5
             };
             productReview.UniqueReviewId = !string.IsNullOrWhiteSpace(id) ? id : parseManager.GenerateUniqueReviewIDFromDateAndReviewText(productReview.ReviewerName, productReview.ReviewBodyHtml);
             CheckParsedReviewData(productReview);

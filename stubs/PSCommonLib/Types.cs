@@ -9,11 +9,11 @@ namespace WeldeMex.PSCommonLib.Types
 {
     public enum CountryTypes { Unknown, NOT_SET, UNITED_STATES, CANADA, FRANCE, GERMANY, ITALY, NETHERLANDS, SPAIN, SWITZERLAND }
 
-    public enum CrawlerType { Unknown, Price, AutoMatch, Review, LocalStock, ScreenCapture }
+    public enum CrawlerType { }
 
-    public enum ImageFormat { Unknown, Jpeg, Png, Gif, Bmp }
+    public enum ImageFormat { Png }
 
-    public enum ScreenShotType { Unknown, ProductPage, SearchPage, MapViolation }
+    public enum ScreenShotType { MapViolation }
 
     public enum RegExTypes { Unknown, ProductId }
 

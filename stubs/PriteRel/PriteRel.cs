@@ -66,7 +66,7 @@ namespace WeldeMex.PriteRel.Lib
 
 namespace WeldeMex.PriteRel.Log
 {
-    public enum MessageType { exception, error, info }
+    public enum MessageType { exception, info }
 
     public static class LogController
     {

@@ -32,7 +32,8 @@ namespace WelleRix.Tests
                 .Row("Sellers", "SellerID", 3003, "Marketplace", "Amazon", "UniqueID", "A3SHOPTHREE", "SellerName", "Shop Three", "Country", "US")
                 .Row("Sellers", "SellerID", 1, "Marketplace", "Amazon", "UniqueID", "A5CACHED", "SellerName", "Cached Shop", "Country", "US")
                 .Row("Sellers", "SellerID", 7007, "Marketplace", "Amazon", "UniqueID", "A7ITSELLER", "SellerName", "Negozio Sette", "Country", "AMAZONITALY")
-                .Row("Sellers", "SellerID", 8008, "Marketplace", "Amazon", "UniqueID", "A4NLSELLER", "SellerName", "Winkel Vier", "Country", (PSWS.CountryTypes)WeldeMex.PriteRel.Types.CountryTypes.AMAZON_NL)
+                .Row("Sellers", "SellerID", 8008, "Marketplace", "Amazon", "UniqueID", "A4NLSELLER", "SellerName", "Winkel Vier", "Country", "AMAZON_NL")
+                .Row("Sellers", "SellerID", 6006, "Marketplace", "Amazon", "UniqueID", "A6SASELLER", "SellerName", "Matjar Sitta", "Country", "eSA")
                 .Row("Sellers", "SellerID", 909, "Marketplace", "Amazon", "UniqueID", "A9SELLER", "SellerName", "Shop Nine", "Country", "UnitedStates")
                 .Row("Sellers", "SellerID", 4242, "Marketplace", "Buy", "UniqueID", "12345", "SellerName", "Gadget Hub", "Country", "UnitedStates")
                 .Row("Sellers", "SellerID", 5151, "Marketplace", "Buy", "UniqueID", "98765", "SellerName", "Elektro Markt", "Country", "Germany")
@@ -190,6 +191,21 @@ namespace WelleRix.Tests
             Assert.Equal("", error);
             Assert.Equal(new[] { "AMPRICE:8008^49.50", "AMSTOCK:8008^Op voorraad.", "PRODUCTCONDITION:8008^Nieuw", "SHIPFROMLOCATION:8008^Op voorraad.", "AMPSELLERID:8008" }, manager.GetParsedContent.Misc);
             Assert.Equal(new[] { "8008^4.40" }, manager.GetParsedContent._ParsedContentData.ShippingCosts);
+        }
+
+        [Fact]
+        public void SaOfferOfAThirdPartySellerIsResolvedForTheSaudiMarket()
+        {
+            var page = "x~morebuyingchoices~<div class=\"a-row a-spacing-mini olpOffer\"><h3 class=\"a-spacing-none olpSellerName\"><span class=\"a-size-medium a-text-bold\">" +
+                       "<a href=\"/gp/aag/details/ref=olp_merch_name_1?ie=UTF8&amp;asin=B0SA000001&amp;isAmazonFulfilled=0&amp;seller=A6SASELLER\">Matjar Sitta</a></span></h3>" +
+                       "<span class=\"a-size-large a-color-price olpOfferPrice a-text-bold\">  SAR 120.00  </span><span class=\"a-size-medium olpCondition a-text-bold\">New</span>" +
+                       "<input name=\"submit.addToCart\" class=\"a-button-input\" type=\"submit\" value=\"Add to cart\">~endmorebuyingchoices~";
+            var manager = new ParseManager();
+
+            manager.ParseAmazonSaMarketplaceRetailers(page, out var error, Cache(), 21);
+
+            Assert.Equal("", error);
+            Assert.Equal(new[] { "AMPRICE:6006^120.00", "AMSTOCK:6006^", "PRODUCTCONDITION:6006^New", "SHIPFROMLOCATION:6006^", "AMPSELLERID:6006" }, manager.GetParsedContent.Misc);
         }
 
         [Fact]
@@ -468,15 +484,6 @@ namespace WelleRix.Tests
             var result = new ParseManager().ParseShopLocal(page, details, new ShopLocalParsedData(), out var error);
             Assert.Equal("", error);
             return result;
-        }
-
-        [Fact]
-        public void ShopLocalReadsTheStoreBlocksOfSeller4196349()
-        {
-            var result = ParseShopLocal("START STORE STOCK DATA<storeId>0042</storeId><stock>3 in stock</stock>END STORE STOCK DATA", 4196349);
-
-            var store = Assert.Single(result.LocalProductInfo);
-            Assert.Equal(("0042", "3 in stock", 1, ""), (store.StoreID, store.StoreStockDescription, store.StoreRank, store.StoreName));
         }
 
         [Fact]

@@ -219,10 +219,17 @@ namespace WelleRix.Tests
         {
             var forParts = new AutoMatchRegularExpression { ParseDefinitionFieldName = "SHORTDESCRIPTION", regularExpression = "for parts", appliedRankOnTrueEvaluation = 100, noMatchConditionOnTrueEvaluation = true };
 
-            var misc = ParseFeed(new Dictionary<string, string> { ["/itm/4"] = Listing("Acme Drill X100 for parts", "X100", "59.99", "goodshop") },
-                new ConcurrentDictionary<string, MarketPlaceSeller>(), forParts);
+            var cache = new ConcurrentDictionary<string, MarketPlaceSeller>();
+            cache["othershopEMS"] = new MarketPlaceSeller { MarketPlaceAvalonSellerID = 7002 };
+
+            var misc = ParseFeed(new Dictionary<string, string>
+            {
+                ["/itm/4"] = Listing("Acme Drill X100 for parts", "X100", "59.99", "goodshop"),
+                ["/itm/5"] = Listing("Acme Drill X100 cordless", "X100", "61.50", "othershop")
+            }, cache, forParts);
 
             Assert.DoesNotContain(misc, entry => entry.Contains("7001"));
+            Assert.Contains("AMPRICE:7002^61.50", misc);
         }
 
         [Fact]
@@ -231,9 +238,14 @@ namespace WelleRix.Tests
             var cache = new ConcurrentDictionary<string, MarketPlaceSeller>();
             cache["othershopEMS"] = new MarketPlaceSeller { MarketPlaceAvalonSellerID = 7002 };
 
-            var misc = ParseFeed(new Dictionary<string, string> { ["/itm/2"] = Listing("Bolt Saw Z999", "Z999", "59.99", "othershop") }, cache);
+            var misc = ParseFeed(new Dictionary<string, string>
+            {
+                ["/itm/2"] = Listing("Bolt Saw Z999", "Z999", "59.99", "othershop"),
+                ["/itm/1"] = Listing("Acme Drill X100 cordless", "X100", "61.50", "goodshop")
+            }, cache);
 
             Assert.DoesNotContain(misc, entry => entry.Contains("7002"));
+            Assert.Contains("AMPRICE:7001^61.50", misc);
         }
 
         [Theory]
@@ -260,6 +272,22 @@ namespace WelleRix.Tests
 
             Assert.All(retailer.ActiveParseDefinitions[0].ParseDefinitionRecords, record => Assert.Equal(string.Empty, record.ParsedData2));
         }
+
+        [Fact]
+        public void EbayCaFeedItemWithoutALinkAddsNoSecondListing()
+        {
+            var content = new ParsedContent();
+            var cache = new ConcurrentDictionary<string, MarketPlaceSeller>();
+            cache["goodshopEMS"] = new MarketPlaceSeller { MarketPlaceAvalonSellerID = 7003 };
+            var pages = new Dictionary<string, string> { ["/itm/6"] = Listing("Acme Drill X100 cordless", "X100", "59.99", "goodshop") };
+            using (var server = new LoopbackPages(pages))
+            {
+                var feed = Feed(server.Root, "/itm/6").Replace("</channel>", "<item><title>y</title><rx:AuctionType>Buy It Now</rx:AuctionType></item></channel>");
+                new EbayCaMpc(StandInDataFixture.EbayId).ProcessMpSellers(feed, StandInDataFixture.ProductId, ref content, cache, EbayRetailer(), new List<AutoMatchRegularExpression>(), "tests", "127.0.0.1");
+            }
+
+            Assert.Equal(new[] { "AMPRICE:7003^59.99" }, content._ParsedContentData.MiscData.Where(entry => entry.StartsWith("AMPRICE:")));
+        }
     }
 
     [Collection("StandInData")]
@@ -280,6 +308,14 @@ namespace WelleRix.Tests
         [InlineData("RakutenUS", "\"sellerName\": \"Acme\", \"sellerId\": \"77\", \"price\": \"$24.50\", \"stock\": \"In Stock\"")]
         [InlineData("Bing", "\"sellerName\": \"Acme\", \"price\": \"24.50\", \"stock\": \"In Stock\"")]
         [InlineData("Reverb", "\"mpSellerName\": \"Acme\", \"mpPrice\": \"$24.50\", \"mpStock\": \"3 in stock\"")]
+        [InlineData("Kmart", "\"sellerName\": \"Kmart\", \"sellerId\": \"77\", \"price\": \"$24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("Target", "\"mpSellerName\": \"Target\", \"mpSellerId\": \"77\", \"inStock\": true, \"price\": \"$24.50\"")]
+        [InlineData("GoogleExpress", "\"sellerName\": \"GoogleExpress\", \"sellerId\": \"77\", \"price\": \"$24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("Bing", "\"sellerName\": \"Bing\", \"price\": \"24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("WalmartCa", "\"mpSellerName\": \"Walmart\", \"mpSellerId\": \"77\", \"mpPrice\": \"$24.50\", \"mpStock\": \"In stock\"")]
+        [InlineData("Overstock", "\"mpSellerName\": \"Overstock\", \"mpPrice\": \"$24.50\", \"mpStock\": \"In stock\"")]
+        [InlineData("Sears", "\"sellerId\": \"77\", \"sellerName\": \"Sears\", \"price\": \"24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("Walmart", "<!-- SELVERIA START MP SELLER \"catalogSellerId\":77,\"sellerDisplayName\":\"Walmart.com\",\"sellerType\" \"currentPrice\":{\"price\":24.50, SELVERIA END MP SELLER -->")]
         public void SellerListedTwiceIsRecordedOnce(string parser, string block)
         {
             var manager = new ParseManager();
@@ -293,6 +329,10 @@ namespace WelleRix.Tests
                 case "SlickDeals": manager.ParseSlickDealsMarketplaceRetailers(page, out error, null, 1); break;
                 case "RakutenUS": manager.ParseRakutenUSMarketplaceRetailers(page, out error, null, 1); break;
                 case "Bing": manager.ParseBingMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "WalmartCa": manager.ParseWalmartCaMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "Overstock": manager.ParseOverstockMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "Sears": manager.ParseSearsMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "Walmart": manager.ParseWalmartMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
                 default: manager.ParseReverbMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
             }
 

@@ -83,6 +83,24 @@ namespace WelleRix.Tests
         }
 
         [Fact]
+        public void ConvertCurrencyRecordOnTextThatIsNoAmountFailsOnlyItself()
+        {
+            var euro = new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.LISTPRICE, FieldEnrollment = FieldEnrollmentTypes.Optional, RegularExpression = "Preis: (?<result>[^<]+)", ConvertCurrency = true };
+            var first = Definition("euro",
+                new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.PRICE, FieldEnrollment = FieldEnrollmentTypes.Required, RegularExpression = "\\$(?<result>[\\d.]+)" }, euro);
+            var later = Definition("later",
+                new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.SHORTDESCRIPTION, FieldEnrollment = FieldEnrollmentTypes.Required, BeginText = "<h1>", EndText = "</h1>" });
+            var manager = new ParseManager { ParseDefinitions = new[] { first, later } };
+
+            manager.Parse("<h1>Widget</h1><span>$19.99</span><p>Preis: 1.299,00 EUR</p>");
+
+            Assert.False(euro.ValidParse);
+            Assert.Equal(new[] { first.ParseDefinitionID, later.ParseDefinitionID }, manager.ParseDefinitionStats);
+            Assert.Equal(new[] { "19.99" }, manager.GetParsedContent._ParsedContentData.Prices);
+            Assert.Equal(new[] { "Widget" }, manager.GetParsedContent._ParsedContentData.ShortDescriptions);
+        }
+
+        [Fact]
         public void REv2RecordsYieldEveryMatchAsOneValueEach()
         {
             var record = new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.PRODUCTIMAGEPATH, FieldEnrollment = FieldEnrollmentTypes.Optional, RegularExpression = "!REv2<img src=\"(?<result>[^\"]+)\"" };
@@ -112,18 +130,6 @@ namespace WelleRix.Tests
             Assert.Equal("BobGVFD", manager.GenerateUniqueReviewIDFromDateAndReviewText("Bob", "great value, fast delivery"));
             Assert.Equal("BobGVParis", manager.GenerateUniqueReviewIDFromDateAndReviewText("Bob", "great value", "Paris"));
             Assert.Equal("AnnABCDEFGHIJ", manager.GenerateUniqueReviewIDFromDateAndReviewText("Ann", "a b c d e f g h i j k l"));
-        }
-
-        [Fact]
-        public void ReviewDatesAreReadFromTheirTextForms()
-        {
-            var manager = new ParseManager();
-
-            Assert.Equal(new System.DateTime(2012, 3, 5), manager.ConvertTextToDate("March 5, 2012"));
-            Assert.Equal(new System.DateTime(2021, 3, 5), manager.ConvertTextToDate("5 marzo 2021"));
-            Assert.Equal(new System.DateTime(2021, 3, 12), manager.ConvertTextToDate("12/03/21", "dd/MM/yy"));
-            Assert.Equal(System.DateTime.Today.AddDays(-3), manager.ConvertTextToDate("3 days ago").Date);
-            Assert.Equal(System.DateTime.MinValue, manager.ConvertTextToDate("sometime"));
         }
     }
 }

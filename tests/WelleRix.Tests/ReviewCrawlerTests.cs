@@ -71,7 +71,7 @@ namespace WelleRix.Tests
             Assert.Equal("Denver, CO", reviews[0].ReviewerLocation);
             Assert.Equal(new DateTime(2020, 1, 2, 0, 0, 0, DateTimeKind.Utc), reviews[0].ReviewDate.ToUniversalTime());
             Assert.Equal(3, reviews[0].UsersFoundReviewHelpfulCount);
-            AssertReview(reviews[1], "502", 2, 5, "Poor", "Lee", reviews[1].ReviewDate.ToString("yyyy-MM-dd"), "Dull");
+            AssertReview(reviews[1], "502", 2, 5, "Poor", "Lee", "2021-01-01", "Dull");
             Assert.Equal(new DateTime(2021, 1, 1, 0, 0, 0, DateTimeKind.Utc), reviews[1].ReviewDate.ToUniversalTime());
             Assert.Equal(string.Empty, reviews[1].ReviewerLocation);
         }
@@ -101,18 +101,18 @@ namespace WelleRix.Tests
                 + "<div itemprop=\"itemReviewed\" itemscope itemtype=\"http://schema.org/Thing\"><span itemprop=\"name\">Hammer</span></div>"
                 + "<span itemprop=\"author\" itemscope itemtype=\"http://schema.org/Person\"><meta itemprop=\"name\" content=\"Jens\"></span>"
                 + "<meta itemprop=\"datePublished\" content=\"2022-05-06\">"
-                + "<div itemprop=\"reviewRating\" itemscope itemtype=\"http://schema.org/Rating\"><meta itemprop=\"ratingValue\" content=\"4\"><meta itemprop=\"bestRating\" content=\"5\"></div>"
+                + "<div itemprop=\"reviewRating\" itemscope itemtype=\"http://schema.org/Rating\"><meta itemprop=\"ratingValue\" content=\"4\"><meta itemprop=\"bestRating\" content=\"5,0\"></div>"
                 + "<h3 itemprop=\"name\">Gut</h3><p itemprop=\"reviewBody\">Liegt gut in der Hand</p></div>"
                 + "<div itemprop=\"review\" itemscope itemtype=\"http://schema.org/Review\"><span itemprop=\"author\">Uta</span>"
                 + "<time itemprop=\"datePublished\" datetime=\"2021-01-02\">2. Januar 2021</time>"
-                + "<div itemprop=\"reviewRating\" itemscope><span itemprop=\"ratingValue\">3</span></div>"
+                + "<div itemprop=\"reviewRating\" itemscope><span itemprop=\"ratingValue\">3,5</span></div>"
                 + "<span itemprop=\"name\">Okay</span><div itemprop=\"description\">Stiel zu kurz</div></div></div>";
 
             var reviews = Parse(4956996, page); // DE.HagebauDe
 
             Assert.Equal(2, reviews.Count);
             AssertReview(reviews[0], "m1", 4, 5, "Gut", "Jens", "2022-05-06", "Liegt gut in der Hand");
-            AssertReview(reviews[1], "UtaSZK", 3, 5, "Okay", "Uta", "2021-01-02", "Stiel zu kurz");
+            AssertReview(reviews[1], "UtaSZK", 3.5m, 5, "Okay", "Uta", "2021-01-02", "Stiel zu kurz");
         }
 
         [Fact]
@@ -206,7 +206,7 @@ namespace WelleRix.Tests
             var reviews = Parse(366, page);
 
             Assert.Equal(2, reviews.Count);
-            AssertReview(reviews[0], "31", 4, 5, "Cozy", "Ivy", reviews[0].ReviewDate.ToString("yyyy-MM-dd"), "Nice & soft");
+            AssertReview(reviews[0], "31", 4, 5, "Cozy", "Ivy", "2022-02-03", "Nice & soft");
             Assert.Equal(new DateTime(2022, 2, 3, 4, 5, 6, DateTimeKind.Utc), reviews[0].ReviewDate.ToUniversalTime());
             Assert.Equal(3, reviews[0].UsersFoundReviewHelpfulSampleCount);
             AssertReview(reviews[1], "32", 1, 5, "No", "Olaf", "2022-03-04", "Itchy");

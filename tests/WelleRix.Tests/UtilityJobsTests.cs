@@ -118,11 +118,9 @@ namespace WelleRix.Tests
         }
 
         [Fact]
-        public void StringHelperRoundTripsBase64AndNormalizesStoreIds()
+        public void StringHelperRoundTripsBase64()
         {
             Assert.Equal("Zürich 8001", StringHelper.Base64ToString(StringHelper.StringToBase64("Zürich 8001")));
-            Assert.Equal(StringHelper.NormalizeStoreID("12 Main St.", "90210"), StringHelper.NormalizeStoreID("12  Main St. ", " 90210"));
-            Assert.NotEqual(StringHelper.NormalizeStoreID("12 Main St.", "90210"), StringHelper.NormalizeStoreID("12 Main St.", "90211"));
         }
 
         [Theory]

@@ -83,6 +83,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.CA
                     buyItNow = false;
                     csId = 0;
                     localScore = 0;
+                    productWebData = String.Empty;
 
                     if (Regex.IsMatch(resultItem.Value, "Buy it now\\</rx:AuctionType\\>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
                         buyItNow = true;

@@ -38,7 +38,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CommonReviewProviders
                     SellerId = seller.RetailerID,
                     ProductReviewType = ProductReviewTypes.Site,
                     ReviewDetailLink = url,
-                    ReviewRatingPoints = decimal.TryParse(rating, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal points) ? points : 0,
+                    ReviewRatingPoints = decimal.TryParse(rating?.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal points) ? points : 0,
                     ReviewRatingPointsPossible = 5,
                     ReviewTitle = text(".pr-review-rating-headline"),
                     ReviewBodyHtml = text("[itemprop=description]") ?? text(".pr-comments"),

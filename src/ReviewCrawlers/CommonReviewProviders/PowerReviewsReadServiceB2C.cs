@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WeldeMex.WelleRix.Types;
 using WeldeMex.PSCommonLib.Types;
+using Review = WeldeMex.WelleRix.ReviewCrawlers.US.PowerReviewsReadService.Review;
 
 namespace WeldeMex.WelleRix.ReviewCrawlers.CommonReviewProviders
 {
@@ -75,32 +76,5 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CommonReviewProviders
 
             return _productReviews;
         }
-
-        #region Classes
-
-        public class Details
-        {
-            public string comments { get; set; }
-            public string headline { get; set; }
-            public string nickname { get; set; }
-            public string location { get; set; }
-            public double created_date { get; set; }
-        }
-
-        public class Metrics
-        {
-            public int helpful_votes { get; set; }
-            public int not_helpful_votes { get; set; }
-            public decimal rating { get; set; }
-        }
-
-        public class Review
-        {
-            public string review_id { get; set; }
-            public Details details { get; set; }
-            public Metrics metrics { get; set; }
-        }
-
-        #endregion
     }
 }

@@ -12,7 +12,7 @@ namespace WeldeMex.PSCommonLib.PSWS
     public enum CountryTypes
     {
         US, UnitedStates, United_States, usa, CA, Canada, Mx, BR, UnitedKingdom, Germany, FR, ES, Spain, Italy, AMAZONITALY,
-        India, JP, CN, AU, eBayAU, AmazonAE
+        India, JP, CN, AU, eBayAU, AmazonAE, eSA = 101, AMAZON_NL = 102, AMAZON_NL_SECONDARY = 103
     }
 
     public class Retailer
