@@ -165,8 +165,8 @@ namespace WeldeMex.WelleRix.ReviewCrawlers
                 ReviewTitle = parseManager.CleanRemoveHtmlTags(title ?? string.Empty).Trim(),
                 ReviewBodyHtml = parseManager.CleanRemoveHtmlTags(body ?? string.Empty).Trim(),
                 ReviewDate = reviewDate,
-                ReviewRatingPoints = decimal.TryParse(rating?.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal points) ? points : 0,
-                ReviewRatingPointsPossible = decimal.TryParse(bestRating?.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal best) ? best : 5
+                ReviewRatingPoints = ReadRating(rating, 0),
+                ReviewRatingPointsPossible = ReadRating(bestRating, 5)
             };
             productReview.UniqueReviewId = !string.IsNullOrWhiteSpace(id) ? id : parseManager.GenerateUniqueReviewIDFromDateAndReviewText(productReview.ReviewerName, productReview.ReviewBodyHtml);
             CheckParsedReviewData(productReview);
@@ -174,6 +174,12 @@ namespace WeldeMex.WelleRix.ReviewCrawlers
             {
                 _productReviews.Add(productReview);
             }
+        }
+
+        /// <summary>A rating as the page gives it, with a decimal point or a decimal comma ("4.5", "4,5"); otherwise when it is no number.</summary>
+        protected static decimal ReadRating(string text, decimal otherwise)
+        {
+            return decimal.TryParse(text?.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal rating) ? rating : otherwise;
         }
 
         /// <summary>The local time of a Unix time stamp, given in milliseconds or in seconds.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using AngleSharp.Dom;
@@ -38,7 +37,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CommonReviewProviders
                     SellerId = seller.RetailerID,
                     ProductReviewType = ProductReviewTypes.Site,
                     ReviewDetailLink = url,
-                    ReviewRatingPoints = decimal.TryParse(rating?.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal points) ? points : 0,
+                    ReviewRatingPoints = ReadRating(rating, 0),
                     ReviewRatingPointsPossible = 5,
                     ReviewTitle = text(".pr-review-rating-headline"),
                     ReviewBodyHtml = text("[itemprop=description]") ?? text(".pr-comments"),

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using AngleSharp.Dom;
 using WeldeMex.WelleRix.Types;
 using WeldeMex.PSCommonLib.Types;
@@ -38,8 +37,8 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CommonReviewProviders
                     SellerId = seller.RetailerID,
                     ProductReviewType = ProductReviewTypes.Site,
                     ReviewDetailLink = url,
-                    ReviewRatingPoints = decimal.TryParse(rating?.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal points) ? points : 0,
-                    ReviewRatingPointsPossible = decimal.TryParse(bestRating?.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal best) ? best : 5,
+                    ReviewRatingPoints = ReadRating(rating, 0),
+                    ReviewRatingPointsPossible = ReadRating(bestRating, 5),
                     ReviewTitle = text(".TTreviewTitle"),
                     ReviewBodyHtml = text(".TTreviewBody"),
                     ReviewerName = text("[itemprop=author]") ?? text("[itemprop=reviewer]") ?? text(".TTrevCol3 > :nth-child(2)"),
