@@ -242,11 +242,12 @@ namespace WeldeMex.WelleRix
                     houzzSellerName = houzzSellerName.Contains("\\u00")
                         ? Regex.Unescape(houzzSellerName)
                         : houzzSellerName;
-                    // Using the name as the id makes the duplicate token ':name|name^'.
+                    // Using the name as the id makes the duplicate token ':name|name^' (for
+                    // houzz itself, ':sellerId^').
                     houzzMpExternalSellerId = houzzSellerName;
 
                     if (!_parsedContent.Misc.Any(x =>
-                        x.Contains(string.Format(":{0}|{1}^", houzzMpExternalSellerId, houzzSellerName))))
+                        x.Contains(string.Format(":{0}^", houzzSellerName.ToLower().Equals("houzz") ? sellerId.ToString() : houzzMpExternalSellerId + "|" + houzzSellerName))))
                     {
                         var parsedMpSellerPreferred = string.Empty;
                         if (houzzSellerName.ToLower().Equals("houzz"))
@@ -414,7 +415,7 @@ namespace WeldeMex.WelleRix
                         // seller, so nothing is added for it.
                         if (!mpSellerId.ToLower().Equals("false") && !mpSellerName.ToLower().Equals("false"))
                         {
-                            if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", mpSellerId, mpSellerName))))
+                            if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", mpSellerName.ToLower().Equals("newegg") ? sellerId.ToString() : mpSellerId + "|" + mpSellerName))))
                             {
                                 var mpSellerPreferred = string.Empty;
                                 if (mpSellerName.ToLower().Equals("newegg"))
@@ -503,7 +504,7 @@ namespace WeldeMex.WelleRix
                         mpSellerName = Regex.Match(parsedContent, "\"mpSellerName\": \"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
                         mpSellerId = Regex.Match(parsedContent, "\"mpSellerId\": \"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
 
-                        if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", mpSellerId, mpSellerName))))
+                        if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", mpSellerName.ToLower().Equals("newegg") ? sellerId.ToString() : mpSellerId + "|" + mpSellerName))))
                         {
                             var mpSellerPreferred = string.Empty;
                             if (mpSellerName.ToLower().Equals("newegg"))
@@ -550,9 +551,9 @@ namespace WeldeMex.WelleRix
         }
 
         /// <summary>
-        /// Uses the display name as both the seller id and the duplicate key, checking only
-        /// ':name^' in Misc. It also passes the seller's listing URL from mpUpdatedUrl with the
-        /// offer.
+        /// Uses the display name as both the seller id and the duplicate key, checking
+        /// ':name|name^' (':sellerId^' for reverb itself) in Misc. It also passes the seller's
+        /// listing URL from mpUpdatedUrl with the offer.
         /// </summary>
         public void ParseReverbMarketplaceRetailers(string webData, out string errorDescription, ConcurrentDictionary<string, MarketPlaceSeller> neweggCache, int plpID, int sellerId)
         {
@@ -622,9 +623,10 @@ namespace WeldeMex.WelleRix
                             .Groups["result"].Value;
 
                         // The if has no braces, and the blank line does not end it: the add call
-                        // below is its body. A name already present as ':name|name^' in Misc
-                        // is skipped, but every field above has already been parsed by then.
-                        if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}|{1}^", mpId, reSellerName))))
+                        // below is its body. A name already present as ':name|name^' (for reverb
+                        // itself, ':sellerId^') in Misc is skipped, but every field above has
+                        // already been parsed by then.
+                        if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", reSellerName.ToLower().Equals("reverb") ? sellerId.ToString() : mpId + "|" + reSellerName))))
 
                             HandleAddMarketplaceParsedContent(ref _parsedContent, priceExclShipping, -1, mpStockMessage, shipping, mpSellerCondition, mpSellerCity, -1, -1, -1, mpId, reSellerName, reSellerPreferred, mpSellerUrl, string.Empty);
                     }

@@ -316,6 +316,10 @@ namespace WelleRix.Tests
         [InlineData("Overstock", "\"mpSellerName\": \"Overstock\", \"mpPrice\": \"$24.50\", \"mpStock\": \"In stock\"")]
         [InlineData("Sears", "\"sellerId\": \"77\", \"sellerName\": \"Sears\", \"price\": \"24.50\", \"stock\": \"In Stock\"")]
         [InlineData("Walmart", "<!-- SELVERIA START MP SELLER \"catalogSellerId\":77,\"sellerDisplayName\":\"Walmart.com\",\"sellerType\" \"currentPrice\":{\"price\":24.50, SELVERIA END MP SELLER -->")]
+        [InlineData("Houzz", "\"ps-mp1\":\"{\"mpSeller\":\"Houzz\",\"mpPrice\":\"$24.50\",\"mpStock\":\"In_Stock\"}\"")]
+        [InlineData("NeweggCa", "\"sellerName\": \"Newegg\", \"sellerId\": \"N1\", \"price\": 24.50, \"inStock\": true,")]
+        [InlineData("Newegg", "\"mpCondition\": \"New\", \"mpSellerName\": \"Newegg\", \"mpSellerId\": \"N1\", \"mpPrice\": \"$24.50\"")]
+        [InlineData("Reverb", "\"mpSellerName\": \"Reverb\", \"mpPrice\": \"$24.50\", \"mpStock\": \"3 in stock\"")]
         public void SellerListedTwiceIsRecordedOnce(string parser, string block)
         {
             var manager = new ParseManager();
@@ -333,6 +337,9 @@ namespace WelleRix.Tests
                 case "Overstock": manager.ParseOverstockMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
                 case "Sears": manager.ParseSearsMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
                 case "Walmart": manager.ParseWalmartMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "Houzz": manager.ParseHouzzMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "NeweggCa": manager.ParseNeweggCaMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "Newegg": manager.ParseNeweggMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
                 default: manager.ParseReverbMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
             }
 
