@@ -626,7 +626,7 @@ namespace WeldeMex.WelleRix
                         // below is its body. A name already present as ':name|name^' (for reverb
                         // itself, ':sellerId^') in Misc is skipped, but every field above has
                         // already been parsed by then.
-                        if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", reSellerName.ToLower().Equals("reverb") ? sellerId.ToString() : mpId + "|" + reSellerName))))
+                        if (!_parsedContent.Misc.Any(x => x.Contains(string.Format(":{0}^", string.IsNullOrEmpty(reSellerPreferred) ? mpId + "|" + reSellerName : reSellerPreferred))))
 
                             HandleAddMarketplaceParsedContent(ref _parsedContent, priceExclShipping, -1, mpStockMessage, shipping, mpSellerCondition, mpSellerCity, -1, -1, -1, mpId, reSellerName, reSellerPreferred, mpSellerUrl, string.Empty);
                     }
