@@ -352,7 +352,7 @@ namespace WeldeMex.WelleRix
                                 // A title containing the MPN, raw or normalized, earns 10 when the
                                 // full brand or just its first word appears. For example, a brand
                                 // "Pioneer Electronics" can match on "Pioneer".
-                                if (productTitle.ToLower().Contains(productMPN.ToLower()) || productTitle.ToLower().Contains(normalizedProductMPN.ToLower()))
+                                if (productMPN != string.Empty && !string.IsNullOrWhiteSpace(productBrand) && (productTitle.ToLower().Contains(productMPN.ToLower()) || productTitle.ToLower().Contains(normalizedProductMPN.ToLower())))
                                 {
                                     if (Regex.IsMatch(productTitle, productBrand, RegexOptions.IgnoreCase))
                                     {
@@ -540,7 +540,10 @@ namespace WeldeMex.WelleRix
                                     _parsedContent.AddParsedContent(sellerID + "^" + refurb, Types.ParseDefinitionFieldTypes.PRODUCTCONDITION);
                                     _parsedContent.AddParsedContent(sellerID.ToString(), shipLoc, Types.ParseDefinitionFieldTypes.SHIPFROMLOCATION);
 
-                                    _parsedContent.AddParsedContent(sellerID.ToString(), contentSavedID.ToString(), "CONTENTSTOREID");
+                                    if (!AlexandriaIssue)
+                                    {
+                                        _parsedContent.AddParsedContent(sellerID.ToString(), contentSavedID.ToString(), "CONTENTSTOREID");
+                                    }
                                     _parsedContent.AddParsedContent(sellerID.ToString(), productURL, Types.ParseDefinitionFieldTypes.UPDATEDPRODUCTURL);
 
                                     if (AMRebate > 0)

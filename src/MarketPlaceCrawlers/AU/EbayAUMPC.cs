@@ -172,9 +172,9 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.AU
                             title = Regex.Match(title, @"^(?<result>.+?)\sfits\s.+?$", RegexOptions.IgnoreCase).Groups["result"].Value.Trim();
                         }
 
-                        if (Regex.IsMatch(title, strippedProductMfgPartNumber, RegexOptions.IgnoreCase))
+                        if (!string.IsNullOrEmpty(strippedProductMfgPartNumber) && !string.IsNullOrWhiteSpace(product.Brand) && Regex.IsMatch(title, Regex.Escape(strippedProductMfgPartNumber), RegexOptions.IgnoreCase))
                         {
-                            if (Regex.IsMatch(title, product.Brand, RegexOptions.IgnoreCase))
+                            if (Regex.IsMatch(title, Regex.Escape(product.Brand), RegexOptions.IgnoreCase))
                             {
                                 confidenceRank += 10;
                             }
@@ -294,7 +294,10 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.AU
                             parsedContent.AddParsedContent(ebaySellerSystemID + "^" + mpProductCondition,
                                                            ParseDefinitionFieldTypes.PRODUCTCONDITION);
                             parsedContent.AddParsedContent(ebaySellerSystemID.ToString(), mpShipFromLocation, ParseDefinitionFieldTypes.SHIPFROMLOCATION);
-                            parsedContent.AddParsedContent(ebaySellerSystemID.ToString(), alexContentStoreId.ToString(), "CONTENTSTOREID");
+                            if (!hasAlexBeenError)
+                            {
+                                parsedContent.AddParsedContent(ebaySellerSystemID.ToString(), alexContentStoreId.ToString(), "CONTENTSTOREID");
+                            }
                             parsedContent.AddParsedContent(ebaySellerSystemID.ToString(), mpUrl, ParseDefinitionFieldTypes.UPDATEDPRODUCTURL);
                             
                             if (rebate > decimal.Zero)

@@ -161,7 +161,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.CA
                             if (Regex.IsMatch(parsedProductTitle, "^.+?\\sfits\\s.+?$", RegexOptions.IgnoreCase))
                                 parsedProductTitle = Regex.Match(parsedProductTitle, "^(?<result>.+?)\\sfits\\s.+?$", RegexOptions.IgnoreCase).Groups["result"].Value;
 
-                            if (Regex.IsMatch(parsedProductTitle, Regex.Escape(mpManufacturerPartNumber), RegexOptions.IgnoreCase))
+                            if (!string.IsNullOrEmpty(mpManufacturerPartNumber) && !string.IsNullOrWhiteSpace(productResults.Manufacturer.ManufacturerName) && Regex.IsMatch(parsedProductTitle, Regex.Escape(mpManufacturerPartNumber), RegexOptions.IgnoreCase))
                             {
                                 if (Regex.IsMatch(parsedProductTitle, Regex.Escape(productResults.Manufacturer.ManufacturerName), RegexOptions.IgnoreCase))
                                     localScore += 10;
@@ -237,7 +237,8 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.CA
                                 parsedContent.AddParsedContent(sellerID.ToString(), itemShippingCost, ParseDefinitionFieldTypes.SHIPPINGCOST);
                                 parsedContent.AddParsedContent(sellerID + "^" + itemCondition, ParseDefinitionFieldTypes.PRODUCTCONDITION);
                                 parsedContent.AddParsedContent(sellerID.ToString(), itemLocation, ParseDefinitionFieldTypes.SHIPFROMLOCATION);
-                                parsedContent.AddParsedContent(sellerID.ToString(), csId.ToString(), "CONTENTSTOREID");
+                                if (!missingAttributes)
+                                    parsedContent.AddParsedContent(sellerID.ToString(), csId.ToString(), "CONTENTSTOREID");
                                 parsedContent.AddParsedContent(sellerID.ToString(), itemUrl, ParseDefinitionFieldTypes.UPDATEDPRODUCTURL);
                                 
                                 if (itemRebate1 > 0)
