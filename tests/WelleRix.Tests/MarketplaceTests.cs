@@ -103,6 +103,17 @@ namespace WelleRix.Tests
             Assert.Equal(string.Empty, errStack);
             Assert.Equal(new[] { "AMPRICE:GH77|Gadget Hub^59.00", "AMSTOCK:GH77|Gadget Hub^Get it by Friday", "PRODUCTCONDITION:GH77|Gadget Hub^New" }, content._ParsedContentData.MiscData);
         }
+
+        [Theory]
+        [InlineData("<div class=\"sh-dlr__list-result\"><span class=\"O8U6h\">$1,299.99</span> from Tool Barn</a></div></div><!--n-->", "AMPRICE:Tool Barn|Tool Barn^1,299.99")]
+        public void GoogleShoppingCaRecordsEachSellersListedPrice(string page, string expected)
+        {
+            var content = new ParsedContent();
+
+            new GoogleShoppingCaMpc(StandInDataFixture.SearsId).ProcessMpSellers(page, StandInDataFixture.ProductId, ref content, new ConcurrentDictionary<string, MarketPlaceSeller>(), out var errStack);
+
+            Assert.Equal(new[] { expected }, content._ParsedContentData.MiscData.Where(entry => entry.StartsWith("AMPRICE:")));
+        }
     }
 
     /// <summary>Serves the given pages by path over HTTP on a free 127.0.0.1 port until disposed.</summary>

@@ -33,7 +33,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.CA
             _priceRegexes = new List<string>
             {
                 "<td class=\"os-price-col\">\\s*<span class=\"tiOgyd\">\\$(?<result>[\\d\\.,]+)<",
-                "<span class=\"O8U6h\">\\$(?<result>[\\d\\.]+)[^<]*<"
+                "<span class=\"O8U6h\">\\$(?<result>[\\d\\.,]+)[^<]*<"
             };
             
             _shippingCostRegexes = new List <string>()
