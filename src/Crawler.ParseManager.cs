@@ -156,7 +156,9 @@ public partial class ParseManager
 
               // startIndex points just after the start tag and endIndex just after the end tag.
               // The tags are not part of the block, but the closing add-to-cart input is.
-              startIndex = newSellerData.IndexOf(startTag, lastEndIndex) + startTag.Length;
+              startIndex = newSellerData.IndexOf(startTag, lastEndIndex);
+              if (startIndex < 0) break;
+              startIndex += startTag.Length;
               endIndex = newSellerData.IndexOf(endTag, startIndex) + endTag.Length;
 
               // IndexOf returns -1 on a miss, so endIndex becomes the tag length minus 1. Once

@@ -151,10 +151,11 @@ namespace WeldeMex.WelleRix
                             if (Regex.IsMatch(newSellerData, "<hr class=\"a-spacing-mini a-divider-normal\">", RegexOptions.IgnoreCase))
                                 newMarketPlaceEnd = "<hr class=\"a-spacing-mini a-divider-normal\">";
 
-                            // IndexOf returns -1 when the tag is absent, so a missing start tag
-                            // gives a location equal to the tag length minus one instead of
-                            // failing, and the end search then starts from there.
-                            newMarketPlaceStartLocation = newSellerData.IndexOf(newMarketPlaceStart, currentContentPointer) + newMarketPlaceStart.Length;
+                            // A missing start tag ends the slicing.
+                            newMarketPlaceStartLocation = newSellerData.IndexOf(newMarketPlaceStart, currentContentPointer);
+                            if (newMarketPlaceStartLocation < 0)
+                                break;
+                            newMarketPlaceStartLocation += newMarketPlaceStart.Length;
                             // The end location includes the end tag's length, so the chunk keeps
                             // the end tag. A missing end tag yields its length minus one, which
                             // normally falls below the start location and sends the code into the

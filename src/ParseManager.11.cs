@@ -163,7 +163,12 @@ namespace WeldeMex.WelleRix
                             // tableStart lands just past the start marker and tableEnd just past
                             // the end marker. The row text therefore leaves out the opening div
                             // but keeps the closing button or paragraph.
-                            tableStart = buyboxSection.IndexOf(sectionStart, searchStart) + sectionStart.Length;
+                            tableStart = buyboxSection.IndexOf(sectionStart, searchStart);
+                            if (tableStart < 0)
+                            {
+                                break;
+                            }
+                            tableStart += sectionStart.Length;
                             tableEnd = buyboxSection.IndexOf(sectionEnd, tableStart) + sectionEnd.Length;
                             // When the end marker is not found, IndexOf gives -1, so tableEnd
                             // becomes sectionEnd.Length - 1, which is normally smaller than

@@ -184,8 +184,13 @@ namespace WeldeMex.WelleRix
                                 // pos1 is the first character after the row-start marker and pos2
                                 // the first character after the row-end marker, so each fragment
                                 // keeps its closing button markup. If no start marker is found,
-                                // IndexOf gives -1 and pos1 becomes startTag.Length - 1.
-                                pos1 = (data.IndexOf(startTag, piTempDataPos1)) + startTag.Length;
+                                // gathering ends.
+                                pos1 = data.IndexOf(startTag, piTempDataPos1);
+                                if (pos1 < 0)
+                                {
+                                    break;
+                                }
+                                pos1 += startTag.Length;
                                 pos2 = (data.IndexOf(endTag, pos1)) + endTag.Length;
                                 if (pos2 < pos1)
                                 {

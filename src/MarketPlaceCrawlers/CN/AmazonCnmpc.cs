@@ -105,7 +105,10 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.CN
                             if (Regex.IsMatch(sNewSellerData, "<p class=\"a-spacing-none a-text-center olpSignIn\">", RegexOptions.IgnoreCase))
                                 sNewSellerDataEndTag = "<p class=\"a-spacing-none a-text-center olpSignIn\">";
 
-                            startIndex = sNewSellerData.IndexOf(sNewSellerDataStartTag, tagCount, StringComparison.Ordinal) + sNewSellerDataStartTag.Length;
+                            startIndex = sNewSellerData.IndexOf(sNewSellerDataStartTag, tagCount, StringComparison.Ordinal);
+                            if (startIndex < 0)
+                                throw new Exception("Seller start tag could not be found in data.");
+                            startIndex += sNewSellerDataStartTag.Length;
                             endIndex = sNewSellerData.IndexOf(sNewSellerDataEndTag, startIndex, StringComparison.Ordinal) + sNewSellerDataEndTag.Length;
                             if (endIndex < startIndex)  // there were a couple occurences of high volume sellers with no add to cart option.  instead, the offers were sometimes preceeded by a small RSS link.  cathching this and catering for it here instead of changing the static value would cover legacy code paths
                             {
@@ -235,8 +238,9 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.CN
                         }
                     }
                 }
-                catch
+                catch (Exception exSeller)
                 {
+                    LogController.LogFileLog(string.Format("Error while identifying seller for plpID:{0} sellerID:{1}", _plpId, _sellerId), exSeller.ToString(), MessageType.Error);
                 }
                 if (sellerId <= 0)
                 {
@@ -501,7 +505,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.CN
                     basketPrice.ToString(CultureInfo.InvariantCulture),
                     addToCartPrice.ToString(CultureInfo.InvariantCulture),
                     0.ToString(CultureInfo.InvariantCulture),
-                    shippingPrice.ToString(),
+                    shippingPrice.ToString(CultureInfo.InvariantCulture),
                     inventoryMessage,
                     inventoryCountry,
                     condition,
