@@ -13,6 +13,7 @@ using WeldeMex.WelleRix;
 using WeldeMex.WelleRix.MarketPlaceCrawlers;
 using WeldeMex.WelleRix.MarketPlaceCrawlers.AU;
 using WeldeMex.WelleRix.MarketPlaceCrawlers.CA;
+using WeldeMex.WelleRix.MarketPlaceCrawlers.IT;
 using WeldeMex.WelleRix.MarketPlaceCrawlers.US;
 using WeldeMex.WelleRix.Lib;
 using WeldeMex.WelleRix.Types;
@@ -113,6 +114,18 @@ namespace WelleRix.Tests
             new GoogleShoppingCaMpc(StandInDataFixture.SearsId).ProcessMpSellers(page, StandInDataFixture.ProductId, ref content, new ConcurrentDictionary<string, MarketPlaceSeller>(), out var errStack);
 
             Assert.Equal(new[] { expected }, content._ParsedContentData.MiscData.Where(entry => entry.StartsWith("AMPRICE:")));
+        }
+
+        [Theory]
+        [InlineData("SELVERIA START MARKETPLACE SELLER <h3 class=\"a-spacing-none olpSellerName\"><img alt=\"Amazon.it\"></h3><span class=\"a-size-large a-color-price olpOfferPrice a-text-bold\"> EUR 1.234,56 </span> SELVERIA END MARKETPLACE SELLER")]
+        [InlineData("<div id=\"merchant-info\" class=\"a-section\"> Venduto e spedito da Amazon.</div><span id=\"price_inside_buybox\" class=\"a-size-medium a-color-price\">1.234,56</span>")]
+        public void AmazonItPriceWithAThousandsSeparatorIsRecordedWhole(string page)
+        {
+            var content = new ParsedContent();
+
+            new AmazonITMpc(StandInDataFixture.SearsId).ProcessMPSellers(page, StandInDataFixture.ProductId, ref content, new ConcurrentDictionary<string, MarketPlaceSeller>(), out var errStack);
+
+            Assert.Equal(new[] { "AMPRICE:1174536^1234.56" }, content._ParsedContentData.MiscData.Where(entry => entry.StartsWith("AMPRICE:")));
         }
     }
 

@@ -76,7 +76,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.IT
             if (psMpSellerId < 1)
                throw new Exception(string.Format("Amazon (IT) - Could not reconcile SelveRia SellerID from : {0} - {1}\n", sellerId, sellerName));
          }
-         string offerPrice = Regex.Match(mpSellerData, @"<span class=""a-size-large a-color-price olpOfferPrice a-text-bold"">\s*EUR\s*(?<result>[\d,]+)\s*<", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Replace(",",".");
+         string offerPrice = Regex.Match(mpSellerData, @"<span class=""a-size-large a-color-price olpOfferPrice a-text-bold"">\s*EUR\s*(?<result>[\d\.,]+)\s*<", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Replace(".", "").Replace(",",".");
          string conditions = Regex.Match(mpSellerData, @"<span class=""a-size-medium olpCondition a-text-bold"">\s*(?<result>Nuovo)\s*<", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim();
          string shippingPrice = Regex.Match(mpSellerData, @"<span class=""olpShippingPrice"">EUR\s*(?<result>[\d,]+)<", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Replace(",",".");
          shippingPrice = string.IsNullOrEmpty(shippingPrice) ? Regex.Match(mpSellerData, @"<p class=""olpShippingInfo"">\s*<span class=""a-color-secondary"">\s*<b>(?<result>Spedizione GRATUITA)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value : shippingPrice;
@@ -110,7 +110,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.IT
          }
          else if ((psMpSellerId = pm.IdentifyAmazonMarketplaceSellerID(sellerId, sellerNFO, marketplaceSellerCache, CountryTypes.Italy)) < 1)
             throw new Exception(string.Format("Amazon (IT) - Could not reconcile SelveRia SellerID from : {0} - {1}\n", sellerId, sellerNFO));
-         offerPrice = Regex.Match(mpSellerData, @"<span id=""price_inside_buybox"" class=""a-size-medium a-color-price"">\s*(?<result>[\d\,]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Replace(",",".");
+         offerPrice = Regex.Match(mpSellerData, @"<span id=""price_inside_buybox"" class=""a-size-medium a-color-price"">\s*(?<result>[\d\.\,]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Replace(".", "").Replace(",",".");
          string dutch = mpSellerData;
          string stock = Regex.Match(dutch, @"<div id=""availability"" class=""[^""]+"">\s*<span class=""a-size-medium a-color-success"">\s*(?<result>[^<]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
          stock = stock.Contains("ancora") ? "Preordine" : stock;
