@@ -45,11 +45,11 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers
                     mpProductData = $"{mpSellerId}|{mpSellerName}";
                 }
 
-                if (Convert.ToDecimal(price) > decimal.Zero)
+                if (!string.IsNullOrWhiteSpace(price) && Convert.ToDecimal(price) > decimal.Zero)
                 {
                     parsedContent.AddParsedContent($"{mpProductData}^{price}", ParseDefinitionFieldTypes.AMPRICE);
                 }
-                else if (Convert.ToDecimal(basketPrice) > decimal.Zero)
+                else if (!string.IsNullOrWhiteSpace(basketPrice) && Convert.ToDecimal(basketPrice) > decimal.Zero)
                 {
                     parsedContent.AddParsedContent($"{mpProductData}^{basketPrice}", ParseDefinitionFieldTypes.BASKETPRICE);
                 }
@@ -73,11 +73,11 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers
                 {
                     parsedContent.AddParsedContent($"{mpProductData}^{shipFromLocation}", ParseDefinitionFieldTypes.SHIPFROMLOCATION);
                 }
-                if (Convert.ToDecimal(rebate1) > decimal.Zero)
+                if (!string.IsNullOrWhiteSpace(rebate1) && Convert.ToDecimal(rebate1) > decimal.Zero)
                 {
                     parsedContent.AddParsedContent($"{mpProductData}^{rebate1}", ParseDefinitionFieldTypes.AMREBATE1);
                 }
-                if (Convert.ToDecimal(rebate2) > decimal.Zero)
+                if (!string.IsNullOrWhiteSpace(rebate2) && Convert.ToDecimal(rebate2) > decimal.Zero)
                 {
                     parsedContent.AddParsedContent($"{mpProductData}^{rebate2}", ParseDefinitionFieldTypes.AMREBATE2);
                 }
@@ -112,11 +112,11 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers
 
             public void AddDataToAmazonParsedContent(ref ParsedContent parsedContent, MarketplaceProductData data)
             {
-                if (Convert.ToDecimal(price) > decimal.Zero)
+                if (!string.IsNullOrWhiteSpace(price) && Convert.ToDecimal(price) > decimal.Zero)
                 {
                     parsedContent.AddParsedContent($"{mpSellerId}^{price}", ParseDefinitionFieldTypes.AMPRICE);
                 }
-                else if (Convert.ToDecimal(basketPrice) > decimal.Zero)
+                else if (!string.IsNullOrWhiteSpace(basketPrice) && Convert.ToDecimal(basketPrice) > decimal.Zero)
                 {
                     parsedContent.AddParsedContent($"{mpSellerId}^{basketPrice}", ParseDefinitionFieldTypes.BASKETPRICE);
                 }
@@ -141,11 +141,11 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers
                     parsedContent.AddParsedContent($"{mpSellerId}^{shipFromLocation}", ParseDefinitionFieldTypes.SHIPFROMLOCATION);
                 }
                 parsedContent.AddParsedContent($"{mpSellerId}", ParseDefinitionFieldTypes.AMPSELLERID);
-                if (Convert.ToDecimal(rebate1) > decimal.Zero)
+                if (!string.IsNullOrWhiteSpace(rebate1) && Convert.ToDecimal(rebate1) > decimal.Zero)
                 {
                     parsedContent.AddParsedContent($"{mpSellerId}^{rebate1}", ParseDefinitionFieldTypes.AMREBATE1);
                 }
-                if (Convert.ToDecimal(rebate2) > decimal.Zero)
+                if (!string.IsNullOrWhiteSpace(rebate2) && Convert.ToDecimal(rebate2) > decimal.Zero)
                 {
                     parsedContent.AddParsedContent($"{mpSellerId}^{rebate2}", ParseDefinitionFieldTypes.AMREBATE2);
                 }
@@ -210,7 +210,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers
                     switch (productMfgName)
                     {
                         case "Conn-Selmer":
-                            if (Regex.IsMatch(mpProductContent, productMfgName, Options) || Regex.IsMatch(productMfgName, mpProductMfgName, Options))
+                            if (Regex.IsMatch(mpProductContent, productMfgName, Options) || Regex.IsMatch(productMfgName, Regex.Escape(mpProductMfgName), Options))
                             {
                                 matchLevel++;
                             }
@@ -232,7 +232,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers
                             matchLevel += (mpProductMfgName.ToUpper().Equals("GE") || mpProductMfgName.ToUpper().Equals("GENERAL ELECTRIC")) ? 1 : 0;
                             break;
                         default:
-                            matchLevel += (Regex.IsMatch(mpProductContent, productMfgName, Options) && mpProductMfgName.Equals(productMfgName)) ? 1 : 0;
+                            matchLevel += (Regex.IsMatch(mpProductContent, Regex.Escape(productMfgName), Options) && mpProductMfgName.Equals(productMfgName)) ? 1 : 0;
                             break;
                     }
 
@@ -253,8 +253,8 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers
                         {
                             matchLevel += productPartNumber.ManufacturerPartNumber.ToLower().Equals(mpProductMfgPartNumber) ? 2 : 0;
                             matchLevel += Regex.Replace(productPartNumber.ManufacturerPartNumber.ToLower(), "[\\s\\.,]+", "", Options) == Regex.Replace(mpProductMfgPartNumber.ToLower(), "[\\s\\.,]+", "", Options) ? 2 : 0;
-                            matchLevel += Regex.IsMatch(shortDescription, $@"\b{productPartNumber.ManufacturerPartNumber}\b", Options) && Regex.IsMatch(shortDescription, productMfgName, Options) ? 1 : 0;
-                            matchLevel += (Regex.IsMatch(productPartNumber.ManufacturerPartNumber, $@"\b{productPartNumbers}\b", Options) && !string.IsNullOrWhiteSpace(productPartNumbers)) ? 1 : 0;
+                            matchLevel += Regex.IsMatch(shortDescription, $@"(?<!\w){Regex.Escape(productPartNumber.ManufacturerPartNumber)}(?!\w)", Options) && Regex.IsMatch(shortDescription, Regex.Escape(productMfgName), Options) ? 1 : 0;
+                            matchLevel += (Regex.IsMatch(productPartNumber.ManufacturerPartNumber, $@"(?<!\w){Regex.Escape(productPartNumbers)}(?!\w)", Options) && !string.IsNullOrWhiteSpace(productPartNumbers)) ? 1 : 0;
 
                             if (matchLevel > 2) { break; }
                         }
@@ -265,7 +265,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers
                         //Color check
                         if (!string.IsNullOrWhiteSpace(productColor) || !string.IsNullOrWhiteSpace(mpProductColor))
                         {
-                            matchLevel += (Regex.IsMatch(productInformation.ShortDescription, mpProductColor, Options) && Regex.IsMatch(shortDescription, productColor, Options)) ? 1 : -1;
+                            matchLevel += (Regex.IsMatch(productInformation.ShortDescription, $@"\b{mpProductColor}\b", Options) && Regex.IsMatch(shortDescription, $@"\b{productColor}\b", Options)) ? 1 : -1;
                         }
                     }
 
@@ -290,7 +290,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers
             {
                 foreach (var color in productColors)
                 {
-                    if (Regex.IsMatch(word, color, Options))
+                    if (Regex.IsMatch(word, $@"\b{color}\b", Options))
                     {
                         result = color;
                         break;

@@ -107,6 +107,7 @@ namespace WelleRix.Tests
 
         [Theory]
         [InlineData("<div class=\"sh-dlr__list-result\"><span class=\"O8U6h\">$1,299.99</span> from Tool Barn</a></div></div><!--n-->", "AMPRICE:Tool Barn|Tool Barn^1,299.99")]
+        [InlineData("<div class=\"sh-dlr__list-result\"><span class=\"O8U6h\">Call for price</span> from Gadget Co</a></div></div><!--n--><div class=\"sh-dlr__list-result\"><span class=\"O8U6h\">$24.50</span> from Tool Barn</a></div></div><!--n-->", "AMPRICE:Tool Barn|Tool Barn^24.50")]
         public void GoogleShoppingCaRecordsEachSellersListedPrice(string page, string expected)
         {
             var content = new ParsedContent();
