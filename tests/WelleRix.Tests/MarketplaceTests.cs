@@ -105,6 +105,20 @@ namespace WelleRix.Tests
             Assert.Equal(new[] { "AMPRICE:GH77|Gadget Hub^59.00", "AMSTOCK:GH77|Gadget Hub^Get it by Friday", "PRODUCTCONDITION:GH77|Gadget Hub^New" }, content._ParsedContentData.MiscData);
         }
 
+        [Fact]
+        public void BestBuyCrawlerSkipsASellerWithoutAPriceAndRecordsTheNext()
+        {
+            var page = "<!-- SELVERIA START MP Seller <a data-bbypopup-name=\"marketplaceInfo\">Quiet Deals</a><span>Sold & Shipped by:</span> <a href=\"/site/seller?sellerId=QD11\">x</a>"
+                       + "<div class=\"mini-block-price\">See price in cart</div> SELVERIA END MP Seller -->"
+                       + "<!-- SELVERIA START MP Seller <a data-bbypopup-name=\"marketplaceInfo\">Gadget Hub</a><span>Sold & Shipped by:</span> <a href=\"/site/seller?sellerId=GH77\">x</a>"
+                       + "<div class=\"mini-block-price\">$59.00</div> SELVERIA END MP Seller -->";
+            var content = new ParsedContent();
+
+            new BestBuyMpc(StandInDataFixture.SearsId).ProcessMPSellers(page, StandInDataFixture.ProductId, ref content, new ConcurrentDictionary<string, MarketPlaceSeller>(), out var errStack);
+
+            Assert.Equal(new[] { "AMPRICE:GH77|Gadget Hub^59.00" }, content.Misc.Cast<string>().Where(entry => entry.StartsWith("AMPRICE:")));
+        }
+
         [Theory]
         [InlineData("<div class=\"sh-dlr__list-result\"><span class=\"O8U6h\">$1,299.99</span> from Tool Barn</a></div></div><!--n-->", "AMPRICE:Tool Barn|Tool Barn^1,299.99")]
         [InlineData("<div class=\"sh-dlr__list-result\"><span class=\"O8U6h\">Call for price</span> from Gadget Co</a></div></div><!--n--><div class=\"sh-dlr__list-result\"><span class=\"O8U6h\">$24.50</span> from Tool Barn</a></div></div><!--n-->", "AMPRICE:Tool Barn|Tool Barn^24.50")]

@@ -55,9 +55,13 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.US
                 TryRegexMatch("data-bbypopup-name=\"marketplaceInfo\">(?<match>.+?)</a>", mpSellerData, "match");
             var mpSellerId = TryRegexMatch("Sold & Shipped by:</span>.+?sellerId=(?<match>[^\"]+)\"", mpSellerData,
                 "match");
-            var mpSellerPrice = decimal.Parse(TryRegexMatch(
+            decimal mpSellerPrice;
+            if (!decimal.TryParse(TryRegexMatch(
                 "<div class=\"mini-block(-sale)?-price\">(On Sale:)?\\s*\\$(?<match>[^<]+)</div>", mpSellerData,
-                "match").Replace("$", string.Empty));
+                "match").Replace("$", string.Empty), out mpSellerPrice))
+            {
+                return;
+            }
             var mpSellerAvailability = TryRegexMatch(
                 "<div class=\"ship-time-message\">\\s*<b>Shipping</b>:(?<match>.+?)\\s*</div>", mpSellerData,
                 "match");
