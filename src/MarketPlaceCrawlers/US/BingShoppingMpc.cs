@@ -30,7 +30,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.US
 
             foreach (Match seller in sellers)
             {
-                if (Regex.IsMatch(seller.Value, $@"\b{plpData.ManufacturerPartNumber}\b",
+                if (Regex.IsMatch(seller.Value, $@"(?<!\w){Regex.Escape(plpData.ManufacturerPartNumber ?? string.Empty)}(?!\w)",
                     RegexOptions.IgnoreCase | RegexOptions.Singleline))
                 {
                     ParseMarketplaceProductBySeller(seller.Value, ref parsedContent, marketplaceSellerCache);
