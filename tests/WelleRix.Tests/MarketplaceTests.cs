@@ -119,6 +119,18 @@ namespace WelleRix.Tests
             Assert.Equal(new[] { "AMPRICE:GH77|Gadget Hub^59.00" }, content.Misc.Cast<string>().Where(entry => entry.StartsWith("AMPRICE:")));
         }
 
+        [Fact]
+        public void NeweggCrawlerRecordsOnlyNewOffers()
+        {
+            string Offer(string condition, string sellerId, string seller) => "START MPSELLER <td class=\"td-condition\"> <strong>" + condition + "</strong></td><span class=\"seller-name\">" + seller + "</span>"
+                + "<input type=\"text\" name=\"sellerId\" id=\"sellerId\" value=\"" + sellerId + "\"><li class=\"price-current-label\">Now $<strong>24</strong><sup>.50</sup></li> SELVERIA END";
+            var content = new ParsedContent();
+
+            new NeweggMpc(StandInDataFixture.SearsId).ProcessMPSellers(Offer("Used - Like New", "U1", "Second Hand Co") + Offer("New", "N1", "Acme"), StandInDataFixture.ProductId, ref content, new ConcurrentDictionary<string, MarketPlaceSeller>(), out var errStack);
+
+            Assert.Equal(new[] { "AMPRICE:N1|Acme^24.50" }, content.Misc.Cast<string>().Where(entry => entry.StartsWith("AMPRICE:")));
+        }
+
         [Theory]
         [InlineData("<div class=\"sh-dlr__list-result\"><span class=\"O8U6h\">$1,299.99</span> from Tool Barn</a></div></div><!--n-->", "AMPRICE:Tool Barn|Tool Barn^1,299.99")]
         [InlineData("<div class=\"sh-dlr__list-result\"><span class=\"O8U6h\">Call for price</span> from Gadget Co</a></div></div><!--n--><div class=\"sh-dlr__list-result\"><span class=\"O8U6h\">$24.50</span> from Tool Barn</a></div></div><!--n-->", "AMPRICE:Tool Barn|Tool Barn^24.50")]

@@ -28,7 +28,7 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.US
                     RegexOptions.Singleline).Groups["result"]
                     .Value;
 
-                if (Regex.IsMatch(condition, "New", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+                if (Regex.IsMatch(condition, "^\\s*New\\b", RegexOptions.IgnoreCase | RegexOptions.Singleline))
                 {
                     ParseMarketplaceProductBySeller(match.Value, ref parsedContent, marketplaceSellerCache);
                 }
