@@ -87,14 +87,16 @@ namespace WeldeMex.WelleRix.MarketPlaceCrawlers.US
                                     RegexOptions.IgnoreCase |
                                     RegexOptions.Singleline))
             {
-                if (!Regex.IsMatch(match.Value, mpSellerName, RegexOptions.IgnoreCase | RegexOptions.Singleline)
-                    && !Regex.IsMatch(match.Value, mpSellerName.Replace(" ", "-"),
-                        RegexOptions.IgnoreCase | RegexOptions.Singleline))
+                if (mpSellerName.Length == 0
+                    || (!Regex.IsMatch(match.Value, Regex.Escape(mpSellerName), RegexOptions.IgnoreCase | RegexOptions.Singleline)
+                    && !Regex.IsMatch(match.Value, Regex.Escape(mpSellerName.Replace(" ", "-")),
+                        RegexOptions.IgnoreCase | RegexOptions.Singleline)))
                 {
                     continue;
                 }
 
-                if (Regex.IsMatch(match.Value, mpSellerId, RegexOptions.IgnoreCase | RegexOptions.Singleline))
+                if (mpSellerId.Length != 0
+                    && Regex.IsMatch(match.Value, Regex.Escape(mpSellerId), RegexOptions.IgnoreCase | RegexOptions.Singleline))
                 {
                     mpSellerCondition = Regex.Match(match.Value,
                         "<div class=\"tag-description\"[^>]+><span[^>]+>(?<result>[^<]+)<",
