@@ -144,7 +144,7 @@ namespace WeldeMex.WelleRix
                             newMarketPlaceEnd = "<input name='submit.addToCart' class='a-button-input' type='submit' value='Add to cart'>";
                             if (Regex.IsMatch(newSellerData, "name=\"submit.addToCart\" target=\"_blank\" rel=\"nofollow\" class=\"a-button-text a-text-center\">", RegexOptions.IgnoreCase))
                                 newMarketPlaceEnd = "name=\"submit.addToCart\" target=\"_blank\" rel=\"nofollow\" class=\"a-button-text a-text-center\">";
-                            if (Regex.IsMatch(newSellerData, "name=\"submit.addToCart\" target=\"_blank\" rel=\"nofollow\" class=\"a-button-text a-text-center\">", RegexOptions.IgnoreCase))
+                            if (Regex.IsMatch(newSellerData, "<input name=\"submit.addToCart\" class=\"a-button-input\" type=\"submit\" value=\"Add to cart\">", RegexOptions.IgnoreCase))
                                 newMarketPlaceEnd = "<input name=\"submit.addToCart\" class=\"a-button-input\" type=\"submit\" value=\"Add to cart\">";
                             if (Regex.IsMatch(newSellerData, "<hr class=\"a-spacing-mini a-divider-normal\">", RegexOptions.IgnoreCase))
                                 newMarketPlaceEnd = "<hr class=\"a-spacing-mini a-divider-normal\">";
@@ -188,6 +188,7 @@ namespace WeldeMex.WelleRix
                                     newMarketPlaceEnd = "<p class='a-spacing-none a-text-center olpSignIn'>";
                                     if (Regex.IsMatch(newSellerData, "<p class=\"a-spacing-none a-text-center olpSignIn\">", RegexOptions.IgnoreCase))
                                             newMarketPlaceEnd = "<p class=\"a-spacing-none a-text-center olpSignIn\">";
+                                    newMarketPlaceEndLocation = newSellerData.IndexOf(newMarketPlaceEnd, newMarketPlaceStartLocation) + newMarketPlaceEnd.Length;
                                 }
                             }
 
@@ -269,10 +270,10 @@ namespace WeldeMex.WelleRix
                                 RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].ToString().Trim();
                         if (sellerID == string.Empty)
                             sellerID = Regex.Match(currentSeller, "seller=(?<result>[0-9a-z]{6,22})&amp;", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].ToString().Trim();
-                        // Display-name lookups run in sequence, each assignment replacing the
-                        // previous one; the badge test reads the name found so far, and the
-                        // alt/title and heading patterns further down run only while the name is
-                        // still empty.
+                        // Display-name lookups run in sequence; the bold-link pair replaces the
+                        // image name, the badge test reads the name found so far, and the
+                        // plain-link, alt/title and heading patterns further down run only while
+                        // the name is still empty.
                         currentParsedSeller = Regex.Match(currentSeller, "ecx\\.images\\-amazon\\.in/images/[0-9a-z%]+?/(([0-9/\\-%]+/\\d+._[0-9a-z]+?_)|([0-9a-z\\-%])+)\\.(gif|jpg|jpeg|bmp|tif|tiff|png)\"(\\s*width=\"\\d+\")*\\s*alt=\"(?<result>[0-9a-z\\s\\-_,\\.!'/&]+?)\"(\\s*height=\"\\d+\")*\\s*border=\"0\" />",
                             RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].ToString().Trim();
                         if (currentParsedSeller == string.Empty && Regex.IsMatch(currentSeller, "<b class=\"olpJustLaunched\">Just Launched</b>"))
@@ -285,7 +286,7 @@ namespace WeldeMex.WelleRix
                         if (currentParsedSeller == string.Empty && Regex.IsMatch(currentSeller, "<b class=\"olpJustLaunched\">Just Launched</b>", RegexOptions.IgnoreCase))
                             currentParsedSeller = Regex.Match(currentSeller, "seller=[0-9a-z]+\">Seller Profile(?<result>[0-9a-z\\s\\-_,\\.!'/&]+?)</a>",
                                                       RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].ToString().Trim();
-                        else
+                        else if (currentParsedSeller == string.Empty)
                             currentParsedSeller = Regex.Match(currentSeller, "seller=[0-9a-z]+\">(?<result>[0-9a-z\\s\\-_,\\.!'/&]+?)</a>",
                                                       RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].ToString().Trim();
 

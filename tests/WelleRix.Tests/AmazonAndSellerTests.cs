@@ -159,6 +159,21 @@ namespace WelleRix.Tests
         }
 
         [Fact]
+        public void InOfferSoldByTheMarketplaceUnderABoldLinkAndEndingAtTheSignInIsRecorded()
+        {
+            var page = "x~morebuyingchoices~<div id=\"olpOfferList\" class=\"a-section a-spacing-double-large\"><h1>Other Sellers on Amazon</h1>" +
+                       "<div class=\"a-row a-spacing-mini olpOffer\"><h3 class=\"a-spacing-none olpSellerName\"><span class=\"a-size-medium a-text-bold\"><a href=\"/gp/aag/main?seller=A14CZOWI0VEHLG\"><b>Amazon.in</b></a></span></h3>" +
+                       "<span class=\"currencyINRFallback\" style=\"display:none\">Rs. </span>1,299.00</span>" +
+                       "<p class=\"a-spacing-none a-text-center olpSignIn\">Sign in to turn on 1-Click ordering.</p>~endmorebuyingchoices~";
+            var manager = new ParseManager();
+
+            manager.ParseAmazonINMarketplaceRetailers(page, out var error, Cache(), 24);
+
+            Assert.Equal("", error);
+            Assert.Equal(new[] { "AMPRICE:3843881^1299.00" }, manager.GetParsedContent.Misc.Where(m => m.StartsWith("AMPRICE:")));
+        }
+
+        [Fact]
         public void FrOfferIsResolvedAsAFrenchSellerAndConvertedFromEuros()
         {
             var page = "<input type=\"hidden\" id=\"merchantID\" name=\"merchantID\" value=\"A2FRSELLER\">" +
