@@ -178,7 +178,7 @@ namespace WeldeMex.WelleRix
                             {
                                 if (Regex.IsMatch(buyboxSection, "<input name=\"submit\\.addToCart\" class=\"a-button-input\" type=\"submit\" value=\"(Add to cart|أضف إلى العربة)\">", RegexOptions.IgnoreCase | RegexOptions.Singleline))
                                 {
-                                    sectionEnd = "<input name=\"submit\\.addToCart\" class=\"a-button-input\" type=\"submit\" value=\"(Add to cart|أضف إلى العربة)\">";
+                                    sectionEnd = new Regex("<input name=\"submit\\.addToCart\" class=\"a-button-input\" type=\"submit\" value=\"(Add to cart|أضف إلى العربة)\">", RegexOptions.IgnoreCase | RegexOptions.Singleline).Match(buyboxSection, tableStart).Value;
                                 }
                                 tableEnd = buyboxSection.IndexOf(sectionEnd, tableStart) + sectionEnd.Length;
                             }
@@ -775,7 +775,7 @@ namespace WeldeMex.WelleRix
 
 
                             availability = HttpUtility.HtmlDecode(availability);
-                            shipsFrom = HttpUtility.HtmlDecode(availability);
+                            shipsFrom = HttpUtility.HtmlDecode(shipsFrom);
 
                             //Add the retailers price in with the others so it shows in the list
                             HandleAddParsedContent(ref _parsedContent, price, basketPrice, availability,

@@ -224,6 +224,21 @@ namespace WelleRix.Tests
         }
 
         [Fact]
+        public void SaOfferEndingAtTheArabicAddToCartButtonIsRecorded()
+        {
+            var page = "x~morebuyingchoices~<div class=\"a-row a-spacing-mini olpOffer\"><h3 class=\"a-spacing-none olpSellerName\"><span class=\"a-size-medium a-text-bold\">" +
+                       "<a href=\"/gp/aag/details/ref=olp_merch_name_1?ie=UTF8&amp;asin=B0SA000001&amp;isAmazonFulfilled=0&amp;seller=A6SASELLER\">Matjar Sitta</a></span></h3>" +
+                       "<span class=\"a-size-large a-color-price olpOfferPrice a-text-bold\">  SAR 120.00  </span><span class=\"a-size-medium olpCondition a-text-bold\">New</span>" +
+                       "<input name=\"submit.addToCart\" class=\"a-button-input\" type=\"submit\" value=\"أضف إلى العربة\">~endmorebuyingchoices~";
+            var manager = new ParseManager();
+
+            manager.ParseAmazonSaMarketplaceRetailers(page, out var error, Cache(), 21);
+
+            Assert.Equal("", error);
+            Assert.Equal(new[] { "AMPRICE:6006^120.00" }, manager.GetParsedContent.Misc.Where(m => m.StartsWith("AMPRICE:")));
+        }
+
+        [Fact]
         public void ItCartFallbackFetchesTheCartFromTheItalianShop()
         {
             var page = SoldByAmazonIt + CartOnlyPrice +
