@@ -197,9 +197,9 @@ namespace WeldeMex.WelleRix
                     _sellerID = 0;
                     amazonSellerName = string.Empty;
 
-                    // Extraction runs without Singleline. If the matched text spans a line break,
-                    // the id comes back empty and the block records 0 with an error.
-                    amazonSellerID = Regex.Match( webData, "Sold by <b><a\\s*href=(\"|')/gp/help/seller/.+?;seller=(?<result>.+?)(\"|')>.+?</a></b> and <a\\s*href=(\"|')/gp/help/customer/.+?\" id=\"SSOFpopoverLink(\"|')><strong>Fulfilled by Amazon</strong></a>", RegexOptions.IgnoreCase ).Groups[ "result" ].Value.ToString();
+                    // Extraction also runs with Singleline, so matched text that spans a line break
+                    // still yields the id.
+                    amazonSellerID = Regex.Match( webData, "Sold by <b><a\\s*href=(\"|')/gp/help/seller/.+?;seller=(?<result>.+?)(\"|')>.+?</a></b> and <a\\s*href=(\"|')/gp/help/customer/.+?\" id=\"SSOFpopoverLink(\"|')><strong>Fulfilled by Amazon</strong></a>", RegexOptions.IgnoreCase | RegexOptions.Singleline ).Groups[ "result" ].Value.ToString();
 
                     // If the second check ran earlier in this call, the flag is already set and
                     // this block records 2 instead of looking up the seller.
@@ -208,7 +208,7 @@ namespace WeldeMex.WelleRix
                         _sellerDataRaw = string.Format( "seller={0}", amazonSellerID );
 
                         //seller has marketplace id and sold by Amazon.com, and sold by amazon.com
-                        amazonSellerName = Regex.Match( webData, "Sold by <b><a\\s*href=(\"|')/gp/help/seller/.+?;seller=(?<result>.+?)(\"|')>(?<storeName>.+?)</a>", RegexOptions.IgnoreCase ).Groups[ "storeName" ].Value.ToString();
+                        amazonSellerName = Regex.Match( webData, "Sold by <b><a\\s*href=(\"|')/gp/help/seller/.+?;seller=(?<result>.+?)(\"|')>(?<storeName>.+?)</a>", RegexOptions.IgnoreCase | RegexOptions.Singleline ).Groups[ "storeName" ].Value.ToString();
 
                         _sellerID = IdentifyAmazonMarketplaceSellerID( amazonSellerID, amazonSellerName, AMPSCache, PSWS.CountryTypes.US );
                     }
@@ -317,17 +317,16 @@ namespace WeldeMex.WelleRix
                     _sellerID = 0;
                     amazonSellerName = string.Empty;
 
-                    // The extraction also needs a "<br />" earlier on the same line, because dot
-                    // does not cross line breaks here. Without it the id is empty and the block
-                    // records 0 with an error.
-                    amazonSellerID = Regex.Match( webData, "<br />.+?Expédié et vendu par (<b>)*<a href=(\"|')/gp/help/seller/.+?\\.html.+?&amp;seller=(?<result>.+?)(\"|')>.+?</a>", RegexOptions.IgnoreCase ).Groups[ "result" ].Value.ToString();
+                    // The extraction also accepts an optional "<br />" earlier on the same line,
+                    // so the id is found whether or not that tag is present.
+                    amazonSellerID = Regex.Match( webData, "(<br />.+?)?Expédié et vendu par (<b>)*<a href=(\"|')/gp/help/seller/.+?\\.html.+?&amp;seller=(?<result>.+?)(\"|')>.+?</a>", RegexOptions.IgnoreCase ).Groups[ "result" ].Value.ToString();
 
                     if ( amazonSellerID != string.Empty )
                     {
                         _sellerDataRaw = string.Format( "seller={0}", amazonSellerID );
 
                         //seller has marketplace id and sold by Amazon.com, and sold by amazon.com
-                        amazonSellerName = Regex.Match( webData, "<br />.+?Expédié et vendu par (<b>)*<a href=(\"|')/gp/help/seller/.+?\\.html.+?&amp;seller=(?<result>.+?)(\"|')>(?<storeName>.+?)</a>", RegexOptions.IgnoreCase ).Groups[ "storeName" ].Value.ToString();
+                        amazonSellerName = Regex.Match( webData, "(<br />.+?)?Expédié et vendu par (<b>)*<a href=(\"|')/gp/help/seller/.+?\\.html.+?&amp;seller=(?<result>.+?)(\"|')>(?<storeName>.+?)</a>", RegexOptions.IgnoreCase ).Groups[ "storeName" ].Value.ToString();
 
                         _sellerID = IdentifyAmazonMarketplaceSellerID( amazonSellerID, amazonSellerName, AMPSCache, PSWS.CountryTypes.FR );
                     }

@@ -384,6 +384,18 @@ namespace WelleRix.Tests
         }
 
         [Fact]
+        public void FrenchBuyBoxSellerIsLookedUpInFrance()
+        {
+            var page = "<div>Expédié et vendu par <a href=\"/gp/help/seller/at-a-glance.html?ie=UTF8&amp;seller=A2FRSELLER\">Boutique Deux</a></div>";
+            var manager = new ParseManager();
+
+            manager.ParseAmazonBuyBoxOwner(page, out var error, Cache());
+
+            Assert.Equal("", error);
+            Assert.Equal(new[] { "AMAZONBUYBOXRETAILERID:4321" }, manager.GetParsedContent.Misc);
+        }
+
+        [Fact]
         public void UnknownBuyBoxSellerIsRecordedAsZeroWithAnError()
         {
             var page = "<div>Ships from and sold by <a href=\"/gp/help/seller/at-a-glance.html?ie=UTF8&amp;seller=AUNKNOWN1\">Nobody</a></div>";
