@@ -17,6 +17,7 @@ using WeldeMex.PriteRel.Types;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Web;
 using SellerLocation = WeldeMex.PriteRel.Types.SellerLocation;
@@ -549,7 +550,7 @@ namespace WeldeMex.WelleRix
                 // store information page, and that page holds the address used to build the ID.
                 case 30627:  //Northern Tools
                     String tempWebData = String.Empty;
-                    MatchCollection northerToolsMatch = Regex.Matches(webData, "(?<result>(<tr  class=\"[a-zA-Z]+?\">|<tr >)?\\s*<td width=\"25%\">.+</tr>)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                    MatchCollection northerToolsMatch = Regex.Matches(webData, "(?<result>(<tr  class=\"[a-zA-Z]+?\">|<tr >)?\\s*<td width=\"25%\">.+?</tr>)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
                     foreach (Match storeDetails in northerToolsMatch)
                     {
@@ -1600,6 +1601,7 @@ namespace WeldeMex.WelleRix
                     // even-row tag before it.
                     MatchCollection kirkMatches = Regex.Matches(webData, "(?<result>(<tr>|<tr class=\"even\">)?\\s*<td nowrap=\"nowrap\" axis=\"string\" headers=\"store\">.+?</td>\\s*</tr>)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                     Dictionary<String, String> kirkDictionary = new Dictionary<string, string>();
+                    Dictionary<String, String> kirkNameDictionary = new Dictionary<string, string>();
                     // Every data-store number in the store list is seeded as Out of Stock, so
                     // stores missing from the stock table are still reported. Dictionary.Add
                     // throws if the same number appears twice.
@@ -1626,7 +1628,7 @@ namespace WeldeMex.WelleRix
                             // vcard whose name span equals storeName, then the data-store of its
                             // Get Directions link. A name that never appears leaves the number
                             // empty.
-                            storeID = Regex.Match(webData, string.Format("<li class=\"vcard\" data-store='\\d+?' data-host='\\d+?'>\\s*.+?</span>{0}</span>.+?<a class=\"jsDirections right\" data-store='(?<storeID>\\d+?)'>Get Directions</a>", storeName), RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["storeID"].ToString().Trim();
+                            storeID = Regex.Match(webData, string.Format("<li class=\"vcard\" data-store='\\d+?' data-host='\\d+?'>\\s*.+?</span>{0}</span>.+?<a class=\"jsDirections right\" data-store='(?<storeID>\\d+?)'>Get Directions</a>", Regex.Escape(storeName)), RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["storeID"].ToString().Trim();
                         }
                         catch
                         {
@@ -1638,15 +1640,16 @@ namespace WeldeMex.WelleRix
                         {
                             inStock = _webHelper.EvaluateSellerLocalStockRegExGetFirstValue(sellerID, LocalStockRegExTypes.InStock, tempString);
                             kirkDictionary[storeID] = inStock;
+                            kirkNameDictionary[storeID] = storeName;
                         }
                     }
 
-                    // Merging from the dictionary gives each store number one entry. The name
-                    // comes from the shared storeName, which after the loop holds the last row's
-                    // name, so every entry gets that same name.
+                    // Merging from the dictionary gives each store number one entry. The name is
+                    // the one recorded for that store number, or empty for a store with no row.
                     foreach (KeyValuePair<String, String> kirkResults in kirkDictionary)
                     {
                         found = false;
+                        storeName = kirkNameDictionary.ContainsKey(kirkResults.Key) ? kirkNameDictionary[kirkResults.Key] : string.Empty;
                         if (databaseLocalStockLocationContainer != null && databaseLocalStockLocationContainer.Count >= 1)
                         {
                             foreach (SellerLocation item in databaseLocalStockLocationContainer)
@@ -1709,7 +1712,7 @@ namespace WeldeMex.WelleRix
                         String distanceTemp = string.Empty;
                         // Distance starts at 1000000, so only a parsed DIST of exactly 0 takes the
                         // direct path.
-                        int distance = 1000000;
+                        decimal distance = 1000000;
                         inStock = string.Empty;
                         storeAddress1 = string.Empty;
                         storeID = string.Empty;
@@ -1753,13 +1756,12 @@ namespace WeldeMex.WelleRix
                                 distance = 1000000;
                                 storeAddress = Regex.Match(storeJSON, "\"ADDR\":\"(?<result>.+?)\"", RegexOptions.IgnoreCase).Groups["result"].Value.ToString().Trim();
                                 storeKey = Regex.Match(storeJSON, "\"KEY\":\"(?<result>.+?)\"", RegexOptions.IgnoreCase).Groups["result"].Value.ToString().Trim();
-                                // DIST is parsed as a whole number. A missing value keeps the
-                                // starting value, and a value with a decimal point makes
-                                // Int32.Parse throw out of this method.
+                                // DIST is parsed as a decimal number, so fractional values are
+                                // accepted. A missing value keeps the starting value.
                                 distanceTemp = Regex.Match(storeJSON, "\"DIST\":(?<result>.+?),", RegexOptions.IgnoreCase).Groups["result"].Value.ToString().Trim();
                                 if (!string.IsNullOrEmpty(distanceTemp))
                                 {
-                                    distance = Int32.Parse(distanceTemp);
+                                    distance = Decimal.Parse(distanceTemp, NumberStyles.Float, CultureInfo.InvariantCulture);
                                 }
 
                                 // Distance 0 means the store sits at the geocoded point, so its
@@ -2627,9 +2629,13 @@ namespace WeldeMex.WelleRix
                         // The store number is the digits of the storeInfoBox span's data
                         // attribute.
                         String storeNumber = Regex.Match(lookUp, "<span class=\"storeInfoBox\" data=\"(?<result>\\d+?)\"").Groups["result"].Value.ToString().Trim();
-                        // Parsing and printing again drops leading zeros, so 0042 becomes 42. An
-                        // empty value makes Int32.Parse throw out of this method.
-                        Int32 storeNumberInt = Int32.Parse(storeNumber);
+                        // Parsing and printing again drops leading zeros, so 0042 becomes 42. A
+                        // block without a number is skipped.
+                        Int32 storeNumberInt;
+                        if (!Int32.TryParse(storeNumber, out storeNumberInt))
+                        {
+                            continue;
+                        }
                         storeID = storeNumberInt.ToString().Trim();
 
                         // The indexer overwrites a seeded key or adds a new one.
@@ -2831,9 +2837,9 @@ namespace WeldeMex.WelleRix
                                 WeldeMex.PriteRel.ErrorManager.ErrorManager.LogError(new LocalStockCrawlerFailedParseException(String.Format("SellerID: {0} - Failed to Parse local stock storeID @ {1}", sellerID, DateTime.Now)));
                             }
 
-                            // Stock is read from the whole response, not the store block, so every
-                            // store from one region gets the first status in that response.
-                            inStock = _webHelper.EvaluateSellerLocalStockRegExGetFirstValue(sellerID, LocalStockRegExTypes.InStock, tempWebData3);
+                            // Stock is read from the response starting at this store block, so each
+                            // store gets the first status at or after its own block.
+                            inStock = _webHelper.EvaluateSellerLocalStockRegExGetFirstValue(sellerID, LocalStockRegExTypes.InStock, tempWebData3.Substring(itemMatches.Index));
 
                             if (string.IsNullOrEmpty(inStock))
                             {
@@ -2929,9 +2935,9 @@ namespace WeldeMex.WelleRix
                                 WeldeMex.PriteRel.ErrorManager.ErrorManager.LogError(new LocalStockCrawlerFailedParseException(String.Format("SellerID: {0} - Failed to Parse local stock storeID @ {1}", sellerID, DateTime.Now)));
                             }
 
-                            // As before, the status is read from the whole response, not the
+                            // As before, the status is read from the response starting at the
                             // block.
-                            inStock = _webHelper.EvaluateSellerLocalStockRegExGetFirstValue(sellerID, LocalStockRegExTypes.InStock, tempWebData3);
+                            inStock = _webHelper.EvaluateSellerLocalStockRegExGetFirstValue(sellerID, LocalStockRegExTypes.InStock, tempWebData3.Substring(itemMatches.Index));
 
                             if (string.IsNullOrEmpty(inStock))
                             {
@@ -3011,7 +3017,7 @@ namespace WeldeMex.WelleRix
                         // Stock is the text after the green dot span; an item without that dot
                         // gets an empty status.
                         inStock = Regex.Match(storeMatch2, stock, RegexOptions.IgnoreCase).Groups["match"].Value;
-                        newFormat = String.Format(newFormat, storeName);
+                        newFormat = String.Format(newFormat, Regex.Escape(storeName));
                         storeCity = Regex.Match(webData, newFormat, RegexOptions.IgnoreCase).Groups["city"].Value;
                         storePostalCode = Regex.Match(webData, newFormat, RegexOptions.IgnoreCase).Groups["zip"].Value;
                         storeAddress1 = Regex.Match(webData, newFormat, RegexOptions.IgnoreCase).Groups["address"].Value;

@@ -54,6 +54,10 @@ namespace WelleRix.Tests
                 .Row("SellerPatterns", "SellerID", 5003, "RegExType", "StoreQualityAndMedia", "RegEx", "<q>(?<result>[^<]+)</q>")
                 .Row("SellerPatterns", "SellerID", 5003, "RegExType", "StoreQualityAndMediaPart2", "RegEx", "<m>(?<result>[^<]+)</m>")
                 .Row("SellerPatterns", "SellerID", 5003, "RegExType", "StoreAvailability", "RegEx", "<p class=\"avail\">(?<result>[^<]+)</p>")
+                .Row("SellerPatterns", "SellerID", 2124594, "RegExType", "InStock", "RegEx", "<em>(?<result>[^<]+)</em>")
+                .Row("SellerPatterns", "SellerID", 862411, "RegExType", "InStock", "RegEx", "<em>(?<result>[^<]+)</em>")
+                .Row("SellerPatterns", "SellerID", 3019418, "RegExType", "InStock", "RegEx", "<em>(?<result>[^<]+)</em>")
+                .Row("SellerPatterns", "SellerID", 3924475, "RegExType", "InStock", "RegEx", "<em>(?<result>[^<]+)</em>")
                 .Save();
         }
 
@@ -569,6 +573,94 @@ namespace WelleRix.Tests
 
             Assert.True(result.IsProductDiscontinued);
             Assert.Empty(result.LocalProductInfo);
+        }
+
+        [Fact]
+        public void ShopLocalReadsEveryStoreRowThroughItsInformationPage()
+        {
+            var page = "<table><tr ><td width=\"25%\">North</td><td><a class=\"pop-up button small gray\" href=\"http://www.northerntool.com/stores/north.htm\" target=\"_storeinfo\">Store Info</a><span class=\"in-stock-small\">In Stock</span></td></tr>" +
+                       "<tr ><td width=\"25%\">South</td><td><a class=\"pop-up button small gray\" href=\"http://www.northerntool.com/stores/south.htm\" target=\"_storeinfo\">Store Info</a><span class=\"in-stock-small\">Limited Stock</span></td></tr></table>";
+            using (var shop = new LoopbackProxy((url, body) => url.AbsolutePath.EndsWith("north.htm")
+                       ? "<address><b>Address:</b><br>12 Main St<br>Springfield, IL 62701</address>"
+                       : "<address><b>Address:</b><br>9 Oak Ave<br>Peoria, IL 61602</address>"))
+            {
+                Assert.True(shop.Serves("http://www.northerntool.com/stores/north.htm"));
+
+                var result = ParseShopLocal(page, 30627);
+
+                Assert.Equal(new[] { ("12MAINST_62701", "In Stock"), ("9OAKAVE_61602", "Limited Stock") },
+                    result.LocalProductInfo.Select(s => (s.StoreID, s.StoreStockDescription)));
+            }
+        }
+
+        [Fact]
+        public void ShopLocalFindsStoresNamedWithParenthesesAndKeepsEachName()
+        {
+            var page = "<ul><li class=\"vcard\" data-store='11' data-host='1'><span class=\"org\"><span class=\"x\"></span>Downtown (Main St.)</span> <a class=\"jsDirections right\" data-store='11'>Get Directions</a></li>" +
+                       "<li class=\"vcard\" data-store='12' data-host='1'><span class=\"org\"><span class=\"x\"></span>Mall</span> <a class=\"jsDirections right\" data-store='12'>Get Directions</a></li></ul>" +
+                       "<table><tr><td nowrap=\"nowrap\" axis=\"string\" headers=\"store\">Downtown (Main St.)</td><td><em>In stock</em></td></tr>" +
+                       "<tr class=\"even\"><td nowrap=\"nowrap\" axis=\"string\" headers=\"store\">Mall</td><td><em>Limited stock</em></td></tr></table>";
+
+            var result = ParseShopLocal(page, 2124594);
+
+            Assert.Equal(new[] { ("11", "Downtown (Main St.)", "In stock"), ("12", "Mall", "Limited stock") },
+                result.LocalProductInfo.Select(s => (s.StoreID, s.StoreName, s.StoreStockDescription)));
+        }
+
+        [Fact]
+        public void ShopLocalMatchesAStoreAtAFractionalLocatorDistance()
+        {
+            var page = "~~~BEGIN Store~~~<span class=\"address\">100 Main St, Springfield</span><em>In stock</em>~~~END Store~~~";
+            using (var shop = new LoopbackProxy((url, body) => url.Host == "maps.google.com"
+                       ? "<location><lat>39.78</lat><lng>-89.65</lng></location>"
+                       : "[{\"DIST\":2.5,\"ADDR\":\"100 Main St\",\"KEY\":\"1234\",\"showProductLocations\":true}]"))
+            {
+                Assert.True(shop.Serves("http://www.lowes.com/IntegrationServices/resources/storeLocator/json/v2_0/stores"));
+
+                var result = ParseShopLocal(page, 862411);
+
+                Assert.Equal(new[] { ("1234", "In stock") }, result.LocalProductInfo.Select(s => (s.StoreID, s.StoreStockDescription)));
+            }
+        }
+
+        [Fact]
+        public void ShopLocalSkipsAQuantityBlockWithoutAStoreNumber()
+        {
+            var page = "<div class=\"quantityInStore\"><em>Call the store</em></div>" +
+                       "<div class=\"quantityInStore\"><span class=\"storeInfoBox\" data=\"0042\"></span><em>2 left</em></div>";
+
+            var result = ParseShopLocal(page, 3019418);
+
+            Assert.Equal(new[] { ("42", "2 left") }, result.LocalProductInfo.Select(s => (s.StoreID, s.StoreStockDescription)));
+        }
+
+        [Fact]
+        public void ShopLocalGivesEachRegionStoreItsOwnStatus()
+        {
+            var page = "<option value=\"\">Region</option><option value=\"13\">Metropolitana</option></select><productsku>SKU1<productsku>";
+            using (var shop = new LoopbackProxy((url, body) =>
+                       "<div class=\"columna1\"><span class=\"destacado\">Store North</span></div><div class=\"columna4\"><em>Disponible</em></div>" +
+                       "<div class=\"columna1\"><span class=\"destacado\">Store South</span></div><div class=\"columna4\"><em>Agotado</em></div>"))
+            {
+                Assert.True(shop.Serves("http://www.falabella.com/falabella-cl/browse/includes/defaultShippingMethod.jsp"));
+
+                var result = ParseShopLocal(page, 3924475);
+
+                Assert.Equal(new[] { ("STORENORTH", "Disponible"), ("STORESOUTH", "Agotado") },
+                    result.LocalProductInfo.Select(s => (s.StoreID, s.StoreStockDescription)));
+            }
+        }
+
+        [Fact]
+        public void ShopLocalFindsTheAddressOfAStoreNamedWithParentheses()
+        {
+            var page = "<ul><li><span>Paris (Rivoli)</span><span class=\"pdispo\"><span class=\"rond-vert\"></span>En stock</span></li></ul>" +
+                       "<script>var stores = [{\"Libelle\":\"Paris (Rivoli)\",\"Adresse\":\"10 RUE DE RIVOLI\",\"CodePostal\":\"75004\",\"Ville\":\"PARIS\"}];</script>";
+
+            var result = ParseShopLocal(page, 4119971);
+
+            var store = Assert.Single(result.LocalProductInfo);
+            Assert.Equal(("10RueDeRivoli75004", "PARIS", "En stock"), (store.StoreID, store.StoreCity, store.StoreStockDescription));
         }
 
         [Fact]
