@@ -589,8 +589,10 @@ namespace WeldeMex.WelleRix {
                             // inside the amount prevents a match.
                             var shippingInfo = Regex.Match(offer, @"shippingPrice"":""(\$)?(?<result>[\w\.]+)\s*shipping""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
                             // TryParse writes 0 to shippingCharge when the text is missing or not
-                            // a number, so the -1 set above does not survive this line.
-                            decimal.TryParse(Regex.Match(offer, @"shippingPrice"":""(\$)?(?<result>[\w\.]+)\s*shipping""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out shippingCharge);
+                            // a number, so -1 is restored in that case.
+                            if (!decimal.TryParse(Regex.Match(offer, @"shippingPrice"":""(\$)?(?<result>[\w\.]+)\s*shipping""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out shippingCharge)) {
+                                shippingCharge = decimal.MinusOne;
+                            }
 
                             shippingCharge = shippingInfo.ToLower().Contains("free") ? decimal.Zero : shippingCharge; // Process free shipping as zero shipping
 
