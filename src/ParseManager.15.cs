@@ -213,9 +213,9 @@ namespace WeldeMex.WelleRix
                                 // fragment, so the parse reads the matching variant.
                                 if (product.Manufacturer.ManufacturerID == 40301 && Regex.IsMatch(webSourceCode, "<select name=\"Finish\" id=\"msku-sel-1\"")) // needed for Yamaha PA106 DG series and other products with alternate msku data
                                 {
-                                    if (product.ProductAttribute != null && product.ProductAttribute.Length != 0)
+                                    if (product.ProductAttribute != null && product.ProductAttribute.Any(s => s.ProductAttributeTypeName.Equals("Finish")))
                                     {
-                                        productURL += string.Format("#option={0}", product.ProductAttribute.SingleOrDefault(s => s.ProductAttributeTypeName.Equals("Finish")).ProductAttributeName);
+                                        productURL += string.Format("#option={0}", product.ProductAttribute.First(s => s.ProductAttributeTypeName.Equals("Finish")).ProductAttributeName);
                                         webSourceCode = WebAccess.GetWebData(productURL, string.Empty, intWebUserId, ref requestURL, "GET");
                                     }
                                 }
@@ -354,7 +354,7 @@ namespace WeldeMex.WelleRix
                                 // "Pioneer Electronics" can match on "Pioneer".
                                 if (productMPN != string.Empty && !string.IsNullOrWhiteSpace(productBrand) && (productTitle.ToLower().Contains(productMPN.ToLower()) || productTitle.ToLower().Contains(normalizedProductMPN.ToLower())))
                                 {
-                                    if (Regex.IsMatch(productTitle, productBrand, RegexOptions.IgnoreCase))
+                                    if (Regex.IsMatch(productTitle, Regex.Escape(productBrand), RegexOptions.IgnoreCase))
                                     {
                                         iPriorityCount += 10;
                                     }
@@ -386,7 +386,7 @@ namespace WeldeMex.WelleRix
                                 if (isStrictStringCompare == true)
                                 {
                                     string decodedTitle = HttpUtility.HtmlDecode(productTitle);
-                                    if (!HttpUtility.HtmlDecode(product.ShortDescription).Split(' ').ToList().All(word => Regex.IsMatch(decodedTitle, word, RegexOptions.IgnoreCase)))
+                                    if (!HttpUtility.HtmlDecode(product.ShortDescription).Split(' ').ToList().All(word => Regex.IsMatch(decodedTitle, Regex.Escape(word), RegexOptions.IgnoreCase)))
                                     {
                                         iPriorityCount -= 20;
                                     }

@@ -27,7 +27,7 @@ namespace WelleRix.Tests
     /// </summary>
     public class StandInDataFixture
     {
-        public const int SearsId = 9901, EbayId = 101096, ProductId = 555;
+        public const int SearsId = 9901, EbayId = 101096, ProductId = 555, StrictProductId = 556, FinishProductId = 557;
 
         public StandInDataFixture()
         {
@@ -37,8 +37,12 @@ namespace WelleRix.Tests
             AddTable(ds, "Sellers", new[] { "SellerID", "Marketplace", "UniqueID", "SellerName", "Country" },
                 new object[] { 7001, "eBay", "goodshop", "goodshop", "US" });
             AddTable(ds, "Products", new[] { "ProductID", "ShortDescription", "ManufacturerPartNumber", "ManufacturerID", "ManufacturerName", "Barcode", "Brand", "AverageSellerBasePrice" },
-                new object[] { ProductId, "Acme Drill X100", "X100", 42, "Acme", "", "Acme", "0" });
-            AddTable(ds, "ProductCategories", new[] { "ProductID", "CategoryName" }, new object[] { ProductId, "Power Tools" });
+                new object[] { ProductId, "Acme Drill X100", "X100", 42, "Acme", "", "Acme", "0" },
+                new object[] { StrictProductId, "Acme Drill X100 (Tool Only)", "X100", 1632, "Acme", "", "Acme", "0" },
+                new object[] { FinishProductId, "Acme Drill X100", "X100", 40301, "Acme", "", "Acme", "0" });
+            AddTable(ds, "ProductCategories", new[] { "ProductID", "CategoryName" }, new object[] { ProductId, "Power Tools" },
+                new object[] { StrictProductId, "Power Tools" }, new object[] { FinishProductId, "Power Tools" });
+            AddTable(ds, "ProductAttributes", new[] { "ProductID", "ProductAttributeTypeName", "ProductAttributeName" }, new object[] { FinishProductId, "Colour", "Red" });
             ds.WriteXml(ConfigurationManager.AppSettings["standInDataFile"]);
         }
 
@@ -297,6 +301,22 @@ namespace WelleRix.Tests
 
             Assert.DoesNotContain(misc, entry => entry.Contains("7002"));
             Assert.Contains("AMPRICE:7001^61.50", misc);
+        }
+
+        [Theory]
+        [InlineData(StandInDataFixture.StrictProductId, "")]
+        [InlineData(StandInDataFixture.FinishProductId, "<select name=\"Finish\" id=\"msku-sel-1\"><option>Black</option></select>")]
+        public void ListingIsMatchedForAStrictDescriptionInParenthesesOrAProductWithoutFinish(int productId, string selector)
+        {
+            var pages = new Dictionary<string, string> { ["/itm/7"] = Listing("Acme Drill X100 (Tool Only)", "X100", "59.99", "goodshop").Replace("mainTitle><span", "mainTitle> <span") + selector };
+            using (var server = new LoopbackPages(pages))
+            {
+                var manager = new ParseManager();
+                manager.ParseEbayMarketplaceRetailers(Feed(server.Root, "/itm/7"), out var error, new ConcurrentDictionary<string, MarketPlaceSeller>(), productId, EbayRetailer(), false, "tests", "127.0.0.1", new List<AutoMatchRegularExpression>());
+
+                Assert.Equal(string.Empty, error);
+                Assert.Contains("AMPRICE:7001^59.99", manager.GetParsedContent._ParsedContentData.MiscData ?? new string[0]);
+            }
         }
 
         [Theory]
