@@ -174,9 +174,11 @@ namespace WeldeMex.WelleRix
                     walmartSellerName = "Walmart.com";
                     walmartMPSellerPreferred = sellerId.ToString();
 
-                    // TryParse always overwrites price. A span like $24.97 gives 24.97, and a
-                    // missing span gives 0, which also replaces the -1 set in the null case.
-                    decimal.TryParse(Regex.Match(webData, "<span itemprop=\"price\">\\$(?<result>.+?)</span>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out price);
+                    // TryParse overwrites price only when the span exists. A span like $24.97 gives
+                    // 24.97, and a missing span keeps price, so the -1 set in the null case stays.
+                    var priceSpanMatch = Regex.Match(webData, "<span itemprop=\"price\">\\$(?<result>.+?)</span>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                    if (priceSpanMatch.Success)
+                        decimal.TryParse(priceSpanMatch.Groups["result"].Value, out price);
 
                     // The three status checks run in order, and each fires only while stockStatus
                     // is still empty. The first match therefore wins, and "Not available direct"
@@ -256,9 +258,9 @@ namespace WeldeMex.WelleRix
                         if (price.Equals(0))
                         {
                             // The optional (\$)? drops a leading dollar sign, so $129.99 gives
-                            // 129.99. Only digits and dots are captured, so a value with a
-                            // thousands comma does not match and price stays 0.
-                            var parsedMpPrice = Regex.Match(parsedContent, "mpPrice\":\"(\\$)?(?<result>[\\d\\.]+)\"",
+                            // 129.99. Digits, dots and commas are captured, so $1,299.99 gives
+                            // 1299.99 under a culture that uses the comma as group separator.
+                            var parsedMpPrice = Regex.Match(parsedContent, "mpPrice\":\"(\\$)?(?<result>[\\d\\.,]+)\"",
                                     RegexOptions.IgnoreCase | RegexOptions.Singleline)
                                 .Groups["result"].Value;
                             parsedMpPrice = string.IsNullOrEmpty(parsedMpPrice) ? "0" : parsedMpPrice;
@@ -596,12 +598,12 @@ namespace WeldeMex.WelleRix
                             Regex.Match(parsedContent, "\"mpPrice\":\\s*\"\\$(?<result>[^\"]+)\"",
                                 RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                             out priceExclShipping);
-                        // Expects text like "+ $25 Shipping". Only whole digits are captured, so
-                        // "+ $25.50 Shipping" yields 25, and a free or missing value leaves
+                        // Expects text like "+ $25 Shipping". Dollars and cents are captured, so
+                        // "+ $25.50 Shipping" yields 25.50, and a free or missing value leaves
                         // shipping at 0.
                         decimal.TryParse(
                             Regex.Match(parsedContent,
-                                "\"mpShippingPrice\":\\s*\"\\+\\s*(\\$)?(?<result>\\d+)\\s*.*?Shipping\"",
+                                "\"mpShippingPrice\":\\s*\"\\+\\s*(\\$)?(?<result>\\d+(\\.\\d+)?)\\s*.*?Shipping\"",
                                 RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out shipping);
                         // Status is "in stock" when mpStock ends with "in stock" after other text,
                         // such as "3 in stock"; anything else, including a missing key, becomes

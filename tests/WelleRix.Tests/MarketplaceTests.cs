@@ -419,6 +419,28 @@ namespace WelleRix.Tests
         }
 
         [Theory]
+        [InlineData("Houzz", "{\"ps-mp1\":\"{\"mpSeller\":\"Acme\",\"mpPrice\":\"$1,299.99\",\"mpStock\":\"In_Stock\"}\"}", "AMPRICE:Acme|Acme^1299.99")]
+        [InlineData("Reverb", "{\"ps-mp1\": {\"mpSellerName\": \"Acme\", \"mpPrice\": \"$24.50\", \"mpShippingPrice\": \"+ $25.50 Shipping\", \"mpStock\": \"3 in stock\"}}", "Acme|Acme^25.50")]
+        public void AmountWithAThousandsCommaOrCentsIsReadWhole(string parser, string page, string expected)
+        {
+            var manager = new ParseManager();
+            string error;
+
+            if (parser == "Houzz")
+            {
+                manager.ParseHouzzMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId);
+            }
+            else
+            {
+                manager.ParseReverbMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId);
+            }
+
+            var content = manager.GetParsedContent._ParsedContentData;
+            Assert.Equal(string.Empty, error);
+            Assert.Contains(expected, content.MiscData.Concat(content.ShippingCosts ?? new string[0]));
+        }
+
+        [Theory]
         [InlineData("KMart", "[{\"id\":\"o1\",\"rank\":1,\"sellerId\":\"S77\",\"sellerName\":\"Acme\",\"totalPrice\":34.99,\"availability\":1,\"catalog\":{}}]", "S77", "8801^34.99")]
         [InlineData("PriceGrabber", "<ul><li itemprop=\"offers\" itemscope=\"\" itemtype=\"http://schema.org/Offer\"><img alt=\"Gizmo Store\" /><span itemprop=\"price\">34.99</span> free shipping</li></ul>", "PG-Gizmo Store", "8801^34.99")]
         public void LookedUpSellerIdKeysTheOffer(string parser, string page, string cacheKey, string expectedPrice)
