@@ -1111,9 +1111,8 @@ namespace WeldeMex.WelleRix
                                     review1.ReviewerName = reviewerName;
                                     review1.ReviewDate = ConvertTextToDate(reviewDate);
                                     review1.UsersFoundReviewHelpfulCount = userCount1;
-                                    // The update path in this case does not assign ProductId, and
-                                    // the object initializer below does not set it either.
                                     review1.UsersFoundReviewHelpfulSampleCount = userCount2;
+                                    review1.ProductId = reviewParsedData.ProductId;
                                 }
                             }
                         }
@@ -1135,7 +1134,8 @@ namespace WeldeMex.WelleRix
                                     UsersFoundReviewHelpfulSampleCount = userCount2,
                                     SellerId = seller.RetailerID,
                                     ProductReviewType = ProductReviewTypes.External,
-                                    ReviewDetailLink = string.Format("{0}#{1}", url, uniqueId)
+                                    ReviewDetailLink = string.Format("{0}#{1}", url, uniqueId),
+                                    ProductId = reviewParsedData.ProductId
                                 };
 
                             // The detail link built here is the url, '#' and the hyphen-free id.
@@ -1740,12 +1740,9 @@ namespace WeldeMex.WelleRix
                                 // Convert.ToInt16 throws on empty text and on values above 32767.
                                 // Either case ends in the catch and stores -1.
                                 int rateValue = Convert.ToInt16(didMatch.Groups["result1"].Value);
-                                // Integer division by 10 drops the remainder, so 45 becomes 4 and
-                                // 50 becomes 5. A half star is therefore lost.
-                                rateValue = rateValue / 10;
-                                // The integer goes through its string form back to decimal. That
-                                // yields the same whole number as the integer division.
-                                rating = decimal.Parse(rateValue.ToString());
+                                // Decimal division by 10 keeps the remainder, so 45 becomes 4.5 and
+                                // 50 becomes 5.
+                                rating = (decimal)rateValue / 10;
                             }
                             catch
                             {

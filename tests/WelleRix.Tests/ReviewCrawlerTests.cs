@@ -248,6 +248,21 @@ namespace WelleRix.Tests
             Assert.All(reviews, r => Assert.Equal(Url + "#reviewsArea", r.ReviewDetailLink));
             Assert.All(reviews, r => Assert.Equal(-1, r.UsersFoundReviewHelpfulCount));
         }
+        [Theory]
+        [InlineData(978057, "<div class=\"review\" itemprop=\"review\" itemscope itemtype=\"http://schema.org/Review\"><meta itemprop=\"ratingValue\" content = \"4\">\t<div class=\"reviewer_title\" itemprop=\"description\"><h3>Solid</h3></div>"
+            + "<span itemprop=\"author\">Bob</span><span class=\"reviewer_date_date\">March 5, 2012</span><div class=\"reviewer_review\">Works well</div>"
+            + "<span class=\"r1_reviewHelpful r1_button\" id=\"a1-b2-1-yes\">yes</span> <div class=\"r1_helpful\">3 of 5 people found the following review helpful:</div><div style=\"tc_clear\"></div>", "a1b2", 4)]
+        [InlineData(2050690, "<div class=\"descricao-consumidor\"><a id=\"lnkAjudou\" class=\"btn-sim\" title=\"sim\" href=\"javascript:doPostRelevance(501,1)\">sim</a><div class=\"rating-opiniao avaliacao45\" />"
+            + "<div class=\"line fk-font-big bmargin5\"><strong>Muito bom</strong></div><div class=\"opt-texto\"><p>Gostei</p></div><div><strong>Opinião de Ana</strong> (Recife)</div>"
+            + "<a id=\"lnkNaoAjudou\" title=\"não\">não</a></div></div>", "501", 4.5)]
+        public void InlineCaseReviewIsTiedToTheProductWithItsWholeRating(int retailerId, string page, string id, double rating)
+        {
+            var review = Assert.Single(Parse(retailerId, page));
+
+            Assert.Equal(id, review.UniqueReviewId);
+            Assert.Equal((decimal)rating, review.ReviewRatingPoints);
+        }
+
         [Fact]
         public void PowerReviewsReadServiceReadsTheReviewsInsideResults()
         {
