@@ -360,8 +360,8 @@ namespace WeldeMex.WelleRix
 								}
 								// A block whose name is another seller but whose first ID is the
 								// fixed one is rescanned: distinct "seller=" / "merchantID=" links
-								// are tried in order, and the loop stops at the first ID that
-								// differs. If none differs, merchantID keeps the last link's
+								// are tried in order, and the loop stops at the first non-empty ID
+								// that differs. If none differs, merchantID keeps the last link's
 								// capture.
 								if (!Regex.IsMatch(sellerName, "Amazon.com", RegexOptions.IgnoreCase) && merchantID.Equals("ATVPDKIKX0DER"))
 								{
@@ -369,7 +369,7 @@ namespace WeldeMex.WelleRix
 										select m.Value).Distinct().ToList())
 									{
 										merchantID = Regex.Match(sellerLink, "(seller|merchantID)=(?<match>[0-9a-z]{6,22})(&|\")", RegexOptions.IgnoreCase).Groups["match"].Value.ToString().Trim();
-										if (!merchantID.Equals("ATVPDKIKX0DER") && !merchantID.Equals("ATVPDKIKX0DER"))
+										if (!string.IsNullOrEmpty(merchantID) && !merchantID.Equals("ATVPDKIKX0DER") && !merchantID.Equals("ATVPDKIKX0DER"))
 										{
 											break;
 										}
@@ -625,13 +625,13 @@ namespace WeldeMex.WelleRix
 							{
 								// A free-shipping note with a threshold gives 0 only when the
 								// offer price reaches it. For "on orders over $25.00", a price of
-								// 30 gives 0 and 20 gives -1. A threshold without a decimal point
-								// is not captured and becomes 0, so any price of 0 or more
-								// qualifies.
+								// 30 gives 0 and 20 gives -1. A threshold may be written with or
+								// without cents; one that is not captured becomes 0, so any price
+								// of 0 or more qualifies.
 								string freeShippingNote = Regex.Match(value, "<span class=('|\")a-color-secondary('|\")>\\s*&\\s*<b>FREE Shipping</b>\\s*(?<match>[^<]+)<a", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["match"].Value;
 								if (freeShippingNote.ToLower().Contains("on orders over"))
 								{
-									string thresholdText = Regex.Match(freeShippingNote, "on orders over \\$(?<match>\\d+\\.\\d*)").Groups["match"].Value;
+									string thresholdText = Regex.Match(freeShippingNote, "on orders over \\$(?<match>\\d+(\\.\\d*)?)").Groups["match"].Value;
 									decimal freeShippingThreshold = ((!string.IsNullOrEmpty(thresholdText)) ? decimal.Parse(thresholdText) : 0m);
 									oPrice = ((!(gcPrice >= freeShippingThreshold)) ? (-1M) : 0M);
 								}

@@ -118,6 +118,19 @@ namespace WelleRix.Tests
         }
 
         [Fact]
+        public void UsFreeShippingAboveAWholeDollarThresholdIsNotGivenToACheaperOffer()
+        {
+            var card = UsOfferCard("A1B2C3D4E5", "Shop One", "19.99").Replace("<span class=\"olpShippingPrice\">$4.49</span>",
+                "<span class=\"a-color-secondary\">& <b>FREE Shipping</b> on orders over $25 <a href=\"/gp/help\">Details</a></span>");
+            var page = "<html>~morebuyingchoices~" + card + "~endmorebuyingchoices~</html>";
+            var manager = new ParseManager();
+
+            manager.ParseAmazonMarketplaceRetailers(ref page, out _, Cache("A1B2C3D4E5", 777), 11, out _);
+
+            Assert.Equal(new[] { "777^-1" }, manager.GetParsedContent._ParsedContentData.ShippingCosts);
+        }
+
+        [Fact]
         public void UsOutOfStockPageRecordsOnlyTheMarketplaceItself()
         {
             var page = "<SELVERIA AVAIL>isCurrentlyUnavailable</SELVERIA AVAIL>~morebuyingchoices~" + UsOfferCard("A1B2C3D4E5", "Shop One", "24.99") + "~endmorebuyingchoices~";
