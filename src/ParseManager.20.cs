@@ -506,6 +506,7 @@ namespace WeldeMex.WelleRix
                         }
                     }
 
+                    pdr.VerifiedParsedContentList = null;
                     if (fieldParse)
                     {
                         // The chained assignment marks the record valid and notes that the
@@ -681,9 +682,10 @@ namespace WeldeMex.WelleRix
                                         break;
                                     case ParseDefinitionFieldTypes.OFFERISPRODUCTSPECIFIC:
                                         // After lower-casing, yes and no are mapped to true and
-                                        // false, so "Yes" parses as true; any text other than
-                                        // those four words makes bool.Parse throw.
-                                        offer.IsProductSpecific = bool.Parse(pdr.VerifiedParsedContent.ToLower().Replace("yes", "true").Replace("no", "false"));
+                                        // false, so "Yes" parses as true; empty text keeps the
+                                        // default, and any other text makes bool.Parse throw.
+                                        if (!string.IsNullOrEmpty(pdr.VerifiedParsedContent))
+                                            offer.IsProductSpecific = bool.Parse(pdr.VerifiedParsedContent.ToLower().Replace("yes", "true").Replace("no", "false"));
                                         break;
                                     case ParseDefinitionFieldTypes.OFFERDETAILLINK:
                                         offer.LinkToOfferDetails = pdr.VerifiedParsedContent;

@@ -113,6 +113,35 @@ namespace WelleRix.Tests
         }
 
         [Fact]
+        public void OffersOfAnEarlierPageAreNotAddedAgain()
+        {
+            var definition = Definition("offers",
+                new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.PRICE, FieldEnrollment = FieldEnrollmentTypes.Required, RegularExpression = "\\$(?<result>[\\d.]+)" },
+                new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.OFFERTITLE, FieldEnrollment = FieldEnrollmentTypes.Optional, RegularExpression = "!REv2<li class=\"offer\">(?<result>[^<]+)</li>" });
+            new ParseManager().Parse("<span>$19.99</span><ul><li class=\"offer\">10% off</li><li class=\"offer\">Free gift</li></ul>", definition);
+            var manager = new ParseManager();
+
+            manager.Parse("<span>$24.99</span>", definition);
+
+            Assert.Empty(manager.GetParsedContent.Offers);
+            Assert.Equal(new[] { "24.99" }, manager.GetParsedContent._ParsedContentData.Prices);
+        }
+
+        [Fact]
+        public void OptionalProductSpecificRecordThatFindsNothingKeepsTheOffer()
+        {
+            var manager = new ParseManager();
+
+            manager.Parse("<span>$19.99</span><p class=\"offer\">10% off</p>", Definition("offer",
+                new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.PRICE, FieldEnrollment = FieldEnrollmentTypes.Required, RegularExpression = "\\$(?<result>[\\d.]+)" },
+                new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.OFFERTITLE, FieldEnrollment = FieldEnrollmentTypes.Optional, RegularExpression = "<p class=\"offer\">(?<result>[^<]+)</p>" },
+                new ParseDefinitionRecord { ParseDefinitionField = ParseDefinitionFieldTypes.OFFERISPRODUCTSPECIFIC, FieldEnrollment = FieldEnrollmentTypes.Optional, RegularExpression = "Product specific: (?<result>\\w+)" }));
+
+            var offer = Assert.Single(manager.GetParsedContent.Offers);
+            Assert.Equal(("10% off", true), (offer.Title, offer.IsProductSpecific));
+        }
+
+        [Fact]
         public void AttemptRegexesReturnsFirstNonBlankResultWithoutTags()
         {
             var manager = new ParseManager();
