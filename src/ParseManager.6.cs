@@ -95,9 +95,10 @@ namespace WeldeMex.WelleRix
                     ShipFromLocation = string.Empty;
                     AmazonMarketPlaceSellerName = string.Empty;
 
-                    // Commas in the text after "EUR " become dots before parsing; with no match
+                    // Dots in the text after "EUR " are dropped as thousands separators and commas
+                    // become dots before an invariant-culture parse; with no match
                     // the group is empty, TryParse fails and the price becomes -1.
-                    if(!Decimal.TryParse(Regex.Match(webData, "<span id=\"priceblock_ourprice\" class=\"a-size-large a-color-price\">EUR (?<m>[^<]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["m"].Value.Replace(",", "."), out Amazonprice))
+                    if(!Decimal.TryParse(Regex.Match(webData, "<span id=\"priceblock_ourprice\" class=\"a-size-large a-color-price\">EUR (?<m>[^<]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["m"].Value.Replace(".", "").Replace(",", "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out Amazonprice))
                     {
                         Amazonprice = -1M;
                     }

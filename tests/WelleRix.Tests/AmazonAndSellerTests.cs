@@ -176,6 +176,21 @@ namespace WelleRix.Tests
         }
 
         [Fact]
+        public void DePantryPriceWithAThousandsSeparatorIsRead()
+        {
+            var page = "<span id=\"pantryBadge\" class=\"pantryBadge inlineBlock-display\"><img alt=\"Amazon Pantry\" src=\"/pantry.png\" class=\"pantryBadge\" id=\"pantry-badge\"></span>" +
+                       "<span id=\"pantryPrimeMsgBB\" class=\"a-text-bold\">Dieser Artikel ist exklusiv für Prime-Mitglieder.</span>" +
+                       "<div id=\"merchant-info\">Verkauf und Versand durch Amazon.</div>" +
+                       "<span id=\"priceblock_ourprice\" class=\"a-size-large a-color-price\">EUR 1.299,00</span>";
+            var manager = new ParseManager();
+
+            manager.ParseAmazonDEMarketplaceRetailers(page, out var error, Cache(), 22);
+
+            Assert.Equal("", error);
+            Assert.Equal(new[] { "AMPRICE:415978^1299.00" }, manager.GetParsedContent.Misc.Where(m => m.StartsWith("AMPRICE:")));
+        }
+
+        [Fact]
         public void InOfferSoldByTheMarketplaceUnderABoldLinkAndEndingAtTheSignInIsRecorded()
         {
             var page = "x~morebuyingchoices~<div id=\"olpOfferList\" class=\"a-section a-spacing-double-large\"><h1>Other Sellers on Amazon</h1>" +
