@@ -759,11 +759,11 @@ namespace WeldeMex.WelleRix
                             }
 
                             // Newlines are removed, then every run of two or more whitespace
-                            // characters is deleted outright rather than replaced by a space.
+                            // characters is collapsed to a single space.
                             // Example: "In stock.\n   Ships soon" becomes "In stock.   Ships soon"
-                            // and then "In stock.Ships soon".
+                            // and then "In stock. Ships soon".
                             availability = Regex.Replace(availability, "\n", string.Empty).Trim();
-                            availability = Regex.Replace(availability, @"\s{2,}", string.Empty);
+                            availability = Regex.Replace(availability, @"\s{2,}", " ");
 
 
                             // HTML comments are removed first, then tags. Entities are decoded

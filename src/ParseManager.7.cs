@@ -451,11 +451,11 @@ namespace WeldeMex.WelleRix
 						available = "Temporairement en rupture de stock.";
 					}
 					// Newlines are removed first. Then every run of two or more whitespace
-					// characters is deleted outright rather than replaced, so "En  stock" becomes
-					// "Enstock". Comments, then tags, are stripped before HTML entities are
+					// characters is collapsed to a single space, so "En  stock" becomes
+					// "En stock". Comments, then tags, are stripped before HTML entities are
 					// decoded.
 					available = Regex.Replace(available, "\n", string.Empty).Trim();
-					available = Regex.Replace(available, "\\s{2,}", string.Empty);
+					available = Regex.Replace(available, "\\s{2,}", " ");
 					available = CleanRemoveHtmlComments(available);
 					available = CleanRemoveHtmlTags(available);
 					available = HttpUtility.HtmlDecode(available);

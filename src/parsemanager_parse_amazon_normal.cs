@@ -868,9 +868,9 @@ namespace WeldeMex.WelleRix
 
                             // stock availability normalization to multilanguage matching
                             sTempStockAvailability = Regex.Replace(sTempStockAvailability, "\n", string.Empty).Trim();
-                            // Runs of two or more whitespace characters are removed outright here,
-                            // unlike the condition, where they become a single space.
-                            sTempStockAvailability = Regex.Replace(sTempStockAvailability, "\\s{2,}", string.Empty);
+                            // Runs of two or more whitespace characters become a single space here,
+                            // as in the condition.
+                            sTempStockAvailability = Regex.Replace(sTempStockAvailability, "\\s{2,}", " ");
                             // HTML comments are stripped before tags, then entities are decoded,
                             // so "&amp;" in the availability text becomes "&".
                             sTempStockAvailability = CleanRemoveHtmlComments(sTempStockAvailability);
