@@ -123,9 +123,12 @@ namespace WeldeMex.WelleRix
                 shippingCost = decimal.MinusOne;  //default value
                 productCondition = string.Empty;
 
+                bool primeOnlySoldByAmazon = Regex.IsMatch(webData, "<span id=\"pantryPrimeMsgBB\" class=\"a-text-bold\">\\s*Este producto es exclusivo para miembros Prime\\.\\s*</span>", RegexOptions.IgnoreCase) &&
+                    Regex.IsMatch(webData, "<div id=\"merchant-info\" class=\"[^\"]+\">\\s*Vendido y enviado por Amazon\\.\\s*</div>", RegexOptions.IgnoreCase);
+
                 // No marked blocks means the page shows one buy box and no offer list, so seller,
                 // shipping, condition, price and stock are all read from the whole page.
-                if (matches1.Count == 0)
+                if (matches1.Count == 0 && !primeOnlySoldByAmazon)
                 {
                     //attempt to parse for single seller results
                     parsedseller = Regex.Match(webData, "<div class=\"tabular-buybox-text a-spacing-none\">.+?<span class=\"[^\"]+\">(?<result>.+?)</span>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim();
@@ -232,11 +235,10 @@ namespace WeldeMex.WelleRix
 
                 }
 
-                // This is not an else of the branch above. When no blocks exist and the page shows
-                // both the members-only message and the sold-and-shipped notice, this branch runs
-                // as well and adds its own set of entries for seller 1396508.
-                if (Regex.IsMatch(webData, "<span id=\"pantryPrimeMsgBB\" class=\"a-text-bold\">\\s*Este producto es exclusivo para miembros Prime\\.\\s*</span>", RegexOptions.IgnoreCase) &&
-                    Regex.IsMatch(webData, "<div id=\"merchant-info\" class=\"[^\"]+\">\\s*Vendido y enviado por Amazon\\.\\s*</div>", RegexOptions.IgnoreCase) && parsedOutResultSet.Count < 1)
+                // When no blocks exist and the page shows both the members-only message and the
+                // sold-and-shipped notice, this branch runs in place of the branch above and adds
+                // the entries for seller 1396508.
+                if (primeOnlySoldByAmazon && parsedOutResultSet.Count < 1)
                 {
                     sellerID = 1396508;
                     // The condition is fixed to NEW here and is not read from the page.

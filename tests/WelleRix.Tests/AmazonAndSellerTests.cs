@@ -191,6 +191,21 @@ namespace WelleRix.Tests
         }
 
         [Fact]
+        public void EsPrimeOnlyPageSoldByTheMarketplaceIsRecordedOnce()
+        {
+            var page = "<span id=\"pantryPrimeMsgBB\" class=\"a-text-bold\">Este producto es exclusivo para miembros Prime.</span>" +
+                       "<div id=\"merchant-info\" class=\"a-section a-spacing-mini\">Vendido y enviado por Amazon.</div>" +
+                       "<span id=\"priceblock_ourprice\" class=\"a-size-large a-color-price\">EUR 74,35</span>" +
+                       "<div id=\"availability\" class=\"a-section\"><span class=\"a-size-medium a-color-success\">En stock.</span></div>";
+            var manager = new ParseManager();
+
+            manager.ParseAmazonESMarketplaceRetailers(page, out var error, Cache(), 23);
+
+            Assert.Equal("", error);
+            Assert.Equal(new[] { "AMPRICE:1396508^74.35", "AMSTOCK:1396508^En stock.", "PRODUCTCONDITION:1396508^NEW", "AMPSELLERID:1396508" }, manager.GetParsedContent.Misc);
+        }
+
+        [Fact]
         public void InOfferSoldByTheMarketplaceUnderABoldLinkAndEndingAtTheSignInIsRecorded()
         {
             var page = "x~morebuyingchoices~<div id=\"olpOfferList\" class=\"a-section a-spacing-double-large\"><h1>Other Sellers on Amazon</h1>" +
