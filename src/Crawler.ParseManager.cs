@@ -374,11 +374,11 @@ public partial class ParseManager
                 basketRedirectAdd = @"http://www.amazon.co.jp/gp/legacy-handle-buy-box.html";
 
                 // The hidden input names for the offering and the item are captured whole and sent
-                // back with value 1. store-name keeps whatever follows value= up to the closing
-                // bracket.
+                // back with value 1. store-name takes its value with or without quotes, URL
+                // encoded.
                 offeringIdPart = Regex.Match(itemData, @"<input type=""hidden"" name=""(?<result>offering-id.+?)"" value=""1"".*?>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
                 metricAsinPart = Regex.Match(itemData, @"<input type=""hidden"" name=""(?<result>metric-asin.+?)"" value=""1"".*?>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
-                storeNamePart = Regex.Match(itemData, @"<input type=""hidden"" name=""store-name"" value=(?<result>.+?)>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
+                storeNamePart = HttpUtility.UrlEncode(Regex.Match(itemData, @"<input type=""hidden"" name=""store-name"" value=""?(?<result>[^"">]*)", RegexOptions.IgnoreCase).Groups["result"].Value.ToString());
 
                 // The body is built as coliid=&colid=&, then each captured field name followed by
                 // =1&, then store-name= with the captured value, and finally the fixed submit

@@ -456,12 +456,14 @@ namespace WeldeMex.WelleRix
                                 //Still need to find the price using basket data
                                 webURLState = "https://www.amazon.sa/gp/legacy-handle-buy-box.html";
                                 //Need to use offering ID
+                                var offeringValue = "1";
                                 offeringID = Regex.Match(buyboxItem, "<input type=\"hidden\" name=\"(?<result>offering-id.+?)\" value=\"1\".*?>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
-                                // Fallback for the older single-quoted hidden input. Whichever
-                                // value is found is used below as a form field name set to 1.
+                                // Fallback for the older single-quoted hidden input, whose value is
+                                // posted below under the offeringID.1 name.
                                 if (string.IsNullOrEmpty(offeringID))
                                 {
-                                    offeringID = Regex.Match(buyboxItem, @"<input type='hidden' name='offeringID.1' value='(?<result>.+?)'>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.ToString();
+                                    offeringID = "offeringID.1";
+                                    offeringValue = Regex.Match(buyboxItem, @"<input type='hidden' name='offeringID.1' value='(?<result>.+?)'>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.ToString();
                                 }
 
 
@@ -475,15 +477,15 @@ namespace WeldeMex.WelleRix
                                     asin = Regex.Match(buyboxItem, "<input type='hidden' name='(?<result>metric-asin.+?)' value='1'>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
                                 }
 
-                                storeName = Regex.Match(buyboxItem, "<input type=\"hidden\" name=\"store-name\" value=(?<result>.+?)>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
+                                storeName = HttpUtility.UrlEncode(Regex.Match(buyboxItem, "<input type=\"hidden\" name=\"store-name\" value=\"?(?<result>[^\">]*)", RegexOptions.IgnoreCase).Groups["result"].Value.ToString());
                                 // Builds a form body such as
                                 // "coliid=&colid=&offering-id.X=1&metric-asin.Y=1&store-name=S&submit.add-to-cart.x=16&submit.add-to-cart.y=5".
                                 // The fixed x and y values stand in for a click on the add-to-cart
-                                // image button. No value is URL-encoded here.
+                                // image button. Only the store name is URL-encoded here.
                                 sbPostingData.Append("coliid=&");
                                 sbPostingData.Append("colid=&");
                                 sbPostingData.Append(offeringID);
-                                sbPostingData.Append("=1&");
+                                sbPostingData.Append("=" + offeringValue + "&");
                                 sbPostingData.Append(asin);
                                 sbPostingData.Append("=1&");
                                 sbPostingData.Append("store-name=");

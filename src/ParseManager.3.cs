@@ -443,12 +443,14 @@ namespace WeldeMex.WelleRix
                                     localUrl = "http://www.amazon.co.uk/gp/legacy-handle-buy-box.html";
                                     // What is captured is the input's name, such as offering-id
                                     // followed by its suffix, because that name is later sent as a
-                                    // field set to 1. The fallback instead takes the value of a
-                                    // single-quoted offeringID.1 input.
+                                    // field set to 1. The fallback instead sends offeringID.1 with
+                                    // the value of the single-quoted input.
+                                    string localOfferValue = "1";
                                     localOfferID = Regex.Match(result, @"<input type=""hidden"" name=""(?<result>offering-id.+?)"" value=""1"".*?>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
                                     if (string.IsNullOrEmpty(localOfferID))
                                     {
-                                        localOfferID = Regex.Match(result, @"<input type='hidden' name='offeringID.1' value='(?<result>.+?)'>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.ToString();
+                                        localOfferID = "offeringID.1";
+                                        localOfferValue = Regex.Match(result, @"<input type='hidden' name='offeringID.1' value='(?<result>.+?)'>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.ToString();
                                     }
 
                                     // The metric-asin input name is captured the same way, first
@@ -460,18 +462,17 @@ namespace WeldeMex.WelleRix
                                         localMerchantAsinID = Regex.Match(result, @"<input type='hidden' name='(?<result>metric-asin.+?)' value='1'>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
                                     }
 
-                                    // The store-name value is captured raw up to the closing
-                                    // bracket, so any quotes around it are carried into the form
-                                    // body.
-                                    localStorename = Regex.Match(result, @"<input type=""hidden"" name=""store-name"" value=(?<result>.+?)>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
+                                    // The store-name value is captured with or without quotes
+                                    // around it and URL encoded for the form body.
+                                    localStorename = System.Web.HttpUtility.UrlEncode(Regex.Match(result, @"<input type=""hidden"" name=""store-name"" value=""?(?<result>[^"">]*)", RegexOptions.IgnoreCase).Groups["result"].Value.ToString());
 
                                     // The body is built as
-                                    // coliid=&colid=&OFFERNAME=1&ASINNAME=1&store-name=VALUE&submit.add-to-cart.x=16&submit.add-to-cart.y=5,
+                                    // coliid=&colid=&OFFERNAME=OFFERVALUE&ASINNAME=1&store-name=VALUE&submit.add-to-cart.x=16&submit.add-to-cart.y=5,
                                     // with the names captured above put in place.
                                     sb.Append(@"coliid=&");
                                     sb.Append(@"colid=&");
                                     sb.Append(localOfferID);
-                                    sb.Append(@"=1&");
+                                    sb.Append("=" + localOfferValue + "&");
                                     sb.Append(localMerchantAsinID);
                                     sb.Append(@"=1&");
                                     sb.Append(@"store-name=");

@@ -220,24 +220,26 @@ namespace WeldeMex.WelleRix
 						basketUrl = "http://www.amazon.fr/gp/legacy-handle-buy-box.html";
 						// The first pattern captures the hidden input's name, which carries the
 						// identifier. The fallback pattern captures the value of the offeringID.1
-						// input instead.
+						// input instead, which is sent under that name.
+						var offeringValue = "1";
 						offeringId = Regex.Match(offerData, "<input type=\"hidden\" name=\"(?<result>offering-id.+?)\" value=\"1\".*?>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
 						if (string.IsNullOrEmpty(offeringId))
 						{
-							offeringId = Regex.Match(offerData, "<input type='hidden' name='offeringID.1' value='(?<result>.+?)'>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.ToString();
+							offeringId = "offeringID.1";
+							offeringValue = Regex.Match(offerData, "<input type='hidden' name='offeringID.1' value='(?<result>.+?)'>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.ToString();
 						}
 						metricAsin = Regex.Match(offerData, "<input type=\"hidden\" name=\"(?<result>metric-asin.+?)\" value=\"1\".*?>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
 						if (string.IsNullOrEmpty(metricAsin))
 						{
 							metricAsin = Regex.Match(offerData, "<input type='hidden' name='(?<result>metric-asin.+?)' value='1'>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
 						}
-						storeName = Regex.Match(offerData, "<input type=\"hidden\" name=\"store-name\" value=(?<result>.+?)>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
+						storeName = HttpUtility.UrlEncode(Regex.Match(offerData, "<input type=\"hidden\" name=\"store-name\" value=\"?(?<result>[^\">]*)", RegexOptions.IgnoreCase).Groups["result"].Value.ToString());
 						// Builds the form body
-						// "coliid=&colid=&{offering}=1&{metric}=1&store-name={storeName}&submit.add-to-cart.x=16&submit.add-to-cart.y=5".
+						// "coliid=&colid=&{offering}={value}&{metric}=1&store-name={storeName}&submit.add-to-cart.x=16&submit.add-to-cart.y=5".
 						stringBuilder.Append("coliid=&");
 						stringBuilder.Append("colid=&");
 						stringBuilder.Append(offeringId);
-						stringBuilder.Append("=1&");
+						stringBuilder.Append("=" + offeringValue + "&");
 						stringBuilder.Append(metricAsin);
 						stringBuilder.Append("=1&");
 						stringBuilder.Append("store-name=");

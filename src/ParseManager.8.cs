@@ -557,6 +557,7 @@ namespace WeldeMex.WelleRix
 
                                 //extract offering id value
                                 //<input type="hidden" name="offering-id.1" value="&#39;Krl+bnTAL6bL/2qHMb3Q7Fyuu+WQ4oB65oKP2jFS9ot5An1beffJY+pyY8145HSI8RPpjkiTMM/iyqLuIPUENJnL+ICrop+BEwnJLQEuFuxGn6jMcPf0QqLsmhF35Rgsb6WvZIhJooH6X+MswTsJlHjF9BTtnduqi/Q95T3GztZ+61wJQEEPUAW21hQQUNwgXHvJgnKvixUic7U0QJiCOx3gV9w3epMWXLZUK+lSsn5pEDMKHQKasDAOXVxc96obT0Nd+4asV63+aMyc5YEkLOl9fejfblkq+O0gh5lCrbUc=&#39;"/>
+                                string offeringValue = "1";
                                 productconditionregex = Regex.Match(parsedContent, "<input type=\"hidden\" name=\"(?<result>offering-id.+?)\" value=\"1\".*?>", RegexOptions.IgnoreCase);
                                 // productCondition holds the name of the offering-id field whose
                                 // value attribute is "1". The real condition is parsed into the
@@ -564,12 +565,12 @@ namespace WeldeMex.WelleRix
                                 productCondition = productconditionregex.Groups["result"].Value.ToString();
 
                                 // This pattern captures the value of a single-quoted offeringID.1
-                                // input, and that value then stands where a field name goes in the
-                                // post data.
+                                // input, and that value is then posted under the offeringID.1 name.
                                 if (string.IsNullOrEmpty(productCondition))
                                 {
                                     //<input type='hidden' name='offeringID.1' value='XXwKWOSzJXK%2FfTsx1SVAwbgVF7NvjRh783Flp%2FMY0aETO2ChsDOalpzuJoXIgd%2F6rFj4BJfBq5p1FrPJwnfO2Xob%2BIhbCsHkme7w4m2ELLJ7ShdPRop0QrzJ093xi7No3bJ9pyAWrQkdLNLF%2FmbgKMfYy9fD44emMM7S8HXHo%2FzHm9%2BsY4mK1Bd4yd%2Bomw1QNWHL3UIT4VPlM9riqlux8%2Bl0hmOskhfVVFI0SHt6jFDAdUOFCGm4%2B%2FwQYfB3%2Fd1eF9bV8qjoMwR0UdbxXiUS7kBykKDVHdep9wxPmV4vYTNLw%3D%27'>
-                                    productCondition = Regex.Match(parsedContent, "<input type='hidden' name='offeringID.1' value='(?<result>.+?)'>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.ToString();
+                                    productCondition = "offeringID.1";
+                                    offeringValue = Regex.Match(parsedContent, "<input type='hidden' name='offeringID.1' value='(?<result>.+?)'>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.ToString();
                                 }
 
                                 //<input type="hidden" name="metric-asin.1" value="B008KNWAUG">
@@ -587,18 +588,17 @@ namespace WeldeMex.WelleRix
                                 }
 
                                 //5-13-14 case 40137603 onward
-                                parsedseller = Regex.Match(parsedContent, "<input type=\"hidden\" name=\"store-name\" value=(?<result>.+?)>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
+                                parsedseller = HttpUtility.UrlEncode(Regex.Match(parsedContent, "<input type=\"hidden\" name=\"store-name\" value=\"?(?<result>[^\">]*)", RegexOptions.IgnoreCase).Groups["result"].Value.ToString());
 
 
                                 //create raw post data
                                 dataBuilder.Append("coliid=&");
-                                // The body takes the form "coliid=&colid=&<offering field>=1&<asin
+                                // The body takes the form "coliid=&colid=&<offering field>=<value>&<asin
                                 // field>=1&store-name=<name>&submit.add-to-cart.x=16&submit.add-to-cart.y=5".
-                                // The parts are appended raw, and the store-name capture keeps the
-                                // quotes around its value.
+                                // The store name is captured without quotes and URL encoded.
                                 dataBuilder.Append("colid=&");
                                 dataBuilder.Append(productCondition);
-                                dataBuilder.Append("=1&");
+                                dataBuilder.Append("=" + offeringValue + "&");
                                 dataBuilder.Append(sellerIDValue);
                                 dataBuilder.Append("=1&");
                                 dataBuilder.Append("store-name=");

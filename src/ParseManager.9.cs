@@ -216,26 +216,29 @@ namespace WeldeMex.WelleRix
                     // This block runs only when the price is 0 or -1 and the page shows the
                     // add-to-cart hint. The hidden field names are taken from the double-quoted
                     // markup first and the single-quoted markup second.
+                    var offeringValue = "1";
                     var offeringID = Regex.Match(AmazonData, "<input type=\"hidden\" name=\"(?<result>offering-id.+?)\" value=\"1\".*?>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
                     if (string.IsNullOrEmpty(offeringID))
                     {
-                        offeringID = Regex.Match(AmazonData, "<input type='hidden' name='offeringID.1' value='(?<result>.+?)'>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.ToString();
+                        offeringID = "offeringID.1";
+                        offeringValue = Regex.Match(AmazonData, "<input type='hidden' name='offeringID.1' value='(?<result>.+?)'>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.ToString();
                     }
                     var metricASIN = Regex.Match(AmazonData, "<input type=\"hidden\" name=\"(?<result>metric-asin.+?)\" value=\"1\".*?>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
                     if (string.IsNullOrEmpty(metricASIN))
                     {
                         metricASIN = Regex.Match(AmazonData, "<input type='hidden' name='(?<result>metric-asin.+?)' value='1'>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
                     }
-                    var storeName = Regex.Match(AmazonData, "<input type=\"hidden\" name=\"store-name\" value=(?<result>.+?)>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
+                    var storeName = HttpUtility.UrlEncode(Regex.Match(AmazonData, "<input type=\"hidden\" name=\"store-name\" value=\"?(?<result>[^\">]*)", RegexOptions.IgnoreCase).Groups["result"].Value.ToString());
 
                     // Set the postData string
                     str.Append("coliid=&");
                     // The body takes the form
-                    // coliid=&colid=&<offering>=1&<metric>=1&store-name=<s>&submit.add-to-cart.x=16&submit.add-to-cart.y=5.
-                    // The captured values are inserted as they are, without URL encoding.
+                    // coliid=&colid=&<offering>=<value>&<metric>=1&store-name=<s>&submit.add-to-cart.x=16&submit.add-to-cart.y=5.
+                    // The store name is URL encoded; the single-quoted offering value is sent as the page
+                    // gives it, already URL encoded.
                     str.Append("colid=&");
                     str.Append(offeringID);
-                    str.Append("=1&");
+                    str.Append("=" + offeringValue + "&");
                     str.Append(metricASIN);
                     str.Append("=1&");
                     str.Append("store-name=");

@@ -546,11 +546,13 @@ namespace WeldeMex.WelleRix
                             {
                                 // The offering field is first taken as the name of a double-quoted
                                 // hidden input with value 1; if absent, the value of the
-                                // single-quoted offeringID.1 input is used instead.
+                                // single-quoted offeringID.1 input is sent under that name instead.
+                                string spost_offering_value = "1";
                                 spost_merchant_offeringid = Regex.Match(tempSellerRow, "<input type=\"hidden\" name=\"(?<result>offering-id.+?)\" value=\"1\".*?>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
                                 if (string.IsNullOrEmpty(spost_merchant_offeringid))
                                 {
-                                    spost_merchant_offeringid = Regex.Match(tempSellerRow, "<input type=\'hidden\' name=\'offeringID.1\' value=\'(?<result>.+?)\'>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.ToString();
+                                    spost_merchant_offeringid = "offeringID.1";
+                                    spost_offering_value = Regex.Match(tempSellerRow, "<input type=\'hidden\' name=\'offeringID.1\' value=\'(?<result>.+?)\'>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.ToString();
                                 }
 
                                 // <input type="hidden" name="metric-asin.1" value="B00O2EQE4C">
@@ -561,16 +563,17 @@ namespace WeldeMex.WelleRix
                                 }
 
                                 //<input type="hidden" name="store-name" value=beauty_ix_1>
-                                spost_storename_id = Regex.Match(tempSellerRow, "<input type=\"hidden\" name=\"store-name\" value=(?<result>.+?)>", RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
+                                spost_storename_id = System.Web.HttpUtility.UrlEncode(Regex.Match(tempSellerRow, "<input type=\"hidden\" name=\"store-name\" value=\"?(?<result>[^\">]*)", RegexOptions.IgnoreCase).Groups["result"].Value.ToString());
 
-                                // The body pairs each captured name with 1, giving for example
+                                // The body pairs each captured name with 1 (the offering name with
+                                // its value), giving for example
                                 // "coliid=&colid=&A=1&B=1&store-name=C&submit.add-to-cart.x=16&submit.add-to-cart.y=5"
                                 // for captures A, B and C; an empty capture leaves a bare "=1"
                                 // pair.
                                 postData.Append("coliid=&");
                                 postData.Append("colid=&");
                                 postData.Append(spost_merchant_offeringid);
-                                postData.Append("=1&");
+                                postData.Append("=" + spost_offering_value + "&");
                                 postData.Append(spost_asin);
                                 postData.Append("=1&");
                                 postData.Append("store-name=");

@@ -313,6 +313,20 @@ namespace WelleRix.Tests
         }
 
         [Fact]
+        public void ItCartFallbackPostsTheSingleQuotedOfferingAndAQuotedStoreName()
+        {
+            var page = SoldByAmazonIt + CartOnlyPrice +
+                       "<input type='hidden' name='offeringID.1' value='Kx%2FAb%2B1'><input type='hidden' name='metric-asin.B0IT000001' value='1'>" +
+                       "<input type=\"hidden\" name=\"store-name\" value=\"electronics\">";
+            using (var shop = new LoopbackProxy((url, body) => "<table><tr><td>Seller's Price:<span class=\"price\"><b>$31.50</b></span></td></tr></table>"))
+            {
+                new ParseManager().ParseAmazonITMarketplaceRetailers(page, out _, Cache(), 14);
+
+                Assert.Equal("coliid=&colid=&offeringID.1=Kx%2FAb%2B1&metric-asin.B0IT000001=1&store-name=electronics&submit.add-to-cart.x=16&submit.add-to-cart.y=5", Assert.Single(shop.Requests).Body);
+            }
+        }
+
+        [Fact]
         public void FrCartFallbackRetriesAnEmptyCartAndReadsTheSubtotalRule()
         {
             var page = "<input type=\"hidden\" id=\"merchantID\" name=\"merchantID\" value=\"A1X6FK5RDHNB96\">" + CartOnlyPrice +
