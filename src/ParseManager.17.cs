@@ -40,9 +40,9 @@ namespace WeldeMex.WelleRix
 			decimal mpPrice;
 			try
 			{
-				// Matches each "ps-mpN": key followed by whitespace and a brace-delimited body
+				// Matches each "ps-mpN": key followed by any whitespace and a brace-delimited body
 				// with no closing brace inside it, so a block cannot contain a nested object.
-				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s *\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s*\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				foreach (Match mp in mpCollection)
 				{
 					try
@@ -109,7 +109,7 @@ namespace WeldeMex.WelleRix
 			try
 			{
 				decimal mpPrice;
-				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s *\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s*\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				foreach (Match mp in mpCollection)
 				{
 					try
@@ -191,7 +191,7 @@ namespace WeldeMex.WelleRix
 
 			try
 			{
-				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s *\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s*\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				foreach (Match mp in mpCollection)
 				{
 					try
@@ -258,7 +258,7 @@ namespace WeldeMex.WelleRix
 
 			try
 			{
-				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s *\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s*\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				foreach (Match mp in mpCollection)
 				{
 					try
@@ -324,7 +324,7 @@ namespace WeldeMex.WelleRix
 
 			try
 			{
-				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s *\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s*\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				foreach (Match mp in mpCollection)
 				{
 					try
@@ -385,7 +385,7 @@ namespace WeldeMex.WelleRix
 
 			try
 			{
-				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s *\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s*\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				foreach (Match mp in mpCollection)
 				{
 					try
@@ -454,7 +454,7 @@ namespace WeldeMex.WelleRix
 
 			try
 			{
-				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s *\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+				MatchCollection mpCollection = Regex.Matches(webData, "\"ps-mp\\d+\":\\s*\\{[^\\}]+\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				foreach (Match mp in mpCollection)
 				{
 					try

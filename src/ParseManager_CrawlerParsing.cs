@@ -96,8 +96,8 @@ namespace WeldeMex.WelleRix
             decimal price = 0.0m;
 
             var stock = string.Empty;
-            // decimal.TryParse writes 0 into its out argument when it fails, so after the first
-            // block this -1 is replaced, and a block without a parsable shippingCost passes 0.
+            // decimal.TryParse writes 0 into its out argument when it fails, so a block without a
+            // parsable shippingCost sets it back to -1 before it is passed on.
             decimal shippingCost = -1.0m;
             var marketPlaceType = string.Empty;
 
@@ -111,7 +111,7 @@ namespace WeldeMex.WelleRix
             {
                 // The body class [^\}]+ stops the match at the first closing brace, so only an
                 // object with no nested braces is captured in full.
-                var matches = Regex.Matches(webData, "\"ps-mp\\d+\":\\s *\\{[^\\}]+\\}",
+                var matches = Regex.Matches(webData, "\"ps-mp\\d+\":\\s*\\{[^\\}]+\\}",
                     RegexOptions.Singleline | RegexOptions.IgnoreCase);
                 foreach (Match match in matches)
                 {
@@ -149,10 +149,11 @@ namespace WeldeMex.WelleRix
                                     RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
                                 out price);
                             // The shipping value is taken without stripping "$", so only a bare
-                            // number such as "4.99" parses; anything else becomes 0.
-                            decimal.TryParse(Regex.Match(webContent, "\"shippingCost\":\\s*\"(?<result>([^\"]+))\"",
+                            // number such as "4.99" parses; anything else becomes -1.
+                            if (!decimal.TryParse(Regex.Match(webContent, "\"shippingCost\":\\s*\"(?<result>([^\"]+))\"",
                                     RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
-                                out shippingCost);
+                                out shippingCost))
+                                shippingCost = -1.0m;
                             stock = Regex.Match(webContent, "\"stock\":\\s*\"(?<result>[^\"]+)\"",
                                 RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value;
                             // Whitespace-only stock text is normalised to an empty string before
@@ -290,7 +291,7 @@ namespace WeldeMex.WelleRix
                                     priceAfterRebate = -1;
                                 }
 
-                                if (price < 0 &&
+                                if (priceAfterRebate < 0 &&
                                     !decimal.TryParse(
                                         Regex.Match(webPageContent, "\"regular-price\":(\")?(?<result>.+?)(\")?,",
                                             RegexOptions.IgnoreCase).Groups["result"].Value.Replace("$", string.Empty)
@@ -322,16 +323,16 @@ namespace WeldeMex.WelleRix
 
 
                             // Shipping has to appear as digits, a dot and digits (5.99 matches, 5
-                            // does not). When it is found, it is subtracted from the price: 24.99
-                            // with 5.99 shipping is stored as 19.00, so the price excludes
-                            // shipping. When it is missing, handlingCharges is -1 and the price is
-                            // left as read.
+                            // does not). When it is found with a parsed price, it is subtracted
+                            // from the price: 24.99 with 5.99 shipping is stored as 19.00, so the
+                            // price excludes shipping. When it is missing, handlingCharges is -1 and
+                            // the price is left as read.
                             if (!decimal.TryParse(Regex.Match(webPageContent, "\"shippingPrice\":(?<m>\\d+\\.\\d+)",
                                 RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["m"].Value, out handlingCharges))
                             {
                                 handlingCharges = -1;
                             }
-                            else
+                            else if (price >= 0)
                             {
                                 price = price - handlingCharges;
                             }
@@ -488,11 +489,10 @@ namespace WeldeMex.WelleRix
                                                 RegexOptions.IgnoreCase).Groups["storeName"].Value.Trim();
                                 }
 
-                                // The store name is placed into the pattern unescaped, so
-                                // "Shop[12345]" yields SKU "12345". A name that forms an invalid
-                                // pattern throws, and the catch below turns that into an empty
-                                // SKU.
-                                currentMarketplaceSKU = Regex.Match(webPageContent, string.Format("{0}\\[(?<result>.+?)\\]", storeName),
+                                // The store name is escaped and placed into the pattern, so
+                                // "Shop[12345]" yields SKU "12345". Any exception here is turned
+                                // into an empty SKU by the catch below.
+                                currentMarketplaceSKU = Regex.Match(webPageContent, string.Format("{0}\\[(?<result>.+?)\\]", Regex.Escape(storeName)),
                                        RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value.ToString();
 
                                 // When no name was found but a fixed "[42616]" token is present,
@@ -1018,16 +1018,16 @@ namespace WeldeMex.WelleRix
                                 stockStatus = "In stock";
                             }
 
-                            // Shipping must look like 4.99. When found, it is subtracted so the
-                            // stored price excludes it, e.g. a totalPrice of 34.99 with 4.99
-                            // shipping is stored as 30.00. When it is not found, shipping is
-                            // recorded as -1 and the price is left unchanged.
+                            // Shipping must look like 4.99. When found with a parsed price, it is
+                            // subtracted so the stored price excludes it, e.g. a totalPrice of
+                            // 34.99 with 4.99 shipping is stored as 30.00. When it is not found,
+                            // shipping is recorded as -1 and the price is left unchanged.
                             if (!decimal.TryParse(Regex.Match(webPageContent, "\"shippingPrice\":(?<m>\\d+\\.\\d+)",
                                 RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["m"].Value, out handlingCharges))
                             {
                                 handlingCharges = -1;
                             }
-                            else
+                            else if (price >= 0)
                             {
                                 price -= handlingCharges;
                             }

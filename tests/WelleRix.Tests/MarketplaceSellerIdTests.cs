@@ -56,6 +56,21 @@ namespace WelleRix.Tests
             Assert.Equal(new[] { "AMPRICE:8802^54.99", "AMSTOCK:8802^Sofort lieferbar", "AMPSELLERID:8802" }, manager.GetParsedContent._ParsedContentData.MiscData);
         }
 
+        [Fact]
+        public void BuyDeSellerNamedWithParenthesesIsLookedUpByItsSku()
+        {
+            var page = "<div id=\"product_merchant\"><b>Anbieter des Artikels: <a href=\"javascript:void(0);\" id=\"openMerchantInner\" onclick=\"scrollTo('tabnavitem');\">Technik Shop (Berlin)</a></b></div>"
+                       + "<p class=\"product_price\" itemprop=\"price\">49,99 &euro;</p><input type=\"hidden\" value=\"Technik Shop (Berlin)[4711]\" />";
+            var cache = new ConcurrentDictionary<string, MarketPlaceSeller>();
+            cache["4711"] = new MarketPlaceSeller { MarketPlaceAvalonSellerID = 8802 };
+            var manager = new ParseManager();
+
+            manager.ParseBuyDEMarketplaceRetailers(page, out var error, cache, 1);
+
+            Assert.Equal(string.Empty, error);
+            Assert.Contains("AMPSELLERID:8802", manager.GetParsedContent._ParsedContentData.MiscData);
+        }
+
         [Theory]
         [InlineData("Loja Boa", "123456|Loja Boa")]
         [InlineData("APC", "4833752")]

@@ -419,6 +419,36 @@ namespace WelleRix.Tests
         }
 
         [Theory]
+        [InlineData("RakutenUS", "\"sellerName\": \"Acme\", \"sellerId\": \"77\", \"price\": \"$24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("Bing", "\"sellerName\": \"Acme\", \"price\": \"24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("Kmart", "\"sellerName\": \"Acme\", \"sellerId\": \"77\", \"price\": \"$24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("Target", "\"mpSellerName\": \"Acme\", \"mpSellerId\": \"77\", \"inStock\": true, \"price\": \"$24.50\"")]
+        [InlineData("GoogleExpress", "\"sellerName\": \"Acme\", \"sellerId\": \"77\", \"price\": \"$24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("SlickDeals", "\"sellerName\": \"Acme\", \"sellerId\": \"77\", \"price\": \"$24.50\", \"stock\": \"In Stock\"")]
+        [InlineData("WalmartCa", "\"mpSellerName\": \"Acme\", \"mpSellerId\": \"77\", \"mpPrice\": \"$24.50\", \"mpStock\": \"In stock\"")]
+        [InlineData("Overstock", "\"mpSellerName\": \"Acme\", \"mpPrice\": \"$24.50\", \"mpStock\": \"In stock\"")]
+        public void SellerObjectWithoutASpaceAfterItsKeyIsFound(string parser, string block)
+        {
+            var manager = new ParseManager();
+            var page = "{\"ps-mp1\":{" + block + "}}";
+            string error;
+            switch (parser)
+            {
+                case "RakutenUS": manager.ParseRakutenUSMarketplaceRetailers(page, out error, null, 1); break;
+                case "Bing": manager.ParseBingMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "Kmart": manager.ParseKmartMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "Target": manager.ParseTargetMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "GoogleExpress": manager.ParseGoogleExpressMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                case "SlickDeals": manager.ParseSlickDealsMarketplaceRetailers(page, out error, null, 1); break;
+                case "WalmartCa": manager.ParseWalmartCaMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+                default: manager.ParseOverstockMarketplaceRetailers(page, out error, null, 1, StandInDataFixture.SearsId); break;
+            }
+
+            Assert.Equal(string.Empty, error);
+            Assert.Single(manager.GetParsedContent.Misc.Cast<string>(), entry => entry.StartsWith("AMPRICE:") && entry.EndsWith("^24.50"));
+        }
+
+        [Theory]
         [InlineData("Houzz", "{\"ps-mp1\":\"{\"mpSeller\":\"Acme\",\"mpPrice\":\"$1,299.99\",\"mpStock\":\"In_Stock\"}\"}", "AMPRICE:Acme|Acme^1299.99")]
         [InlineData("Reverb", "{\"ps-mp1\": {\"mpSellerName\": \"Acme\", \"mpPrice\": \"$24.50\", \"mpShippingPrice\": \"+ $25.50 Shipping\", \"mpStock\": \"3 in stock\"}}", "Acme|Acme^25.50")]
         public void AmountWithAThousandsCommaOrCentsIsReadWhole(string parser, string page, string expected)
@@ -477,6 +507,18 @@ namespace WelleRix.Tests
             Assert.Equal(new[] { "AMPRICE:Acme Store|Acme Store^20.00", "AMSTOCK:Acme Store|Acme Store^In stock", "PRODUCTCONDITION:Acme Store|Acme Store^New", "AMPSELLERID:Acme Store|Acme Store" },
                 content._ParsedContentData.MiscData);
             Assert.Equal(new[] { "Acme Store|Acme Store^4.99" }, content._ParsedContentData.ShippingCosts);
+        }
+
+        [Fact]
+        public void YahooMapOfferWithoutAPromoPriceTakesTheRegularPrice()
+        {
+            var page = "<!-- SELVERIA START MP SELLER {\"map-details\":{\"violation\":true,\"promo-price\":\"\",\"regular-price\":\"$49.99\",\"seller\":1}} Go to Acme Store SELVERIA END MP SELLER -->";
+            var content = new ParsedContent();
+
+            new ParseManager().ParseYahooMarketplaceSellers(page, out var error, null, 1, ref content);
+
+            Assert.Equal(string.Empty, error);
+            Assert.Contains("BASKETPRICE:Acme Store|Acme Store^49.99", content._ParsedContentData.MiscData);
         }
     }
 }
