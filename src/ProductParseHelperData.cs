@@ -195,7 +195,7 @@ namespace WeldeMex.WelleRix
             {
                 foreach (string c in parsedCategoryList)
                 {
-                    string parsedCategory = c.Trim();
+                    string parsedCategory = c?.Trim();
 
                     if (string.IsNullOrEmpty(c))
                     {
