@@ -322,6 +322,14 @@ namespace WelleRix.Tests
         }
 
         [Theory]
+        [InlineData(7343002, "<div class=\"review-container\"><div class=\"username\">Omar</div><div class=\"star-rating\"><span style=\"width: 80%\"></span></div><h6><span>25/12/2021</span></h6>Good rice</div>"
+            + "<div class=\"hand-review\"><form><input type=\"hidden\" name=\"reviewId\" value=\"R1\"><a class=\"thumbs up\"><span class=\"count\">(3)</span></a></form></div></div></div>", "R1")]
+        public void CrawlersKeepEveryReviewUnderItsOwnId(int retailerId, string page, string ids)
+        {
+            Assert.Equal(ids, string.Join(",", Parse(retailerId, page).Select(r => r.UniqueReviewId)));
+        }
+
+        [Theory]
         [InlineData(3919255, "{\"reviews\":[{\"id\":11,\"opinion\":\"Muito bom\",\"rate\":5,\"upvotes_count\":2,\"downvotes_count\":1,\"created_at\":\"2021-02-03T10:00:00\",\"customer\":{\"name\":\"Ana\"},\"photos\":[{\"url\":\"a.jpg\"}]}]}", "11", "Ana", "2021-02-03")]
         [InlineData(5548736, "{\"id\":\"r1\",\"type\":\"REVIEW\",\"rating\":4,\"content\":\"Sehr gut\",\"updated\":\"2021-04-05T06:07:08\",\"aggregated\":{\"likes\":{\"count\":3}},\"author\":{\"alias\":\"Hans\",\"profile\":\"p1\",\"__typename\":\"MigrosUser\"}}", "r1", "Hans", "2021-04-05")]
         [InlineData(104863, "{\"errorCode\":0,\"productReviewKey\":501,\"name\":\"Joe\",\"title\":\"Sturdy\",\"location\":\"OH\",\"dateDisplay\":\"03/04/2021\",\"avgRatingImageUrl\":\"x\",\"rating\":4,\"review\":\"Holds a lot\",\"reviewProsComment\":\"\",\"sku\":\"A1\"}", "501", "Joe", "2021-03-04")]

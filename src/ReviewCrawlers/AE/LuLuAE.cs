@@ -24,6 +24,10 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.AE
                     RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
                 var reviewId = Regex.Match(match.Value, "hand-review\">.+?name=\"reviewId\" value=\"(?<result>[^\"]+)",
                     RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
+                DateTime.TryParse(
+                        Regex.Match(match.Value, "<h6\\s*><span>(?<result>[^<]+)",
+                                RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"]
+                            .Value, out var reviewDate);
 
                 var data = new ProductReview
                 {
@@ -39,10 +43,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.AE
                                 RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out var a)
                             ? a / 20
                             : 0,
-                    ReviewDate = DateTime.Parse(
-                        Regex.Match(match.Value, "<h6\\s*><span>(?<result>[^<]+)",
-                                RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"]
-                            .Value),
+                    ReviewDate = reviewDate,
                     ReviewBodyHtml = Regex.Match(match.Value, "</h6>\\s*(?<result>.+?)</div>",
                         RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
                     UniqueReviewId = reviewId,
