@@ -324,6 +324,8 @@ namespace WelleRix.Tests
         [Theory]
         [InlineData(7343002, "<div class=\"review-container\"><div class=\"username\">Omar</div><div class=\"star-rating\"><span style=\"width: 80%\"></span></div><h6><span>25/12/2021</span></h6>Good rice</div>"
             + "<div class=\"hand-review\"><form><input type=\"hidden\" name=\"reviewId\" value=\"R1\"><a class=\"thumbs up\"><span class=\"count\">(3)</span></a></form></div></div></div>", "R1")]
+        [InlineData(22081595, "<li id=\"comment-11\"><div class=\"comment-text\"><div class=\"star-rating\" title=\"Calificado 4 sobre 5\"></div><strong class=\"woocommerce-review__author\">Ana</strong><time class=\"woocommerce-review__published-date\" datetime=\"2021-03-04T10:00:00\">4 marzo</time><div class=\"description\"><p>Muy bueno</p></div></div></li>"
+            + "<li id=\"comment-12\"><div class=\"comment-text\"><strong class=\"woocommerce-review__author\">Luis</strong><time class=\"woocommerce-review__published-date\" datetime=\"2021-05-06T10:00:00\">6 mayo</time><div class=\"description\"><p>Sin estrellas</p></div></div></li>", "11,12")]
         public void CrawlersKeepEveryReviewUnderItsOwnId(int retailerId, string page, string ids)
         {
             Assert.Equal(ids, string.Join(",", Parse(retailerId, page).Select(r => r.UniqueReviewId)));

@@ -20,6 +20,8 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.AR
             foreach (Match match in matches)
             {
                 var rawData = match.Value;
+                var ratingMatch = Regex.Match(rawData,
+                    "comment-text\">\\s*<div class=\"star-rating\" title=\"Calificado (?<result>\\d+) sobre 5");
                 var data = new ProductReview
                 {
                     SellerId = seller.RetailerID,
@@ -36,9 +38,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.AR
                     ReviewerName = Regex.Match(rawData, "woocommerce-review__author\">(?<result>[^<]+)</strong>")
                         .Groups["result"].Value.Trim(),
                     ReviewRatingPoints =
-                        decimal.Parse(Regex.Match(rawData,
-                                "comment-text\">\\s*<div class=\"star-rating\" title=\"Calificado (?<result>\\d+) sobre 5")
-                            .Groups["result"].Value)
+                        ratingMatch.Success ? decimal.Parse(ratingMatch.Groups["result"].Value) : 0m
                 };
 
                 data.ReviewTitle = string.Format("{0} - {1}", data.ReviewerName, data.ReviewDate);
