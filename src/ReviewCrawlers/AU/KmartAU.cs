@@ -47,7 +47,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.AU
                                 RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                             out var notHelpful)
                             ? isHelpful + notHelpful
-                            : 0,
+                            : isHelpful,
                     UniqueReviewId = Regex.Match(match.Value, "data-review-id=\\\\\"(?<result>[^\\\\]+)",
                         RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
                     ReviewBodyHtml = Regex.Match(match.Value, "content-review[^>]+>\\s*(?<result>[^<]+)<",

@@ -51,7 +51,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.AU
                                 RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                             out var notHelpfulCount)
                             ? helpfulCount + notHelpfulCount
-                            : 0,
+                            : helpfulCount,
                     ReviewRatingPoints =
                         decimal.TryParse(
                             Regex.Match(rawData,

@@ -27,7 +27,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.BR
                     ReviewDate = DateTime.Parse(Regex.Match(matchit, @"""SubmissionTime"":""(?<result>[^T]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),
                     ReviewerName = Regex.Match(matchit, @"""UserNickname"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
                     UsersFoundReviewHelpfulCount = int.TryParse(Regex.Match(matchit, @"TotalPositiveFeedbackCount"":(?<result>\d+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int count) ? count : 0,
-                    UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(matchit, @"TotalNegativeFeedbackCount"":(?<result>\d+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int total_count) ? count + total_count : 0,
+                    UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(matchit, @"TotalNegativeFeedbackCount"":(?<result>\d+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int total_count) ? count + total_count : count,
                     ReviewRatingPoints = decimal.TryParse(Regex.Match(matchit, @"""Rating"":(?<result>[\d\.]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out decimal rating_points) ? rating_points : 0,
                     ProductId = plpId,
                     ReviewRatingPointsPossible = 5,

@@ -31,7 +31,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.BR
                     UniqueReviewId = Regex.Match(matchit, @"id"":(?<result>[^,]+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewBodyHtml = Regex.Match(matchit, @"opinion"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     UsersFoundReviewHelpfulCount = int.TryParse(Regex.Match(matchit, @"upvotes_count"":(?<result>\d+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int count) ? count : 0,
-                    UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(matchit, @"downvotes_count"":(?<result>\d+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int total_count) ? count + total_count : 0,
+                    UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(matchit, @"downvotes_count"":(?<result>\d+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int total_count) ? count + total_count : count,
                     ReviewRatingPoints = decimal.TryParse(Regex.Match(matchit, @"""rate"":(?<result>[\d\.]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out decimal rating_points) ? rating_points : 0,
                     ReviewRatingPointsPossible = 5,
                     ProductReviewType = ProductReviewTypes.CustomerReview

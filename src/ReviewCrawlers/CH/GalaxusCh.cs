@@ -37,7 +37,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CH
                     ReviewerName = Regex.Match(strResult, "userName\":\"(?<result>[^\"]+)").Groups["result"].Value,
                     ReviewRatingPoints = decimal.Parse(Regex.Match(strResult, "\"rating\":(?<result>\\d+),\"upVoteCount\"").Groups["result"].Value),
                     UsersFoundReviewHelpfulCount = int.TryParse(Regex.Match(strResult, "upVoteCount\":(?<result>\\d+),", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out reviewHelpfulCount) ? reviewHelpfulCount : 0,
-                    UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(strResult, "downVoteCount\":(?<result>\\d+),", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out reviewHelpfulSampleCount) ? reviewHelpfulCount + reviewHelpfulSampleCount : 0
+                    UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(strResult, "downVoteCount\":(?<result>\\d+),", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out reviewHelpfulSampleCount) ? reviewHelpfulCount + reviewHelpfulSampleCount : reviewHelpfulCount
                 };
 
                 if (!ReviewFound(obj, _productReviews))

@@ -33,7 +33,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.ES
 					ReviewDetailLink = url,
 					ProductReviewType = ProductReviewTypes.Shop,
 					UsersFoundReviewHelpfulCount = (int.TryParse(Regex.Match(review, "<span>Yes</span>\\s*.<span class=\"thf-digg-num\">(?<result>[^<]+)<.span>.\\s*</span>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out int foundHelpfulYes) ? foundHelpfulYes : 0),
-					UsersFoundReviewHelpfulSampleCount = (int.TryParse(Regex.Match(review, "<span>No</span>\\s*.<span class=\"thf-digg-num\">(?<result>[^<]+)<.span>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out int foundHelpfulNo) ? (foundHelpfulNo + foundHelpfulYes) : 0)
+					UsersFoundReviewHelpfulSampleCount = (int.TryParse(Regex.Match(review, "<span>No</span>\\s*.<span class=\"thf-digg-num\">(?<result>[^<]+)<.span>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out int foundHelpfulNo) ? (foundHelpfulNo + foundHelpfulYes) : foundHelpfulYes)
 				};
 				if (_productReviews.All((ProductReview x) => x.UniqueReviewId != productReview.UniqueReviewId))
 				{

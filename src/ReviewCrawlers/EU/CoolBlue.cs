@@ -56,7 +56,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.EU
                                 RegexOptions.IgnoreCase | RegexOptions.Singleline)
                             .Groups["result"].Value, out var notHelpful)
                         ? helpfulCount + notHelpful
-                        : 0,
+                        : helpfulCount,
                     ReviewRatingPoints = decimal.TryParse(Regex.Match(html,
                                 "<span class=\"review-rating__reviews\">\\s*(?<result>[^<]+)\\/10\\s*</span>",
                                 RegexOptions.IgnoreCase | RegexOptions.Singleline)

@@ -52,7 +52,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.FR
                         .Match(match.Value, "notHelpful\":{\"count\":\"(?<result>[^\"]+)",
                             RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out var notHelpful)
                         ? helpfulCount + notHelpful
-                        : 0,
+                        : helpfulCount,
                     ReviewRatingPoints = decimal.TryParse(
                         Regex.Match(match.Value, "rate\":\"(?<result>[^\"]+)",
                                 RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"]

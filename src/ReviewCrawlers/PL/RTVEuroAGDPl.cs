@@ -60,7 +60,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.PL
                     ReviewRatingPointsPossible = 100,
                     ProductReviewType = ProductReviewTypes.IsInternetWeb,
                     UsersFoundReviewHelpfulCount = int.TryParse(Regex.Match(rating, @"opinion-helpful-yes-number"">\((?<result>\d+)\)<", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int r) ? r : 0,
-                    UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(rating, @"opinion-helpful-no-number"">\((?<result>\d+)\)<", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int n) ? n + r : 0
+                    UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(rating, @"opinion-helpful-no-number"">\((?<result>\d+)\)<", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int n) ? n + r : r
                 };
                 if (decimal.TryParse(Regex.Match(rating, @"class=""stars-rating js-opinion-stars "" title=""[^""]+"">\s*<div>\s*<span style=""width:(?<result>[\d\.]+)%", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out decimal points))
                 {

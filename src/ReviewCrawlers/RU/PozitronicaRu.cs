@@ -56,7 +56,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.RU
                     UsersFoundReviewHelpfulCount = usersFoundReviewHelpfulCount,
                     UsersFoundReviewHelpfulSampleCount = notHelpfulFound
                         ? usersFoundReviewHelpfulCount + usersFoundReviewNotHelpfulCount
-                        : 0,
+                        : usersFoundReviewHelpfulCount,
                     ReviewRatingPoints = reviewRatingPoints,
                     ProductId = plpId,
                     ReviewRatingPointsPossible = 5,

@@ -53,7 +53,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.RU
                     UsersFoundReviewHelpfulCount = userFoundReviewHelpful,
                     UsersFoundReviewHelpfulSampleCount = notHelpfulFound
                         ? userFoundReviewHelpful + userFoundReviewNotHelpful
-                        : 0,
+                        : userFoundReviewHelpful,
                     ReviewRatingPoints = reviewRatingPoints,
                     ProductId = plpId,
                     ReviewRatingPointsPossible = 5,

@@ -25,7 +25,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.TR
 					ReviewDate = DateTime.Parse(Regex.Match(raw, @"itemprop=""datePublished"" content=""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),
 					ReviewerName = Regex.Match(raw, @"class=""product-reviews-name"" content=""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
 					UsersFoundReviewHelpfulCount = int.TryParse(Regex.Match(raw, @"'LikeQty','(?<result>\d+)'", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int yes) ? yes : 0,
-					UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(raw, @"'UnLikeQty','(?<result>\d+)'", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int no) ? (yes + no) : 0,
+					UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(raw, @"'UnLikeQty','(?<result>\d+)'", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int no) ? (yes + no) : yes,
 					ReviewRatingPoints = decimal.TryParse(Regex.Match(raw, @"<span itemprop=""ratingValue"" content=""(?<result>\d+)""></span>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out decimal stars) ? stars : 0,
 					ProductId = plpId,
 					ReviewRatingPointsPossible = 5.00M,

@@ -46,7 +46,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(block, "\"dislikes\":(?<result>\\d+),",
                     RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int dislikesCount)
                     ? likesCount + dislikesCount
-                    : 0
+                    : likesCount
                 };
 
 

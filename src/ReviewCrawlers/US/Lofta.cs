@@ -41,7 +41,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                         : 0,
                     UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(mValue, @"""votes_down"":(?<result>\d+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out var votesDown)
                         ? votesUp + votesDown 
-                        : 0
+                        : votesUp
                 };
 
                 if (!ReviewFound(productReview, _productReviews))

@@ -41,7 +41,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     ReviewerName = Regex.Match(mValue, @"data-last-initial='(?<result>[^']+)'", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewRatingPoints = decimal.TryParse(Regex.Match(mValue, @"data-score='(?<result>\d+)'", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out ratingPoints) ? ratingPoints : 0.0M,
                     UsersFoundReviewHelpfulCount = upCountFound ? thumbUpCount : 0,
-                    UsersFoundReviewHelpfulSampleCount = downCountFound ? thumbUpCount + thumbDownCount : 0
+                    UsersFoundReviewHelpfulSampleCount = downCountFound ? thumbUpCount + thumbDownCount : thumbUpCount
                 };
 
                 if (_productReviews.All(x => x.UniqueReviewId != productReview.UniqueReviewId))

@@ -43,7 +43,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     UsersFoundReviewHelpfulSampleCount = int.TryParse(System.Text.RegularExpressions.Regex.Match(block, "<span class=\"not-cnt yes-cnt\">(?<result>[^<]+)",
                     System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline).Groups["result"].Value, out int notHelpfulCount)
                     ? helpfulCount + notHelpfulCount
-                    : 0,
+                    : helpfulCount,
                     ReviewRatingPoints = decimal.TryParse(System.Text.RegularExpressions.Regex.Match(block, "material-rating rating\">(?<result>\\d+)",
                     System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline).Groups["result"].Value, out decimal ratingPoints)
                     ? ratingPoints
