@@ -332,6 +332,17 @@ namespace WelleRix.Tests
         }
 
         [Theory]
+        [InlineData(14763069, "<article role=\"article\" id=\"review_55\"><h2 class=\"review-rd-review-headline\">Solid</h2><span class=\"review-rd-bold\">By</span><span>Tom</span>"
+            + "<span>Submitted </span><time datetime=\"2021-03-04T00:00:00\">4 Mar</time><p class=\"review-rd-description-text\">Works with the \"Pro\" model</p></article>", "Solid", "Works with the \"Pro\" model")]
+        public void CrawlersReadTitlesAndBodiesWithQuotes(int retailerId, string page, string title, string body)
+        {
+            var review = Assert.Single(Parse(retailerId, page));
+
+            Assert.Equal(title, review.ReviewTitle);
+            Assert.Equal(body, review.ReviewBodyHtml);
+        }
+
+        [Theory]
         [InlineData(3919255, "{\"reviews\":[{\"id\":11,\"opinion\":\"Muito bom\",\"rate\":5,\"upvotes_count\":2,\"downvotes_count\":1,\"created_at\":\"2021-02-03T10:00:00\",\"customer\":{\"name\":\"Ana\"},\"photos\":[{\"url\":\"a.jpg\"}]}]}", "11", "Ana", "2021-02-03")]
         [InlineData(5548736, "{\"id\":\"r1\",\"type\":\"REVIEW\",\"rating\":4,\"content\":\"Sehr gut\",\"updated\":\"2021-04-05T06:07:08\",\"aggregated\":{\"likes\":{\"count\":3}},\"author\":{\"alias\":\"Hans\",\"profile\":\"p1\",\"__typename\":\"MigrosUser\"}}", "r1", "Hans", "2021-04-05")]
         [InlineData(104863, "{\"errorCode\":0,\"productReviewKey\":501,\"name\":\"Joe\",\"title\":\"Sturdy\",\"location\":\"OH\",\"dateDisplay\":\"03/04/2021\",\"avgRatingImageUrl\":\"x\",\"rating\":4,\"review\":\"Holds a lot\",\"reviewProsComment\":\"\",\"sku\":\"A1\"}", "501", "Joe", "2021-03-04")]

@@ -28,7 +28,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.AU
                     ReviewTitle = Regex.Match(rawData, "<h2 class=\"review-rd-review-headline\">(?<result>[^<]+)</h2>",
                         RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
                     ReviewBodyHtml = Regex.Match(rawData,
-                        "<p class=\"review-rd-description-text\">(?<result>[^\"]+)</p>",
+                        "<p class=\"review-rd-description-text\">(?<result>.+?)</p>",
                         RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewDate = DateTime.Parse(Regex.Match(rawData,
                         "Submitted <.span>\\s*<time datetime=\"(?<result>[^\"]+)\">",

@@ -29,7 +29,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CA
                     SellerId = seller.RetailerID,
                     UniqueReviewId = Regex.Match(matchedReview, "<div class=\"productReviewsDefaultReviewer\">(?<result>[^\"]+)</div>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
                     ReviewTitle = Regex.Match(matchedReview, "<div class=\"productReviewsDefaultReviewer\">(?<result>[^\"]+)</div>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value.Trim(),
-                    ReviewBodyHtml = Regex.Match(matchedReview, "<div class=\"reviewHeading\">Comments:<.div><div class=\"reviewContent\">(?<result>[^\"]+)<.div>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
+                    ReviewBodyHtml = Regex.Match(matchedReview, "<div class=\"reviewHeading\">Comments:<.div><div class=\"reviewContent\">(?<result>.+?)<.div>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
                     ReviewDate = DateTime.Parse(Regex.Match(matchedReview, "<div class=\"productReviewsDefaultReviewer\">[^-]+-\\s*(?<result>[^\"]+)</div>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value),
                     ReviewerName = Regex.Match(matchedReview, "<div class=\"productReviewsDefaultReviewer\">(?<result>[^-]+)-", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value.Trim(),
                     UsersFoundReviewHelpfulCount = int.TryParse(Regex.Match(matchedReview, "class=\"cd-p-reviews-useful\">(?<result>\\d+)", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out useful) ? useful : 0,
