@@ -344,6 +344,10 @@ namespace WelleRix.Tests
 
         [Theory]
         [InlineData(3919255, "{\"reviews\":[{\"id\":11,\"opinion\":\"Muito bom\",\"rate\":5,\"upvotes_count\":2,\"downvotes_count\":1,\"created_at\":\"2021-02-03T10:00:00\",\"customer\":{\"name\":\"Ana\"},\"photos\":[{\"url\":\"a.jpg\"}]}]}", "11", "Ana", "2021-02-03")]
+        [InlineData(11488240, "<div class=\"spr-review\"><h3 class=\"spr-review-header-title\">Super</h3><span class=\"spr-review-header-byline float-left\"> Par <strong >Julie</strong> sur <strong>12 mars 2021</strong></span>"
+            + "<p class=\"spr-review-content-body\">Mon chat adore</p><a data-href=\"https://dyno.ca/fr/module/reviewsadv/review?rid=901\">Signaler</a>", "901", "Julie", "2021-03-12")]
+        [InlineData(11488240, "<div class=\"spr-review\"><h3 class=\"spr-review-header-title\">Bien</h3><span class=\"spr-review-header-byline float-left\"> Par <strong >Marc</strong> sur <strong>3 juil. 2020</strong></span>"
+            + "<p class=\"spr-review-content-body\">Bon format</p><a data-href=\"https://dyno.ca/fr/module/reviewsadv/review?rid=902\">Signaler</a>", "902", "Marc", "2020-07-03")]
         [InlineData(5548736, "{\"id\":\"r1\",\"type\":\"REVIEW\",\"rating\":4,\"content\":\"Sehr gut\",\"updated\":\"2021-04-05T06:07:08\",\"aggregated\":{\"likes\":{\"count\":3}},\"author\":{\"alias\":\"Hans\",\"profile\":\"p1\",\"__typename\":\"MigrosUser\"}}", "r1", "Hans", "2021-04-05")]
         [InlineData(104863, "{\"errorCode\":0,\"productReviewKey\":501,\"name\":\"Joe\",\"title\":\"Sturdy\",\"location\":\"OH\",\"dateDisplay\":\"03/04/2021\",\"avgRatingImageUrl\":\"x\",\"rating\":4,\"review\":\"Holds a lot\",\"reviewProsComment\":\"\",\"sku\":\"A1\"}", "501", "Joe", "2021-03-04")]
         public void CrawlersReadDatesInTheirSitesCulture(int retailerId, string page, string id, string name, string date)

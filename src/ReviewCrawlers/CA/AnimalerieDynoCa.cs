@@ -56,47 +56,47 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CA
             {
                 if (Regex.IsMatch(date, "jan", RegexOptions.IgnoreCase))
                 {
-                    date = Regex.Replace(date, "jan", "janvier");
+                    date = Regex.Replace(date, "jan\\w*\\.?", "janvier", RegexOptions.IgnoreCase);
                 }
                 else if (Regex.IsMatch(date, "fév", RegexOptions.IgnoreCase))
                 {
-                    date = Regex.Replace(date, "fév", "février");
+                    date = Regex.Replace(date, "fév\\w*\\.?", "février", RegexOptions.IgnoreCase);
                 }
                 else if (Regex.IsMatch(date, "mar", RegexOptions.IgnoreCase))
                 {
-                    date = Regex.Replace(date, "mar", "mars");
+                    date = Regex.Replace(date, "mar\\w*\\.?", "mars", RegexOptions.IgnoreCase);
                 }
                 else if (Regex.IsMatch(date, "avr", RegexOptions.IgnoreCase))
                 {
-                    date = Regex.Replace(date, "avr", "avril");
+                    date = Regex.Replace(date, "avr\\w*\\.?", "avril", RegexOptions.IgnoreCase);
                 }
                 else if (Regex.IsMatch(date, "jun", RegexOptions.IgnoreCase))
                 {
-                    date = Regex.Replace(date, "jun", "juin");
+                    date = Regex.Replace(date, "jun\\w*\\.?", "juin", RegexOptions.IgnoreCase);
                 }
-                else if (Regex.IsMatch(date, "jul", RegexOptions.IgnoreCase))
+                else if (Regex.IsMatch(date, "jui?l", RegexOptions.IgnoreCase))
                 {
-                    date = Regex.Replace(date, "jul", "juillet");
+                    date = Regex.Replace(date, "jui?l\\w*\\.?", "juillet", RegexOptions.IgnoreCase);
                 }
                 else if (Regex.IsMatch(date, "aoû", RegexOptions.IgnoreCase))
                 {
-                    date = Regex.Replace(date, "aoû", "août");
+                    date = Regex.Replace(date, "aoû\\w*\\.?", "août", RegexOptions.IgnoreCase);
                 }
                 else if (Regex.IsMatch(date, "sep", RegexOptions.IgnoreCase))
                 {
-                    date = Regex.Replace(date, "sep", "septembre");
+                    date = Regex.Replace(date, "sep\\w*\\.?", "septembre", RegexOptions.IgnoreCase);
                 }
                 else if (Regex.IsMatch(date, "oct", RegexOptions.IgnoreCase))
                 {
-                    date = Regex.Replace(date, "oct", "octobre");
+                    date = Regex.Replace(date, "oct\\w*\\.?", "octobre", RegexOptions.IgnoreCase);
                 }
                 else if (Regex.IsMatch(date, "nov", RegexOptions.IgnoreCase))
                 {
-                    date = Regex.Replace(date, "nov", "novembre");
+                    date = Regex.Replace(date, "nov\\w*\\.?", "novembre", RegexOptions.IgnoreCase);
                 }
                 else if (Regex.IsMatch(date, "déc", RegexOptions.IgnoreCase))
                 {
-                    date = Regex.Replace(date, "déc", "décembre");
+                    date = Regex.Replace(date, "déc\\w*\\.?", "décembre", RegexOptions.IgnoreCase);
                 }
                 return date;
             }
