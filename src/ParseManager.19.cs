@@ -3275,8 +3275,8 @@ namespace WeldeMex.WelleRix
                         // The id is the \w+ value after "id": and before a comma, so a quoted
                         // string id does not match.
                         uniqueId = SafeCast.GetValue(Regex.Match(reviewTextContainer, "\"id\":(?<result>\\w+),", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value.Trim(), string.Empty);
-                        // Each text field is captured up to the next double quote, followed by a
-                        // comma. A value containing a double quote cannot be captured whole.
+                        // The name and date are captured up to the next double quote, followed by
+                        // a comma; the title and content may also hold escaped quotes.
                         reviewerName = SafeCast.GetValue(Regex.Match(reviewTextContainer, ",\"display_name\":\"(?<result>[^\"]+)\",", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value.Trim(), string.Empty);
                         // created_at is passed as raw text to ConvertTextToDate.
                         reviewDate = SafeCast.GetValue(Regex.Match(reviewTextContainer, ",\"created_at\":\"(?<result>[^\"]+)\",", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value.Trim(), string.Empty);
@@ -3284,12 +3284,12 @@ namespace WeldeMex.WelleRix
                         rating = decimal.Parse(Regex.Match(reviewTextContainer, ",\"score\":(?<result>\\d+),", RegexOptions.IgnoreCase).Groups["result"].Value);
                         ratingPossible = 5;
 
-                        reviewTitle = SafeCast.GetValue(Regex.Match(reviewTextContainer, ",\"title\":\"(?<result>[^\"]+)\",", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value.Trim(), string.Empty);
+                        reviewTitle = SafeCast.GetValue(Regex.Match(reviewTextContainer, ",\"title\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value.Trim(), string.Empty);
                         reviewTitle = HttpUtility.HtmlDecode(reviewTitle);
 
                         // The content goes through RemoveAllHTML. JSON escapes in it are left as
                         // they are.
-                        reviewText = SafeCast.GetValue(Regex.Match(reviewTextContainer, ",\"content\":\"(?<result>[^\"]+)\",", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value.Trim(), string.Empty);
+                        reviewText = SafeCast.GetValue(Regex.Match(reviewTextContainer, ",\"content\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value.Trim(), string.Empty);
                         reviewText = LocalStoreHelper.RemoveAllHTML(reviewText);
 
                         // The pattern requires "votes_down":0 literally between the two captures,

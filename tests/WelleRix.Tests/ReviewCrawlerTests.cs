@@ -334,6 +334,8 @@ namespace WelleRix.Tests
         [Theory]
         [InlineData(14763069, "<article role=\"article\" id=\"review_55\"><h2 class=\"review-rd-review-headline\">Solid</h2><span class=\"review-rd-bold\">By</span><span>Tom</span>"
             + "<span>Submitted </span><time datetime=\"2021-03-04T00:00:00\">4 Mar</time><p class=\"review-rd-description-text\">Works with the \"Pro\" model</p></article>", "Solid", "Works with the \"Pro\" model")]
+        [InlineData(249799, "{\"id\":\"123\",\"reviewSource\":\"BBY\",\"rating\":4,\"title\":\"27\\\" screen\",\"comment\":\"Get the \\\"Pro\\\" stand\",\"reviewerName\":\"Kay\",\"submissionTime\":\"2021-03-04T10:00:00\",\"reviewerLocation\":\"Ottawa\"}",
+            "27\\\" screen", "Get the \\\"Pro\\\" stand")]
         public void CrawlersReadTitlesAndBodiesWithQuotes(int retailerId, string page, string title, string body)
         {
             var review = Assert.Single(Parse(retailerId, page));

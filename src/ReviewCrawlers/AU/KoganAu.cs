@@ -22,7 +22,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.AU
             foreach (Match ma in matches)
             {
                 var rawData = ma.Value;
-                var title = Regex.Match(rawData, "name\":\"(?<result>[^\"]+)\"",
+                var title = Regex.Match(rawData, "name\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\"",
                     RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
                 var rawDate = Regex.Match(rawData, "review_date\":\"(?<result>[^\"]+)\"",
                     RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
@@ -36,7 +36,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.AU
                     ReviewerName = title,
                     ReviewTitle = title,
                     ReviewDate = DateTime.ParseExact(rawDate, "yyyy-MM-dd", CultureInfo.InvariantCulture),
-                    ReviewBodyHtml = Regex.Match(rawData, "comment\":\"(?<result>[^\"]+)\"",
+                    ReviewBodyHtml = Regex.Match(rawData, "comment\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\"",
                         RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewRatingPointsPossible = 10,
                     ProductReviewType = ProductReviewTypes.UserStore

@@ -27,9 +27,9 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.AU
                     ProductReviewType = ProductReviewTypes.UserStore,
                     ReviewDetailLink = url,
                     ReviewRatingPointsPossible = 5,
-                    ReviewTitle = Regex.Match(rawData, "name\":\"(?<result>[^\"]+)\",\"description",
+                    ReviewTitle = Regex.Match(rawData, "name\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",\"description",
                         RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
-                    ReviewBodyHtml = Regex.Match(rawData, "description\":\"(?<result>[^\"]+)\",\"datePublished")
+                    ReviewBodyHtml = Regex.Match(rawData, "description\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",\"datePublished")
                         .Groups["result"].Value.Trim(),
                     ReviewDate =
                         DateTime.Parse(Regex.Match(rawData, "datePublished\":\"(?<result>[^\"]+)\",\"author")

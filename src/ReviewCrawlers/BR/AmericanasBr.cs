@@ -22,8 +22,8 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.BR
                 {
                     SellerId = seller.RetailerID,
                     UniqueReviewId = Regex.Match(matchit, @"""CID"":""(?<result>[^""]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
-                    ReviewTitle = Regex.Match(matchit, @"""Title"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
-                    ReviewBodyHtml = Regex.Match(matchit, @"""ReviewText"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                    ReviewTitle = Regex.Match(matchit, @"""Title"":""(?<result>(?:[^""\\]|\\.)+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
+                    ReviewBodyHtml = Regex.Match(matchit, @"""ReviewText"":""(?<result>(?:[^""\\]|\\.)+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewDate = DateTime.Parse(Regex.Match(matchit, @"""SubmissionTime"":""(?<result>[^T]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),
                     ReviewerName = Regex.Match(matchit, @"""UserNickname"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
                     UsersFoundReviewHelpfulCount = int.TryParse(Regex.Match(matchit, @"TotalPositiveFeedbackCount"":(?<result>\d+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int count) ? count : 0,

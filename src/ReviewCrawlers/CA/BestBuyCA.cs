@@ -33,8 +33,8 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CA
                                                   ReviewDetailLink   = url,
                                                   ReviewRatingPointsPossible = 5,
                                                   UniqueReviewId             = Regex.Match(review, "id\":\"(?<result>[^\"]+)\",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
-                                                  ReviewTitle                = Regex.Match(review, "title\":\"(?<result>[^\"]+)\",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
-                                                  ReviewBodyHtml             = Regex.Match(review, "comment\":\"(?<result>[^\"]+)\",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                                                  ReviewTitle                = Regex.Match(review, "title\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                                                  ReviewBodyHtml             = Regex.Match(review, "comment\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                                                   ReviewerName = reviewerName,
                                                   ReviewDate   = Convert.ToDateTime(productDate),
                                                   ReviewRatingPoints = decimal.TryParse(reviewRatingPoints, out decimal ratingPoints) ? ratingPoints : decimal.Zero

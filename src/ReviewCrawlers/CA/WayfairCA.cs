@@ -33,7 +33,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CA
                                                               RegexOptions.IgnoreCase | RegexOptions.Singleline)
                                                        .Groups["result"].Value)),
                     ReviewTitle      = HttpUtility.HtmlDecode(Regex.Match(review, "\"headline\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),
-                    ReviewBodyHtml   = Regex.Match(review, "\"productComments\":\"(?<result>[^\"]+)\",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                    ReviewBodyHtml   = Regex.Match(review, "\"productComments\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ProductId  = plpId,
                     ReviewRatingPointsPossible = 5,
                     ReviewerName     = Regex.Match(review, "\"reviewerName\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,

@@ -32,7 +32,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CH
                     ReviewRatingPointsPossible = 5,
                     UniqueReviewId = Regex.Match(strResult, "\"id\":\"(?<result>[^\"]+)\",\"title").Groups["result"].Value,
                     ReviewTitle = Regex.Match(strResult, "\"id\":\"[^\"]+\",\"title\":\"(?<result>[^\"]+)").Groups["result"].Value,
-                    ReviewBodyHtml = Regex.Match(strResult, "\"title\":\"[^\"]+\",\"text\":\"(?<result>[^\"]+)\",").Groups["result"].Value.Trim(),
+                    ReviewBodyHtml = Regex.Match(strResult, "\"title\":\"(?:[^\"\\\\]|\\\\.)+\",\"text\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",").Groups["result"].Value.Trim(),
                     ReviewDate = DateTime.Parse(Regex.Match(strResult, "downVoteCount\":\\d+,\"insertDate\":\"(?<result>[^\"]+)").Groups["result"].Value),
                     ReviewerName = Regex.Match(strResult, "userName\":\"(?<result>[^\"]+)").Groups["result"].Value,
                     ReviewRatingPoints = decimal.Parse(Regex.Match(strResult, "\"rating\":(?<result>\\d+),\"upVoteCount\"").Groups["result"].Value),

@@ -32,7 +32,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CO
                     ProductReviewType = ProductReviewTypes.VendorStore,
                     ReviewRatingPointsPossible = 5,
                     UniqueReviewId = Regex.Match(reviewData, "\"(?<result>[^\"]+)\":{\"helpfull\":", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
-                    ReviewTitle = Regex.Match(reviewData, "\"title\":\"(?<result>[^\"]+)\",\"body\"", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
+                    ReviewTitle = Regex.Match(reviewData, "\"title\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",\"body\"", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
                     ReviewBodyHtml = Regex.Match(reviewData, "\"body\":\"(?<result>.+?)\",\"active\"", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
                     ReviewDate = DateTime.Parse(dateString, provider),
                     ReviewerName = Regex.Match(reviewData, "\"name\":\"(?<result>[^\"]+)\",\"rating", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value

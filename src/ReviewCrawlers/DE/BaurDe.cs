@@ -22,11 +22,11 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.DE
                     SellerId = this.seller.RetailerID,
                     ReviewDetailLink = this.url,
                     UniqueReviewId = Regex.Match(data, "id\":(?<result>[^,]+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
-                    ReviewTitle = Regex.Match(data, "title\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                    ReviewTitle = Regex.Match(data, "title\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewerName = Regex.Match(data, "nickname\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewerLocation = Regex.Match(data, "location\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewDate = DateTime.Parse(Regex.Match(data, "created\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, new CultureInfo("de-DE")),
-                    ReviewBodyHtml = Regex.Match(data, "description\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                    ReviewBodyHtml = Regex.Match(data, "description\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewRatingPointsPossible = 5.00m,
                     ProductReviewType = ProductReviewTypes.Seller,
                 };

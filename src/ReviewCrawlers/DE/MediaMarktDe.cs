@@ -23,7 +23,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.DE
                 {
                     SellerId = this.seller.RetailerID,
                     UniqueReviewId = Regex.Match(data, "\"reviewer_id\":\"(?<result>\\d+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
-                    ReviewTitle = Regex.Match(data, "\"title\":\"(?<result>[^\"]+)\",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                    ReviewTitle = Regex.Match(data, "\"title\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewBodyHtml = Regex.Match(data, "\"text\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewDate = DateTime.Parse(Regex.Match(data, "\"review_date\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),
                     ReviewerName = Regex.Match(data, "\"display_name\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,

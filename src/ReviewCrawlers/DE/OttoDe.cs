@@ -31,8 +31,8 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.DE
                         out rating)? rating : 0.00m,
                     UniqueReviewId = m.Groups["id"].Value,
                     ReviewBodyHtml = parseManager.CleanRemoveHtmlTags(
-                        Regex.Match(data, "\"text\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),
-                    ReviewTitle = Regex.Match(data, "\"title\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                        Regex.Match(data, "\"text\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),
+                    ReviewTitle = Regex.Match(data, "\"title\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewerName = Regex.Match(data, "\"customerDisplayName\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewerLocation = Regex.Match(data, "\"customerLocation\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewDate = DateTime.Parse(Regex.Match(data, "\"creationDate\":\"(?<result>[^T]+)T", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, new CultureInfo("de-DE")),

@@ -26,7 +26,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.ES
 					SellerId = seller.RetailerID,
 					UniqueReviewId = Regex.Replace(sellerName + dateTimeText, "[\\W\\s]+", ""),
 					ReviewTitle = sellerName,
-					ReviewBodyHtml = Regex.Match(review, "\"COMENTARIO\":\"(?<result>[^\"]+)\"", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
+					ReviewBodyHtml = Regex.Match(review, "\"COMENTARIO\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\"", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
 					ReviewDate = DateTime.ParseExact(dateTimeText, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture),
 					ReviewerName = sellerName,
 					ReviewRatingPoints = (decimal.TryParse(Regex.Match(review, "\"PUNTUACION\":(?<result>\\d+..),", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out decimal reviewRatingPoints) ? reviewRatingPoints : 0m),

@@ -29,7 +29,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.FR
                     UniqueReviewId = Regex.Match(html, "Id\":(?<result>[^,]+),",
                         RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewTitle = Regex
-                        .Match(html, "Title\":\"(?<result>[^\"]+)\"",
+                        .Match(html, "Title\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\"",
                             RegexOptions.IgnoreCase | RegexOptions.Singleline)
                         .Groups["result"].Value,
                     ReviewerName = Regex
@@ -41,7 +41,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.FR
                             RegexOptions.IgnoreCase | RegexOptions.Singleline)
                         .Groups["result"].Value, new CultureInfo("fr-FR")),
                     ReviewBodyHtml = Regex
-                        .Match(html, "Description\":\"(?<result>[^\"]+)\"",
+                        .Match(html, "Description\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\"",
                             RegexOptions.IgnoreCase | RegexOptions.Singleline)
                         .Groups["result"].Value,
                     ReviewRatingPointsPossible = 5,

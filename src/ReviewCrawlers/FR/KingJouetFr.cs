@@ -36,7 +36,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.FR
                     ReviewerName = author,
                     ReviewDate = System.Convert.ToDateTime(date),
                     ReviewBodyHtml = Regex.Unescape(Regex.Match(json,
-                        "\"reviewBody\":\"(?<result>[^\"]+)\"",
+                        "\"reviewBody\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\"",
                         RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),
                     ReviewTitle = author
                 };

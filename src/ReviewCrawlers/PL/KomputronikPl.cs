@@ -24,7 +24,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.PL
                     SellerId = seller.RetailerID,
                     UniqueReviewId = Regex.Match(rating, @"\{""Id"":(?<result>[^,]+),""CommentableModel""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewTitle = "",
-                    ReviewBodyHtml = Regex.Match(rating, @"""Text"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                    ReviewBodyHtml = Regex.Match(rating, @"""Text"":""(?<result>(?:[^""\\]|\\.)+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewDate = DateTime.Parse(Regex.Match(rating, @"""CreatedAt"":""(?<result>[^""]+)"",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),
                     ReviewerName = "",
                     ReviewRatingPoints = decimal.TryParse(Regex.Match(rating, @"""Score"":(?<result>[^""]+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out decimal d)

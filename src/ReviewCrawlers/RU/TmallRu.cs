@@ -30,9 +30,9 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.RU
                     ReviewDetailLink = url,
                     ReviewRatingPointsPossible = 5,
 
-                    ReviewTitle = Regex.Match(rawValue, @"title"":""(?<result>[^""]+)").Groups["result"].Value.Trim(),
+                    ReviewTitle = Regex.Match(rawValue, @"title"":""(?<result>(?:[^""\\]|\\.)+)").Groups["result"].Value.Trim(),
 
-                    ReviewBodyHtml = Regex.Match(rawValue, @"""text"":""(?<result>[^""]+)""")
+                    ReviewBodyHtml = Regex.Match(rawValue, @"""text"":""(?<result>(?:[^""\\]|\\.)+)""")
                         .Groups["result"].Value.Trim(),
 
                     ReviewDate = DateTime.Parse(Regex.Match(rawValue, @"""date"":""(?<result>[^""]+)""")

@@ -23,7 +23,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.TR
 					ReviewDetailLink = url,
 					ReviewRatingPointsPossible = 5.0M,
 					UniqueReviewId = Regex.Match(raw, @"Id\"":(?<result>\d+),""Author").Groups["result"].Value,
-					ReviewBodyHtml = Regex.Match(raw, @"Text"":""(?<result>[^""]+)"",""UserPic").Groups["result"].Value.Trim(),
+					ReviewBodyHtml = Regex.Match(raw, @"Text"":""(?<result>(?:[^""\\]|\\.)+)"",""UserPic").Groups["result"].Value.Trim(),
 					ReviewRatingPoints = decimal.Parse(Regex.Match(raw, @"Stars"":(?<result>\d+),""IsRatable").Groups["result"].Value),
 					ReviewDate = DateTime.Parse(Regex.Match(raw, @"Created"":""(?<result>\d+-\d+-\d+)\s*\d+.+?CanEdit").Groups["result"].Value),
 					ReviewerName = Regex.Match(raw, @"Author"":""(?<result>[^""]+)"",""ParentId").Groups["result"].Value.Trim(),

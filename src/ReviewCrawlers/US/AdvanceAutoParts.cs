@@ -31,7 +31,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     ReviewRatingPointsPossible = 5,
                     UniqueReviewId = Regex.Match(block, "\"id\":\"(?<result>[^\"]+)\",")
                         .Groups["result"].Value,
-                    ReviewTitle = Regex.Match(block, "\"title\":\"(?<result>[^\"]+)\",")
+                    ReviewTitle = Regex.Match(block, "\"title\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",")
                         .Groups["result"].Value.Trim(),
                     ReviewBodyHtml = Regex.Match(block, "\"body\":\"(?<result>.+?)\",\"media")
                         .Groups["result"].Value.Trim(),

@@ -28,7 +28,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     ReviewRatingPointsPossible = 5M,
                     ReviewRatingPoints = decimal.Parse(Regex.Match(reviewMatch.Value, @"""rating"":(?<result>\d+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim()),
                     UniqueReviewId = Regex.Match(reviewMatch.Value, @"""id"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
-                    ReviewTitle = Regex.Match(reviewMatch.Value, @"""title"":""(?<result>[^""]+)"",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
+                    ReviewTitle = Regex.Match(reviewMatch.Value, @"""title"":""(?<result>(?:[^""\\]|\\.)+)"",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
                     ReviewerName = Regex.Match(reviewMatch.Value, @"""author"":""(?<result>[^""]+)"",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewBodyHtml = Regex.Match(reviewMatch.Value, @"""text"":""(?<result>.+?)"",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewDate = Convert.ToDateTime(Regex.Match(reviewMatch.Value, @"""submissionTime"":""(?<result>[^""]+)"",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),

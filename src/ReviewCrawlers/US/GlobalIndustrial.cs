@@ -30,9 +30,9 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     ReviewRatingPointsPossible = 5,
                     ReviewerName = Regex.Match(reviewData, "name\":\"(?<result>[^\"]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
                     UniqueReviewId = Regex.Match(reviewData, "productReviewKey\":(?<result>\\d+),\"name", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
-                    ReviewTitle = Regex.Match(reviewData, "title\\\":\\\"(?<result>[^\"]+)\\\",\\\"location", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
+                    ReviewTitle = Regex.Match(reviewData, "title\\\":\\\"(?<result>(?:[^\"\\\\]|\\\\.)+)\\\",\\\"location", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
                     ReviewDate = DateTime.Parse(Regex.Match(reviewData, "dateDisplay\":\"(?<result>.+?)\",\"avgRatingImageUrl", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, new CultureInfo("en-US")),
-                    ReviewBodyHtml = parseManager.CleanRemoveHtmlTags(Regex.Match(reviewData, "review\":\"(?<result>[^\"]+)\",\"reviewProsComment", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value).Trim(),
+                    ReviewBodyHtml = parseManager.CleanRemoveHtmlTags(Regex.Match(reviewData, "review\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",\"reviewProsComment", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value).Trim(),
                     ReviewRatingPoints = decimal.TryParse(Regex.Match(reviewData, "rating\":(?<result>\\d+),\"review", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out val)? val : 0,
                     ProductReviewType = ProductReviewTypes.RETAILER
                 };

@@ -30,7 +30,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     ReviewRatingPointsPossible = 5.0M,
 
                     UniqueReviewId = Regex.Match(mValue, "\"id\":(?<result>\\d+),\"score").Groups["result"].Value,
-                    ReviewTitle = Regex.Match(mValue, @"""title"":""(?<result>[^""]+)"",").Groups["result"].Value.Trim(),
+                    ReviewTitle = Regex.Match(mValue, @"""title"":""(?<result>(?:[^""\\]|\\.)+)"",").Groups["result"].Value.Trim(),
                     ReviewBodyHtml = HttpUtility.HtmlDecode(Regex.Match(mValue, @"""content"":""(?<result>.+?)"",""title""").Groups["result"].Value.Trim()),
                     ReviewDate = DateTime.Parse(Regex.Match(mValue, @"""created_at"":""(?<result>[^""]+)"",").Groups["result"].Value),
                     ReviewerName = Regex.Match(mValue, "\"display_name\":\"(?<result>[^\"]+)\"").Groups["result"].Value.Trim(),

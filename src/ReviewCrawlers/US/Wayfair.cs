@@ -25,7 +25,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     UniqueReviewId = Regex.Match(decodedMatch, "\"reviewId\":(?<result>[^,]+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ReviewDate = Convert.ToDateTime(Regex.Unescape(Regex.Match(decodedMatch, "\"date\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value)),
                     ReviewTitle = System.Web.HttpUtility.HtmlDecode(Regex.Match(decodedMatch, "\"headline\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),
-                    ReviewBodyHtml = Regex.Match(decodedMatch, "\"productComments\":\"(?<result>[^\"]+)\",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                    ReviewBodyHtml = Regex.Match(decodedMatch, "\"productComments\":\"(?<result>(?:[^\"\\\\]|\\\\.)+)\",", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     ProductId = plpId,
                     ReviewRatingPointsPossible = 5,
                     ReviewerName = Regex.Match(decodedMatch, "\"reviewerName\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
