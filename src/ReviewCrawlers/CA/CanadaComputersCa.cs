@@ -43,8 +43,13 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CA
                     productReview.ReviewRatingPoints = ratingPoints;
                 }
 
-                if (_productReviews.All(x => x.UniqueReviewId != productReview.UniqueReviewId))
+                var sameId = _productReviews.Where(x => x.UniqueReviewId == reviewerName || x.UniqueReviewId.StartsWith(reviewerName + "#")).ToList();
+                if (sameId.All(x => x.ReviewBodyHtml != productReview.ReviewBodyHtml || x.ReviewTitle != productReview.ReviewTitle))
                 {
+                    if (sameId.Count > 0)
+                    {
+                        productReview.UniqueReviewId = reviewerName + "#" + sameId.Count;
+                    }
                     _productReviews.Add(productReview);
                 }
             }
