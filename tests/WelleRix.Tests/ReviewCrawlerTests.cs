@@ -328,6 +328,8 @@ namespace WelleRix.Tests
             + "<li id=\"comment-12\"><div class=\"comment-text\"><strong class=\"woocommerce-review__author\">Luis</strong><time class=\"woocommerce-review__published-date\" datetime=\"2021-05-06T10:00:00\">6 mayo</time><div class=\"description\"><p>Sin estrellas</p></div></div></li>", "11,12")]
         [InlineData(248453, "<tr><td class=\"pi-customerreview-reviewer\"><span itemprop=\"name\"><strong>Mike</strong></span><span itemprop=\"datePublished\">2021-03-04</span></td><td><div class=\"pi-customerreview-title\" itemprop=\"name\">Fast</div><div class=\"pi-customerreview-body\" itemprop=\"description\">Quick drive</div></td></tr>"
             + "<tr><td class=\"pi-customerreview-reviewer\"><span itemprop=\"name\"><strong>Mike</strong></span><span itemprop=\"datePublished\">2021-03-04</span></td><td><div class=\"pi-customerreview-title\" itemprop=\"name\">Loud</div><div class=\"pi-customerreview-body\" itemprop=\"description\">Noisy fan</div></td></tr>", "Mike2021-03-04,Mike2021-03-04#1")]
+        [InlineData(6447104, "<li itemprop=\"review\" itemscope itemtype=\"http://schema.org/Review\"><span itemprop=\"author\">John Smith</span> rates this <span itemprop=\"ratingValue\">4</span>/<span itemprop=\"bestRating\">5</span>"
+            + "<span class=\"date\" itemprop=\"datePublished\" content=\"2021-03-12\">March 12, 2021</span><p itemprop=\"reviewBody\">Fits well</p></li>", "John SmithMarch122021")]
         public void CrawlersKeepEveryReviewUnderItsOwnId(int retailerId, string page, string ids)
         {
             Assert.Equal(ids, string.Join(",", Parse(retailerId, page).Select(r => r.UniqueReviewId)));

@@ -20,7 +20,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CA
         {
             foreach (Match m in Regex.Matches(webData, "(?<result><li itemprop=\"review\"\\s*itemscope\\s*itemtype=\"http://schema.org/Review\">.+?</li>)", RegexOptions.IgnoreCase | RegexOptions.Singleline))
             {
-                string reviewer_name = Regex.Match(m.Value, "<span itemprop=\"author\">(?<result>\\w+)\\s*<", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
+                string reviewer_name = Regex.Match(m.Value, "<span itemprop=\"author\">\\s*(?<result>[^<]+?)\\s*<", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
                 string review_date = Regex.Match(m.Value, "date\"\\s*itemprop=\"datePublished\"[^>]+>(?<result>[^<]+)<", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
                 ProductReview pr = new ProductReview
                 {
