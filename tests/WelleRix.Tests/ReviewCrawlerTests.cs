@@ -318,6 +318,7 @@ namespace WelleRix.Tests
             Assert.Equal(2, reviews.Count);
             AssertReview(reviews[0], "Bob - 01/02/2020", 4, 5, "Bob - 01/02/2020", "Bob", "2020-01-02", "Great sound");
             Assert.Equal(2, reviews[0].UsersFoundReviewHelpfulCount);
+            Assert.Equal(3, reviews[0].UsersFoundReviewHelpfulSampleCount);
             AssertReview(reviews[1], "Liz - 05/06/2021", 2, 5, "Liz - 05/06/2021", "Liz", "2021-05-06", "Weak bass");
         }
 
@@ -346,6 +347,17 @@ namespace WelleRix.Tests
 
             Assert.Equal(title, review.ReviewTitle);
             Assert.Equal(body, review.ReviewBodyHtml);
+        }
+
+        [Theory]
+        [InlineData(640983, "<div class=\"rating \" itemprop=\"review\"><span itemprop=\"ratingValue\">4</span><strong>von Klaus</strong><strong itemprop=\"dateCreated\">12.03.2021</strong><div itemprop=\"description\">Schnell</div>"
+            + "<div class=\"reviewGoodBad\">2 von 3 Kunden fanden die folgende Bewertung hilfreich:</div><span class=\"button-bg\">ja</span><span class=\"button-bg\">nein</span>", 2, 3)]
+        public void CrawlersCountEveryHelpfulnessVoteOnce(int retailerId, string page, int helpful, int sample)
+        {
+            var review = Assert.Single(Parse(retailerId, page));
+
+            Assert.Equal(helpful, review.UsersFoundReviewHelpfulCount);
+            Assert.Equal(sample, review.UsersFoundReviewHelpfulSampleCount);
         }
 
         [Theory]

@@ -33,7 +33,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CA
                     ReviewDate = DateTime.Parse(Regex.Match(matchedReview, "<div class=\"productReviewsDefaultReviewer\">[^-]+-\\s*(?<result>[^\"]+)</div>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value),
                     ReviewerName = Regex.Match(matchedReview, "<div class=\"productReviewsDefaultReviewer\">(?<result>[^-]+)-", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value.Trim(),
                     UsersFoundReviewHelpfulCount = int.TryParse(Regex.Match(matchedReview, "class=\"cd-p-reviews-useful\">(?<result>\\d+)", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out useful) ? useful : 0,
-                    UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(matchedReview, "class=\"cd-p-reviews-useful\">\\d+\\s*out of\\s*(?<result>\\d+)", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out notuseful) ? useful + notuseful : 0,
+                    UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(matchedReview, "class=\"cd-p-reviews-useful\">\\d+\\s*out of\\s*(?<result>\\d+)", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out notuseful) ? notuseful : 0,
                     ReviewRatingPoints = decimal.TryParse(Regex.Match(matchedReview, "<div class=\"rating bold\"><img src=\"includes/templates/avnew2/images/stars_(?<result>[^<]+).gif\" alt=\"\" /></div>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out reviewrating) ? reviewrating : 0,
                     ProductId = plpId,
                     ReviewRatingPointsPossible = 5,

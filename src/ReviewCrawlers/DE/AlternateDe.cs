@@ -41,7 +41,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.DE
                         out usersFoundReviewHelpfulCount) ? usersFoundReviewHelpfulCount : 0,
                     UsersFoundReviewHelpfulSampleCount = int.TryParse(
                         Regex.Match(data, "<div class=\"reviewGoodBad\">\\d+ von (?<result>\\d+) Kunden fanden die folgende Bewertung hilfreich:</div>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
-                        out usersFoundReviewSampleCount) ? usersFoundReviewSampleCount + usersFoundReviewHelpfulCount : 0
+                        out usersFoundReviewSampleCount) ? usersFoundReviewSampleCount : 0
                 };
                 review.UniqueReviewId = Regex.Replace(string.Format("{0}{1}", review.ReviewerName, review.ReviewDate), "[\\W\\s]+", "");
 
