@@ -331,6 +331,8 @@ namespace WelleRix.Tests
             + "<tr><td class=\"pi-customerreview-reviewer\"><span itemprop=\"name\"><strong>Mike</strong></span><span itemprop=\"datePublished\">2021-03-04</span></td><td><div class=\"pi-customerreview-title\" itemprop=\"name\">Loud</div><div class=\"pi-customerreview-body\" itemprop=\"description\">Noisy fan</div></td></tr>", "Mike2021-03-04,Mike2021-03-04#1")]
         [InlineData(6447104, "<li itemprop=\"review\" itemscope itemtype=\"http://schema.org/Review\"><span itemprop=\"author\">John Smith</span> rates this <span itemprop=\"ratingValue\">4</span>/<span itemprop=\"bestRating\">5</span>"
             + "<span class=\"date\" itemprop=\"datePublished\" content=\"2021-03-12\">March 12, 2021</span><p itemprop=\"reviewBody\">Fits well</p></li>", "John SmithMarch122021")]
+        [InlineData(15692467, "<!-- User rating --><div class=\"apn-product-detail-rating\"><span class=\"apn-icon active\"></span><span class=\"apn-icon active\"></span><span class=\"apn-icon\"></span>"
+            + "<div class=\"font-weight-bold apn-text-16\">Adam am 12.03.2021</div><div class=\"apn-mb-10 apn-max-width-1200 apn-copy\">Hilft gut</div><div class=\"row align-items-lg-center\">", "Adam12032021")]
         public void CrawlersKeepEveryReviewUnderItsOwnId(int retailerId, string page, string ids)
         {
             Assert.Equal(ids, string.Join(",", Parse(retailerId, page).Select(r => r.UniqueReviewId)));

@@ -18,7 +18,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.DE
 			foreach (Match match in Regex.Matches(webData, "<!-- User rating --><div class=\"apn-product-detail-rating.+?<div class=\"row align-items-lg-center\">", RegexOptions.Singleline | RegexOptions.IgnoreCase))
 			{
 				string review = match.Value;
-				string sellerName = Regex.Match(review, "font-weight-bold apn-text-16\">\\s*(?<result>.+?)am", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value;
+				string sellerName = Regex.Match(review, "font-weight-bold apn-text-16\">\\s*(?<result>.+?)am(?=\\s*\\d{1,2}\\.\\d{1,2}\\.\\d)", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value;
 				string dateTimeText = Regex.Match(review, "font-weight-bold apn-text-16\">.+?am\\s*(?<result>[\\d\\.]+)", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value;
 				ProductReview productReview = new ProductReview
 				{
