@@ -271,6 +271,7 @@ namespace WelleRix.Tests
             var reviews = Parse(7045, page);
 
             AssertPowerReviews(reviews);
+            Assert.Equal(4, reviews[0].UsersFoundReviewHelpfulSampleCount);
         }
 
         [Fact]
@@ -354,6 +355,7 @@ namespace WelleRix.Tests
         [Theory]
         [InlineData(640983, "<div class=\"rating \" itemprop=\"review\"><span itemprop=\"ratingValue\">4</span><strong>von Klaus</strong><strong itemprop=\"dateCreated\">12.03.2021</strong><div itemprop=\"description\">Schnell</div>"
             + "<div class=\"reviewGoodBad\">2 von 3 Kunden fanden die folgende Bewertung hilfreich:</div><span class=\"button-bg\">ja</span><span class=\"button-bg\">nein</span>", 2, 3)]
+        [InlineData(1634368, "{\"review_date\":\"2021-03-04T10:00:00\",\"reviewer_id\":\"77\",\"title\":\"Gut\",\"text\":\"Leise\",\"display_name\":\"Eva\",\"rating\":4,\"total_positive_feedback_count\":2,\"total_negative_feedback_count\":1}", 2, 3)]
         public void CrawlersCountEveryHelpfulnessVoteOnce(int retailerId, string page, int helpful, int sample)
         {
             var review = Assert.Single(Parse(retailerId, page));

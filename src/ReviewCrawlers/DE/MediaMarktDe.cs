@@ -28,7 +28,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.DE
                     ReviewDate = DateTime.Parse(Regex.Match(data, "\"review_date\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),
                     ReviewerName = Regex.Match(data, "\"display_name\":\"(?<result>[^\"]+)\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                     UsersFoundReviewHelpfulCount = int.TryParse(Regex.Match(data, "\"total_positive_feedback_count\":(?<result>\\d+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out positiveCnt) ? positiveCnt : 0,
-                    UsersFoundReviewHelpfulSampleCount = int.TryParse(Regex.Match(data, "\"total_negative_feedback_count\":(?<result>\\d+)\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out negativeCnt) ? negativeCnt : 0,
+                    UsersFoundReviewHelpfulSampleCount = (int.TryParse(Regex.Match(data, "\"total_negative_feedback_count\":(?<result>\\d+)\\}", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out negativeCnt) ? negativeCnt : 0) + positiveCnt,
                     ReviewRatingPoints = decimal.TryParse(Regex.Match(data, "\"rating\":(?<result>\\d+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out rating) ? rating : 0.00m,
                     ProductId = this.plpId,
                     ReviewRatingPointsPossible = 5.00m,

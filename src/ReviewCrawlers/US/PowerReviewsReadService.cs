@@ -61,7 +61,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     }
 
                     productReview.UsersFoundReviewHelpfulCount = reviewEntry.metrics.helpful_votes;
-                    productReview.UsersFoundReviewHelpfulSampleCount = reviewEntry.metrics.not_helpful_votes;
+                    productReview.UsersFoundReviewHelpfulSampleCount = reviewEntry.metrics.helpful_votes + reviewEntry.metrics.not_helpful_votes;
 
                     CheckParsedReviewData(productReview);
 
