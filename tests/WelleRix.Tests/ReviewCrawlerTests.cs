@@ -334,6 +334,7 @@ namespace WelleRix.Tests
             + "<span class=\"date\" itemprop=\"datePublished\" content=\"2021-03-12\">March 12, 2021</span><p itemprop=\"reviewBody\">Fits well</p></li>", "John SmithMarch122021")]
         [InlineData(15692467, "<!-- User rating --><div class=\"apn-product-detail-rating\"><span class=\"apn-icon active\"></span><span class=\"apn-icon active\"></span><span class=\"apn-icon\"></span>"
             + "<div class=\"font-weight-bold apn-text-16\">Adam am 12.03.2021</div><div class=\"apn-mb-10 apn-max-width-1200 apn-copy\">Hilft gut</div><div class=\"row align-items-lg-center\">", "Adam12032021")]
+        [InlineData(15979876, "<dl class=\"buyer-review\"><input id=\"feedback-new-5001\" class=\"feedback-id\" value=\"5001\"><dt class=\"buyer-feedback\"><span>Muy bueno</span></dt><span class=\"r-time-new\">15 ago. 2021 10:30</span></dl>", "5001")]
         public void CrawlersKeepEveryReviewUnderItsOwnId(int retailerId, string page, string ids)
         {
             Assert.Equal(ids, string.Join(",", Parse(retailerId, page).Select(r => r.UniqueReviewId)));

@@ -25,7 +25,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.ES
 					UniqueReviewId = Regex.Match(review, "<input id=\"feedback-new-(?<result>[\\d]+)\" class=\"feedback-id\"", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
 					ReviewTitle = Regex.Match(review, "", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
 					ReviewBodyHtml = Regex.Match(review, "<dt class=\"buyer-feedback\">\\s*<span>(?<result>[^<]+)</span>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
-					ReviewDate = Convert.ToDateTime(Regex.Match(review, "<span class=\"r-time-new\">(?<result>[^<]+)<.span>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, new CultureInfo("no-NO")),
+					ReviewDate = Convert.ToDateTime(Regex.Match(review, "<span class=\"r-time-new\">(?<result>[^<]+)<.span>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, new CultureInfo("es-ES")),
 					ReviewerName = Regex.Match(review, "", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value,
 					ReviewRatingPoints = (decimal.TryParse(Regex.Match(review, "", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups["result"].Value, out decimal rating) ? rating : 0m),
 					ProductId = plpId,
