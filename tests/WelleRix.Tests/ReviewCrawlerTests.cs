@@ -263,6 +263,17 @@ namespace WelleRix.Tests
             Assert.Equal((decimal)rating, review.ReviewRatingPoints);
         }
 
+
+        [Theory]
+        [InlineData(6146400, "{\"review\":{\"@type\":\"Review\",\"name\":\"Plejk DG 867+\",\"reviewRating\":{\"bestRating\":6,\"ratingValue\":5},\"author\":{\"@type\":\"Person\",\"name\":\"Anna\"},\"datePublished\":\"2018-11-10T14:16:38+01:00\",\"description\":\"Pojemny zbiornik\"}}", 5, "Anna", "Pojemny zbiornik")]
+        public void ReviewCrawlersReadTheRatingAuthorAndBodyOfAReview(int retailerId, string page, double rating, string name, string body)
+        {
+            var review = Assert.Single(Parse(retailerId, page));
+
+            Assert.Equal((decimal)rating, review.ReviewRatingPoints);
+            Assert.Equal(name, review.ReviewerName);
+            Assert.Equal(body, review.ReviewBodyHtml);
+        }
         [Fact]
         public void PowerReviewsReadServiceReadsTheReviewsInsideResults()
         {

@@ -17,11 +17,11 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.PL
 
         public override List<ProductReview> Parse()
         {
-            var ratings = System.Text.RegularExpressions.Regex.Matches(webData, @"Review"".+?""ratingValue"":\d+}", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            var ratings = System.Text.RegularExpressions.Regex.Matches(webData, @"Review"".+?""ratingValue"":\d+}.*?""description"":""[^""]*""", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             foreach (Match m in ratings)
             {
                 var rating = m.Value;
-                var reviewerName = Regex.Match(rating, @"name"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
+                var reviewerName = Regex.Match(rating, @"author"":\{[^}]*?""name"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
                 var date = Regex.Match(rating, @"datePublished"":""(?<result>.+?)T\d+", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
                 var time = Regex.Match(rating, @"datePublished"":"".+?T(?<result>\d+.\d+.\d+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value;
                 var review = new ProductReview
