@@ -51,6 +51,10 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.PL
                 {
                     review.ReviewRatingPoints = points;
                 }
+                else
+                {
+                    review.ReviewRatingPoints = Regex.Matches(rating, @"_star_small_on_color""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Count;
+                }
                 if (_productReviews.All(x => x.UniqueReviewId != review.UniqueReviewId))
                 {
                     _productReviews.Add(review);
