@@ -267,6 +267,7 @@ namespace WelleRix.Tests
         [Theory]
         [InlineData(6146400, "{\"review\":{\"@type\":\"Review\",\"name\":\"Plejk DG 867+\",\"reviewRating\":{\"bestRating\":6,\"ratingValue\":5},\"author\":{\"@type\":\"Person\",\"name\":\"Anna\"},\"datePublished\":\"2018-11-10T14:16:38+01:00\",\"description\":\"Pojemny zbiornik\"}}", 5, "Anna", "Pojemny zbiornik")]
         [InlineData(4293948, "<div class=\"user_author_title\"><span class=\"user_author_rate\"><span class=\"rates_stars\"  ><span class=\"rates_star_small_on_color\"></span><span class=\"rates_star_small_on_color\"></span><span class=\"rates_star_small_on_color\"></span><span class=\"rates_star_small_on\" id=\"star_1.0\"></span><span class=\"rates_star_small_on\" id=\"star_2.0\"></span></span></span><span class=\"user_author_desc\">Ola</span></div><div class=\"user_author_desc_two\"><span class=\"user_author_desc_one\">OK</span></div>", 3, "Ola", "OK")]
+        [InlineData(5026102, "<table class=\"table_vote\"><tbody><tr><td class=\"left\">Średnia ocena: <strong>4</strong></td><td class=\"right\"><p>Autor: <span>Ewa</span></p><p>Data: <span>środa, 12 marca 2014</span></p></td></tr></tbody></table>\n<div>Polecam ten produkt.\n<div class=\"ad-Boss\">Reklama</div></div>", 4, "Ewa", "Polecam ten produkt.")]
         public void ReviewCrawlersReadTheRatingAuthorAndBodyOfAReview(int retailerId, string page, double rating, string name, string body)
         {
             var review = Assert.Single(Parse(retailerId, page));

@@ -66,7 +66,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.PL
             // retrieve reviews
             MatchCollection reviews =
                 Regex.Matches(webData,
-                              @"<table class=""table_vote"".+?</table>",
+                              @"<table class=""table_vote"".+?</table>(?:\s*<div>[^<]*)?",
                               RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
             foreach (Match m in reviews)
@@ -94,7 +94,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.PL
                         ReviewBodyHtml =
                             parseManager.CleanRemoveHtmlTags(
                                                              Regex.Match(review,
-                                                                         @"</span></p>\s*<div>(?<result>[^<]+)</div>",
+                                                                         @"</table>\s*<div>(?<result>[^<]+)",
                                                                          RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value),
                         ReviewDate =
                             DateTime.Parse(Regex.Match(review, @"Data: <span>[^\,]+(?<result>[^<]+)</span>",
