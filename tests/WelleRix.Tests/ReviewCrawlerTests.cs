@@ -276,6 +276,25 @@ namespace WelleRix.Tests
             Assert.Equal(name, review.ReviewerName);
             Assert.Equal(body, review.ReviewBodyHtml);
         }
+
+        [Theory]
+        [InlineData(3856577, "{\"Id\":123,\"Title\":\"Bom\",\"Reviewer\":\"Rui\",\"ReviewDate\":\"13/03/2021\",\"Description\":\"Gosto\",\"Score\":4.5,\"HelpfulReviewTitle\":\"x\"}", 4.5)]
+        public void ReviewCrawlersReadDotDecimalsAndDatesOnACommaDecimalDayFirstHost(int retailerId, string page, double rating)
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var review = Assert.Single(Parse(retailerId, page));
+
+                Assert.Equal((decimal)rating, review.ReviewRatingPoints);
+                Assert.Equal("2021-03-13", review.ReviewDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
         [Fact]
         public void PowerReviewsReadServiceReadsTheReviewsInsideResults()
         {

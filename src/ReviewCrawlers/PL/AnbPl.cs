@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using WeldeMex.WelleRix.Types;
@@ -47,7 +48,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.PL
                     ReviewRatingPointsPossible = 5,
                     ProductReviewType = ProductReviewTypes.IsInternetWeb
                 };
-                if (decimal.TryParse(Regex.Match(rating, @"_stars"" id=""star_(?<result>[\d+\.]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out decimal points))
+                if (decimal.TryParse(Regex.Match(rating, @"_stars"" id=""star_(?<result>[\d+\.]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal points))
                 {
                     review.ReviewRatingPoints = points;
                 }

@@ -85,7 +85,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.PL
                             decimal.TryParse(Regex.Match(review,
                                                          @"rednia ocena: <strong>(?<result>[^<]+)</strong></td>",
                                                          RegexOptions.IgnoreCase | RegexOptions.Singleline)
-                                                 .Groups["result"].Value, out decimal foundRatingPoints)
+                                                 .Groups["result"].Value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal foundRatingPoints)
                                 ? foundRatingPoints
                                 : 0,
                         ReviewTitle =

@@ -47,6 +47,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.PT
                 };
                 if (decimal.TryParse(Regex.Match(rawValue, @"Score"":(?<result>[\d\.]+)",
                         RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                    NumberStyles.Number, CultureInfo.InvariantCulture,
                     out decimal reviewRatingPoints))
                     productReview.ReviewRatingPoints = reviewRatingPoints;
 
