@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Web;
 using WeldeMex.WelleRix.Types;
@@ -30,11 +31,11 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.SA
 					ProductReviewType = ProductReviewTypes.ExternalReviews,
 					ReviewDetailLink = url
 				};
-				decimal.TryParse(Regex.Match(match.Value, @"""score"":(?<result>[\d.]+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out decimal rating);
-				if (int.TryParse(Regex.Match(match.Value, @"""score_max"":(?<result>\d+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int maxScore))
+				decimal.TryParse(Regex.Match(match.Value, @"""score"":(?<result>[\d.]+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal rating);
+				if (int.TryParse(Regex.Match(match.Value, @"""score_max"":(?<result>\d+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int maxScore) && maxScore > 0)
 				{
-					maxScore = maxScore / (int)review.ReviewRatingPointsPossible;
-					review.ReviewRatingPoints = rating / maxScore;
+					decimal scale = maxScore / review.ReviewRatingPointsPossible;
+					review.ReviewRatingPoints = rating / scale;
 				}
 				else
 				{
