@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using WeldeMex.WelleRix.Types;
 using WeldeMex.PSCommonLib.Types;
@@ -29,7 +30,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.SA
 					ReviewBodyHtml = Regex.Match(reviewJson, @"""extract"":""(?<result>.+?)"",""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
 					ReviewDate = date,
 					ReviewerName = reviewerName,
-					ReviewRatingPoints = int.TryParse(Regex.Match(reviewJson, @"""score"":(?<result>[\d\.]+),""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int score) ? score : 0,
+					ReviewRatingPoints = decimal.TryParse(Regex.Match(reviewJson, @"""score"":(?<result>[\d\.]+),""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal score) ? score : 0,
 					UsersFoundReviewHelpfulCount = int.TryParse(Regex.Match(reviewJson, @"""votes_up"":(?<result>\d+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value, out int upscore) ? upscore : 0
 				};
 				if (!ReviewFound(review, _productReviews))
