@@ -26,7 +26,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     ReviewDetailLink = url,
                     ReviewRatingPointsPossible = 5,
                     ReviewBodyHtml = Regex.Match(block, "review-content\" itemprop=\"description\">(?<result>.+?)</div>")
-                        .Groups["result"].Value.Trim().Replace("&#039", "\\'"),
+                        .Groups["result"].Value.Trim().Replace("&#039;", "'"),
                     ReviewDate = DateTime.Parse(Regex.Match(block, "datePublished\" datetime=\".+?\">(?<result>[^<]+)</time")
                         .Groups["result"].Value),
                     ReviewerName = Regex.Match(block, "itemprop=\"author\">(?<result>[^<]+)<")
