@@ -48,7 +48,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
         {
             foreach (Match tagsMatch in Regex.Matches(reviewContent, @"""badgeName"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline))
             {
-                string tag = tagsMatch.Groups["result"].Value.Replace(@"\\u00ae", "");
+                string tag = tagsMatch.Groups["result"].Value.Replace(@"\u00ae", "");
 
                 if (!string.IsNullOrWhiteSpace(tag))
                 {
