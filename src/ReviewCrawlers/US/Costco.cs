@@ -33,7 +33,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
 
                     prodReview.ReviewRatingPointsPossible = 5;
 
-                    Match findHelpfulMatch = Regex.Match(webData, "', 'RM', RMD.Layout, RMD.RatingLabel, RMD.ValueLabel, RMD.YesValueLabel, RMD.NoValueLabel);\\n\\s*</script>\\s*</div>\\s*</div>\\s*(?:<span id|<div class)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                    Match findHelpfulMatch = Regex.Match(webData, "', 'RM', RMD.Layout, RMD.RatingLabel, RMD.ValueLabel, RMD.YesValueLabel, RMD.NoValueLabel\\);\\n\\s*</script>\\s*</div>\\s*</div>\\s*(?:<span id|<div class)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                     if (Regex.IsMatch(findHelpfulMatch.Groups["m"].Value, "Y:(?<result>\\d+),"))
                     {
                         prodReview.UsersFoundReviewHelpfulCount = Convert.ToInt32(findHelpfulMatch.Groups["m"].Value);
@@ -43,18 +43,18 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                         prodReview.UsersFoundReviewHelpfulSampleCount = Convert.ToInt32(findHelpfulMatch.Groups["n"].Value);
                     }
 
-                    Match parsedReview = Regex.Match(webData, "'RM',.+?SubmissionTime:\"(?<m>[^\"]+)\".+?Title:\"(?<l>[^\"]+)\".+?ReviewText:\"(?<k>[^\"]+)\".+?UserNickname:\"(?<n>[^\"]+)\".+?UserLocation:(?<j>[^,]+),", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                    Match parsedReview = new Regex("'RM',.+?SubmissionTime:\"(?<m>[^\"]+)\".+?Title:\"(?<l>[^\"]+)\".+?ReviewText:\"(?<k>[^\"]+)\".+?UserNickname:\"(?<n>[^\"]+)\".+?UserLocation:(?<j>[^,]+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Match(webData, review.Index);
 
                     prodReview.ReviewDate = parseManager.ConvertTextToDate(parsedReview.Groups["m"].Value);
                     prodReview.ReviewBodyHtml = parsedReview.Groups["k"].Value;
                     prodReview.ReviewBodyHtml = parseManager.CleanRemoveHtmlTags(prodReview.ReviewBodyHtml);
 
-                    Match parsedReviewerName = Regex.Match(this.dataSample, "UserNickname:\"(?<m>[^\"]+).+?UserLocation:(?<l>[^,]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                    Match parsedReviewerName = Regex.Match(parsedReview.Value, "UserNickname:\"(?<m>[^\"]+).+?UserLocation:(?<l>[^,]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
                     prodReview.ReviewerName = parsedReviewerName.Groups["m"].Value;
                     prodReview.ReviewerLocation = parsedReviewerName.Groups["l"].Value;
 
-                    prodReview.ReviewTitle = Regex.Match(this.dataSample, "Title:\"(?<m>[^\"]*)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["m"].Value;
+                    prodReview.ReviewTitle = parsedReview.Groups["l"].Value;
 
                     prodReview.UniqueReviewId = parseManager.GenerateUniqueReviewIDFromDateAndReviewText(prodReview.ReviewerName, prodReview.ReviewBodyHtml);
                     if (string.IsNullOrEmpty(prodReview.ReviewTitle))
