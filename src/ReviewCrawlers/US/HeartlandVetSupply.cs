@@ -63,14 +63,14 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     @"\(\s*(?<helpfulCount>(\d|,)+?)\s*people\s*found\s*this\s*comment\s*helpful\s*,\s*(?<notHelpfulCount>(\d|,)+?)\s*did\s*not",
                     RegexOptions.Singleline | RegexOptions.IgnoreCase);
 
-                if (Regex.IsMatch(helpfulData.Groups["helpfulCount"].Value, "^([0-9]|\\.)+?$"))
+                if (Regex.IsMatch(helpfulData.Groups["helpfulCount"].Value, "^([0-9]|,)+?$"))
                 {
-                    productReview.UsersFoundReviewHelpfulCount = Convert.ToInt32(helpfulData.Groups["helpfulCount"].Value);
+                    productReview.UsersFoundReviewHelpfulCount = Convert.ToInt32(helpfulData.Groups["helpfulCount"].Value.Replace(",", string.Empty));
                 }
 
-                if (Regex.IsMatch(helpfulData.Groups["notHelpfulCount"].Value, "^([0-9]|\\.)+?$"))
+                if (Regex.IsMatch(helpfulData.Groups["notHelpfulCount"].Value, "^([0-9]|,)+?$"))
                 {
-                    productReview.UsersFoundReviewHelpfulSampleCount = Convert.ToInt32(helpfulData.Groups["notHelpfulCount"].Value)
+                    productReview.UsersFoundReviewHelpfulSampleCount = Convert.ToInt32(helpfulData.Groups["notHelpfulCount"].Value.Replace(",", string.Empty))
                         + productReview.UsersFoundReviewHelpfulCount;
                 }
 
