@@ -271,6 +271,7 @@ namespace WelleRix.Tests
         [InlineData(12957801, "{\"date\":\"2021-02-03\",\"type\":\"customer\",\"score\":3,\"score_max\":4,\"title\":\"Good\",\"extract\":\"Works fine\",\"author\":\"Omar\",\"feedback_url\":\"https://cr.testfreaks.com/reviews/abc1/feedback\",\"link\":\"https://example.com\"}", 3.75, "Omar", "Works fine")]
         [InlineData(12957914, "{\"type\":\"customer\",\"date\":\"2021-05-06\",\"author\":\"Sara\",\"score\":4.5,\"score_max\":5,\"extract\":\"Very quiet\",\"feedback_url\":\"https://cr.testfreaks.com/reviews/x9/feedback\",\"votes_up\":2,\"question_answers\":[]}", 4.5, "Sara", "Very quiet")]
         [InlineData(5850906, "<div class=\"review\"><span>Sound Quality</span><span itemprop=\"ratingValue\" class=\"ratingValue\">80%</span><h3 class=\"review-title\" itemprop=\"name\">Loud</h3><span itemprop=\"author\">Tom</span><div class=\"review-content\" itemprop=\"description\">It&#039;s loud</div><time itemprop=\"datePublished\" datetime=\"2020-04-05\">April 5, 2020</time></div>", 4, "Tom", "It's loud")]
+        [InlineData(121, "{\"reviewId\":55,\"screenName\":\"Dee\",\"reviewTitle\":\"Nice\",\"reviewText\":\"Sounds \\\"crisp\\\" and clear\",\"submittedOn\":\"2020-06-07\",\"rating\":5,\"numPositiveFeedback\":1,\"numNegativeFeedback\":0,\"clubOTotalRewardedDate\":null}", 5, "Dee", "Sounds \"crisp\" and clear")]
         public void ReviewCrawlersReadTheRatingAuthorAndBodyOfAReview(int retailerId, string page, double rating, string name, string body)
         {
             var review = Assert.Single(Parse(retailerId, page));

@@ -17,7 +17,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.PL
 
         public override List<ProductReview> Parse()
         {
-            var ratings = System.Text.RegularExpressions.Regex.Matches(webData, @"Review"".+?""ratingValue"":\d+}.*?""description"":""[^""]*""", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            var ratings = System.Text.RegularExpressions.Regex.Matches(webData, @"Review"".+?""ratingValue"":\d+}.*?""description"":""(?:\\.|[^""\\])*""", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             foreach (Match m in ratings)
             {
                 var rating = m.Value;
@@ -33,7 +33,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.PL
                     ReviewTitle = "",
                     ReviewerName = reviewerName,
                     ReviewDate = DateTime.ParseExact($"{date} {time}", "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
-                    ReviewBodyHtml = Regex.Match(rating, @"description"":""(?<result>[^""]+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                    ReviewBodyHtml = Regex.Match(rating, @"description"":""(?<result>(?:\\.|[^""\\])+)""", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Replace("\\\"", "\""),
                     ReviewRatingPointsPossible = 6,
                     ProductReviewType = ProductReviewTypes.IsInternetWeb
                 };

@@ -38,8 +38,8 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.PT
                     ReviewDate = DateTime.Parse(Regex.Match(rawValue, @"ReviewDate"":""(?<result>[^""]+)""",
                             RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
                         new CultureInfo("pt-Pt")),
-                    ReviewBodyHtml = Regex.Match(rawValue, @"Description"":""(?<result>[^""]+)""",
-                        RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
+                    ReviewBodyHtml = Regex.Match(rawValue, @"Description"":""(?<result>(?:\\.|[^""\\])+)""",
+                        RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Replace("\\\"", "\""),
 
                     ReviewRatingPointsPossible = 5,
 

@@ -52,9 +52,9 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                         RegexOptions.Singleline | RegexOptions.IgnoreCase)
                             .Groups["result"].Value,
                     ReviewBodyHtml = HttpUtility.HtmlDecode(Regex.Match(n.Value,
-                        @"""reviewText"":""(?<result>[^""]+)""",
+                        @"""reviewText"":""(?<result>(?:\\.|[^""\\])+)""",
                         RegexOptions.Singleline | RegexOptions.IgnoreCase)
-                            .Groups["result"].Value),
+                            .Groups["result"].Value.Replace("\\\"", "\"")),
                     ReviewDate = Convert.ToDateTime(Regex.Match(n.Value,
                         @"""submittedOn"":""(?<result>[^""]+)""",
                         RegexOptions.Singleline | RegexOptions.IgnoreCase)
