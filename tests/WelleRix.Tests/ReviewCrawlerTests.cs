@@ -283,6 +283,7 @@ namespace WelleRix.Tests
 
         [Theory]
         [InlineData(3856577, "{\"Id\":123,\"Title\":\"Bom\",\"Reviewer\":\"Rui\",\"ReviewDate\":\"13/03/2021\",\"Description\":\"Gosto\",\"Score\":4.5,\"HelpfulReviewTitle\":\"x\"}", 4.5)]
+        [InlineData(5549112, "<div class=\"review\"><input type=\"hidden\" name=\"revid\" value=\"r7\"><h3>Super</h3><h4>13.03.2021, von Max</h4><div class=\"rating4\"></div><div class=\"clear\"></div><span>Schnell geliefert</span></div>", 4)]
         public void ReviewCrawlersReadDotDecimalsAndDatesOnACommaDecimalDayFirstHost(int retailerId, string page, double rating)
         {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;

@@ -4,6 +4,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
     using WeldeMex.PSCommonLib.Types;
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Linq;
     using System.Text.RegularExpressions;
 
@@ -64,10 +65,15 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     @"<h4>(?<day>\d+)\.(?<month>\d+)\.(?<year>\d+),",
                     RegexOptions.Singleline | RegexOptions.IgnoreCase);
 
-                productReview.ReviewDate = Convert.ToDateTime(string.Format("{0}/{1}/{2}",
+                if (DateTime.TryParseExact(string.Format("{0}/{1}/{2}",
                     reviewDate.Groups["month"].Value,
                     reviewDate.Groups["day"].Value,
-                    reviewDate.Groups["year"].Value));
+                    reviewDate.Groups["year"].Value),
+                    new[] { "M/d/yyyy", "M/d/yy" }, CultureInfo.InvariantCulture,
+                    DateTimeStyles.None, out DateTime parsedReviewDate))
+                {
+                    productReview.ReviewDate = parsedReviewDate;
+                }
 
                 if (decimal.TryParse(Regex.Match(n.Value,
                     @"<div class=""rating(?<result>\d+)"">",
