@@ -41,8 +41,9 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                 {
                     reviews = JsonConvert.DeserializeObject<List<Review>>(sellerResult);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    throw new InvalidOperationException("Failed to parse review data from " + url + ".", ex);
                 }
 
                 foreach (Review reviewEntry in reviews)
