@@ -79,7 +79,7 @@ namespace WeldeMex.WelleRix.Types
 
         public override string ToString()
         {
-            return this.title.ToString();
+            return this.title ?? string.Empty;
         }
     }
 }
