@@ -502,7 +502,10 @@ namespace WeldeMex.WelleRix.Types
         }
         public ParseDefinitionRecord Clone()
         {
-            return (ParseDefinitionRecord)this.MemberwiseClone();
+            var clone = (ParseDefinitionRecord)this.MemberwiseClone();
+            if (verifiedParsedContentList != null)
+                clone.verifiedParsedContentList = new List<string>(verifiedParsedContentList);
+            return clone;
         }
     }
 }
