@@ -24,7 +24,7 @@ namespace WeldeMex.WelleRix.Types
 
         public override string ToString()
         {
-            return parseFieldDescription.ToString();
+            return parseFieldDescription ?? string.Empty;
         }
     }
 }
