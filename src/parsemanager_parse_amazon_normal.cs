@@ -325,6 +325,10 @@ namespace WeldeMex.WelleRix
                     {
                         dTempPrice = -1;
                     }
+                    else
+                    {
+                        dTempPrice = CurrencyHelper.ConvertEuroToDollar(dTempPrice.ToString().Replace(".", ","));
+                    }
                     // Takes the text before the first full stop in a success-coloured span that
                     // closes its div; when that layout is absent, the fallback reads the second
                     // line of the availability div shown in the example.
@@ -880,7 +884,7 @@ namespace WeldeMex.WelleRix
                             sTempStockAvailability = CleanRemoveHtmlTags(sTempStockAvailability);
                             sTempStockAvailability = System.Web.HttpUtility.HtmlDecode(sTempStockAvailability);
 
-                            tempShipFromLocation = System.Web.HttpUtility.HtmlDecode(sTempStockAvailability);
+                            tempShipFromLocation = System.Web.HttpUtility.HtmlDecode(tempShipFromLocation);
 
                             // Both the listed price and the basket price are handed over, together
                             // with shipping, condition, ship-from text, rebates, seller ID and a

@@ -251,8 +251,21 @@ namespace WelleRix.Tests
             manager.ParseAmazonNLMarketplaceRetailers(page, out var error, Cache(), 20);
 
             Assert.Equal("", error);
-            Assert.Equal(new[] { "AMPRICE:8008^49.50", "AMSTOCK:8008^Op voorraad.", "PRODUCTCONDITION:8008^Nieuw", "SHIPFROMLOCATION:8008^Op voorraad.", "AMPSELLERID:8008" }, manager.GetParsedContent.Misc);
+            Assert.Equal(new[] { "AMPRICE:8008^49.50", "AMSTOCK:8008^Op voorraad.", "PRODUCTCONDITION:8008^Nieuw", "SHIPFROMLOCATION:8008^", "AMPSELLERID:8008" }, manager.GetParsedContent.Misc);
             Assert.Equal(new[] { "8008^4.40" }, manager.GetParsedContent._ParsedContentData.ShippingCosts);
+        }
+
+        [Fact]
+        public void NlOwnPrimeOfferIsConvertedFromEurosLikeTheRowOffers()
+        {
+            var page = "<div id=\"merchant-info\">Verzonden en verkocht door Amazon.</div><style>.olp-prime-badge{}</style>" +
+                       "<span id=\"price_inside_buybox\" class=\"a-size-medium a-color-price\">€ 45,00</span>";
+            var manager = new ParseManager();
+
+            manager.ParseAmazonNLMarketplaceRetailers(page, out var error, Cache(), 20);
+
+            Assert.Equal("", error);
+            Assert.Equal(new[] { "AMPRICE:11971347^49.50" }, manager.GetParsedContent.Misc.Where(m => m.StartsWith("AMPRICE:")));
         }
 
         [Fact]
