@@ -17,7 +17,7 @@ namespace WelleRix.Tests
         public const string Name = "stand-in data file";
     }
 
-    /// <summary>Amazon marketplace offers (J3), buy-box owners (J6), seller ids (J7) and local stock (J8).</summary>
+    /// <summary>Amazon marketplace offers, buy-box owners, seller ids and local stock.</summary>
     [Collection(StandInDataCollection.Name)]
     public class AmazonAndSellerTests
     {
@@ -77,7 +77,7 @@ namespace WelleRix.Tests
             "<span class=\"olpShippingPrice\">$4.49</span><span class=\"a-size-medium olpCondition a-text-bold\">New</span>" +
             "<div class=\"olpAvailability\">In Stock.<br></div><div class=\"a-section aod-offer-divider aod-clear-float\">";
 
-        // ---- J3: Amazon marketplace offers ----
+        // ---- Amazon marketplace offers ----
 
         [Fact]
         public void UsOffersAreRecordedUnderTheResolvedSeller()
@@ -418,7 +418,7 @@ namespace WelleRix.Tests
             Assert.Equal(new[] { "1809570^350" }, manager.GetParsedContent._ParsedContentData.ShippingCosts);
         }
 
-        // ---- J6: buy-box owner ----
+        // ---- buy-box owner ----
 
         [Fact]
         public void AmazonBuyBoxOwnerIsTheLinkedSeller()
@@ -533,7 +533,7 @@ namespace WelleRix.Tests
             Assert.Equal(new[] { "AMAZONBUYBOXRETAILERID:679660" }, manager.GetParsedContent.Misc);
         }
 
-        // ---- J7: seller ids ----
+        // ---- seller ids ----
 
         [Fact]
         public void AmazonSellerIsResolvedThroughTheServiceAndCached()
@@ -592,7 +592,7 @@ namespace WelleRix.Tests
             Assert.Equal(909, cache["A9SELLER"].MarketPlaceAvalonSellerID);
         }
 
-        // ---- J8: local stock ----
+        // ---- local stock ----
 
         private static ShopLocalParsedData ParseShopLocal(string page, int sellerId, int alternativeStoreId = 0)
         {

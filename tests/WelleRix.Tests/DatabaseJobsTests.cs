@@ -15,7 +15,7 @@ using Xunit;
 namespace WelleRix.Tests
 {
     /// <summary>
-    /// The database jobs (J10, J11, J13-J16) against the SQL Server stand-in. Each test works on
+    /// The database jobs against the SQL Server stand-in. Each test works on
     /// its own retailer, seller and product ids, so the shared store keeps them apart.
     /// </summary>
     [Collection(nameof(DatabaseCollection))]

@@ -9,7 +9,7 @@ using Xunit;
 namespace WelleRix.Tests
 {
     /// <summary>
-    /// J4: offers are keyed by the seller id the parser resolved, and a seller listed twice is
+    /// Offers are keyed by the seller id the parser resolved, and a seller listed twice is
     /// recorded once. Sellers are put into the cache handed in, so no lookup service is asked.
     /// </summary>
     public class MarketplaceSellerIdTests

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WelleRix.Tests
 {
-    /// <summary>J1: parse definitions over a product page; J18: the regex and text helpers crawlers call.</summary>
+    /// <summary>Parse definitions over a product page; the regex and text helpers crawlers call.</summary>
     public class ParseManagerTests
     {
         private const string Page =

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace WelleRix.Tests
 {
-    /// <summary>J9: review pages parsed through ParseExternalProductReviews, one crawler per retailer id.</summary>
+    /// <summary>Review pages parsed through ParseExternalProductReviews, one crawler per retailer id.</summary>
     public class ReviewCrawlerTests
     {
         private const string Url = "http://127.0.0.1/product/1";

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace WelleRix.Tests
 {
-    /// <summary>J12 content store, J17 product condition, J19 small utilities.</summary>
+    /// <summary>Content store, product condition and small utilities.</summary>
     public class UtilityJobsTests
     {
         [Fact]
