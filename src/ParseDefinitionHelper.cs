@@ -62,10 +62,8 @@ namespace WeldeMex.WelleRix
                 tran = cn.BeginTransaction();
 
                 //save the record.
-                Guid id;
                 DbHelper dbHelper = new DbHelper(this.dbConnectionString, ref this.errorManager);
-                Guid id1 = dbHelper.SaveParseDefinitionRecord(p.ParseDefinitionID, p.ParseDefinitionName, p.RetailerID, p.Rank, p.Genre, p.CurrentUser, ref cn, ref tran);
-                id = new Guid(id1.ToString());
+                Guid id = dbHelper.SaveParseDefinitionRecord(p.ParseDefinitionID, p.ParseDefinitionName, p.RetailerID, p.Rank, p.Genre, p.CurrentUser, ref cn, ref tran);
 
                 if (this.errorManager.HasErrors())
                 {
