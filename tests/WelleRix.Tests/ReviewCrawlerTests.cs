@@ -300,6 +300,7 @@ namespace WelleRix.Tests
                 Thread.CurrentThread.CurrentCulture = culture;
             }
         }
+
         [Fact]
         public void PowerReviewsReadServiceReadsTheReviewsInsideResults()
         {
