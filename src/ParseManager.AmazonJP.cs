@@ -185,6 +185,7 @@ public partial class ParseManager
                 {
                   endTag = @"<p class='a-spacing-none a-text-center olpSignIn'>";
                   if (Regex.IsMatch(newSellerData, @"<p class=""a-spacing-none a-text-center olpSignIn"">", RegexOptions.IgnoreCase)) endTag = @"<p class=""a-spacing-none a-text-center olpSignIn"">";
+                  endIndex = newSellerData.IndexOf(endTag, startIndex) + endTag.Length;
                 }
               }
               // If endIndex is still below startIndex, Substring gets a negative length and
@@ -657,7 +658,7 @@ public partial class ParseManager
         newSellerID = IdentifyAmazonMarketplaceSellerID(sellerLogo, sellerType, AMPRCache, CountryTypes.JP);
       }
 
-      if (!decimal.TryParse(Regex.Match(webData, @"<div id=""ddmDeliveryMessage"" class=""[^""]+"">\s*<span class=""[^""]+"">(?<result>[^<]+)").Groups["result"].Value.Replace(",", "."), out shippingCost)) shippingCost = -1.0M;
+      if (!decimal.TryParse(Regex.Match(webData, @"<div id=""ddmDeliveryMessage"" class=""[^""]+"">\s*<span class=""[^""]+"">(?<result>[^<]+)").Groups["result"].Value.Replace(",", ""), out shippingCost)) shippingCost = -1.0M;
 
       // The buy-box condition is always recorded as "NEW", unlike the "New" used for the other
       // offers.
@@ -665,7 +666,7 @@ public partial class ParseManager
 
       // TryParse leaves newPriceAmount at 0 when nothing matches. The buy-box records below are
       // added whatever the value.
-      decimal.TryParse(Regex.Match(webData, @"<span id=""price_inside_buybox"" class=""[^""]+"">\s*\D(?<result>[\d\,]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Replace(",", "."), out newPriceAmount);
+      decimal.TryParse(Regex.Match(webData, @"<span id=""price_inside_buybox"" class=""[^""]+"">\s*\D(?<result>[\d\,]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Replace(",", ""), out newPriceAmount);
 
       newStockMessage = Regex.Match(webData, @"<div id=""availability"" class=""[^""]+"">\s*<span class=""[^""]+"">(?<result>[^<]+)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim();
       _parsedContent.AddParsedContent(newSellerID + "^" + newPriceAmount, ParseDefinitionFieldTypes.AMPRICE);

@@ -406,7 +406,7 @@ namespace WelleRix.Tests
         public void JpBuyBoxShippingIsReadFromTheDeliveryMessage()
         {
             var page = "<div id=\"merchant-info\" class=\"a-section a-spacing-mini\">  <span>Amazon.co.jp が販売、発送します。</span></div>" +
-                       "<span id=\"price_inside_buybox\" class=\"a-size-medium\">￥980</span>" +
+                       "<span id=\"price_inside_buybox\" class=\"a-size-medium\">￥1,980</span>" +
                        "<div id=\"ddmDeliveryMessage\" class=\"a-section\"><span class=\"a-size-base\">350</span></div>" +
                        "<div id=\"availability\" class=\"a-section\"><span class=\"a-size-medium a-color-success\">在庫あり。</span></div>";
             var manager = new ParseManager();
@@ -414,8 +414,25 @@ namespace WelleRix.Tests
             manager.ParseAmazonJPMarketplaceRetailers(page, out var error, Cache(), 18);
 
             Assert.Equal("", error);
-            Assert.Equal(new[] { "AMPRICE:1809570^980", "AMSTOCK:1809570^在庫あり。", "PRODUCTCONDITION:1809570^NEW", "AMPSELLERID:1809570" }, manager.GetParsedContent.Misc);
+            Assert.Equal(new[] { "AMPRICE:1809570^1980", "AMSTOCK:1809570^在庫あり。", "PRODUCTCONDITION:1809570^NEW", "AMPSELLERID:1809570" }, manager.GetParsedContent.Misc);
             Assert.Equal(new[] { "1809570^350" }, manager.GetParsedContent._ParsedContentData.ShippingCosts);
+        }
+
+        [Fact]
+        public void JpOfferWithoutAnAddToCartButtonEndsAtTheSignInParagraph()
+        {
+            var offer = "<div class='a-row a-spacing-medium olpOffer'><span class=\"price\">￥ 1280</span>" +
+                        "<a href=\"/shops?seller=A8JPSELLER\"><b>Mise Hachi</b></a><h3 class=\"a-spacing-small olpCondition\">新品</h3>" +
+                        "<p class='a-spacing-none a-text-center olpSignIn'>";
+            var page = "<html>~morebuyingchoices~<div class=\"a-section a-spacing-double-large\"><h1 class=\"a-size-large a-spacing-none a-text-normal\">出品者一覧</h1></div>" +
+                       offer + "~endmorebuyingchoices~" +
+                       "<div id=\"merchant-info\" class=\"a-section a-spacing-mini\">  <span>Amazon.co.jp が販売、発送します。</span></div>";
+            var manager = new ParseManager();
+
+            manager.ParseAmazonJPMarketplaceRetailers(page, out var error, Cache("A8JPSELLER", 8118), 19);
+
+            Assert.Equal("", error);
+            Assert.Equal(new[] { "AMPRICE:8118^1280", "AMSTOCK:8118^", "PRODUCTCONDITION:8118^New", "AMPSELLERID:8118" }, manager.GetParsedContent.Misc.Take(4));
         }
 
         // ---- buy-box owner ----
