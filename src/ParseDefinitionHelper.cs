@@ -26,13 +26,13 @@ namespace WeldeMex.WelleRix
             {
                 try
                 {
-                    this.dbConnectionString = ConfigurationManager.AppSettings["dbConn"];
+                    this.dbConnectionString = ConfigurationManager.AppSettings["dbConn"] ?? throw new ConfigurationErrorsException();
                 }
                 catch
                 {
                     try
                     {
-                        this.dbConnectionString = ConfigurationManager.AppSettings["dbConnectionString"];
+                        this.dbConnectionString = ConfigurationManager.AppSettings["dbConnectionString"] ?? throw new ConfigurationErrorsException();
                     }
                     catch
                     {

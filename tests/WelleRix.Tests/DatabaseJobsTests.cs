@@ -3,8 +3,10 @@ using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using WeldeMex.PSCommonLib.Types;
 using WeldeMex.Stubs.SqlServer;
 using WeldeMex.WelleRix;
@@ -59,6 +61,37 @@ namespace WelleRix.Tests
             var content = manager.GetParsedContent._ParsedContentData;
             Assert.Equal(new[] { "19.99" }, content.Prices);
             Assert.Equal(new[] { "Widget DLX" }, content.ShortDescriptions);
+        }
+
+        [Fact]
+        public void DefinitionsLoadWhenTheConfigurationNamesOnlyTheDbConnectionStringSetting()
+        {
+            const int retailer = 1012;
+            new ParseDefinitionHelper().SaveParseDefinition(new ParseDefinition
+            {
+                ParseDefinitionName = "setting only", RetailerID = retailer, Rank = 1, Genre = GenreTypes.Electronics, CurrentUser = "tester",
+                ParseDefinitionRecords = new[] { new ParseDefinitionRecord { SequenceID = 1, ParseDefinitionField = ParseDefinitionFieldTypes.PRICE, RegularExpression = "\\$(?<result>[\\d.]+)" } },
+            });
+            var config = Path.Combine(Path.GetTempPath(), "wellerix-dbconnectionstring.config");
+            new XElement("configuration", new XElement("appSettings", new XElement("add", new XAttribute("key", "dbConnectionString"),
+                new XAttribute("value", ConfigurationManager.ConnectionStrings["Avalon"].ConnectionString)))).Save(config);
+            var domain = AppDomain.CreateDomain("dbConnectionString only", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            try
+            {
+                var loader = (DefinitionLoader)domain.CreateInstanceAndUnwrap(typeof(DefinitionLoader).Assembly.FullName, typeof(DefinitionLoader).FullName);
+
+                Assert.Equal(new[] { "setting only" }, loader.Names(retailer));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        /// <summary>Loads definitions in an app domain of its own, which reads its own configuration file.</summary>
+        public sealed class DefinitionLoader : MarshalByRefObject
+        {
+            public string[] Names(int retailer) => new ParseDefinitionHelper().LoadParseDefinitionsForRetailer(retailer).Select(d => d.ParseDefinitionName).ToArray();
         }
 
         [Fact]
