@@ -212,9 +212,10 @@ namespace WeldeMex.WelleRix
 
                     if (endLocationRegEx != string.Empty)
                     {
-                        // A failed end pattern likewise gives 0, which the check below turns into
-                        // the full length. An end match at index 0 is treated the same way.
-                        endLocationIndex = Regex.Match(webDataUrlDecode, endLocationRegEx, RegexOptions.IgnoreCase).Index;
+                        // The end is searched from the begin match on. A failed end pattern
+                        // likewise gives 0, which the check below turns into the full length. An
+                        // end match at index 0 is treated the same way.
+                        endLocationIndex = new Regex(endLocationRegEx, RegexOptions.IgnoreCase).Match(webDataUrlDecode, beginLocationIndex).Index;
                     }
 
                     if (beginLocationIndex < 0)

@@ -38,7 +38,7 @@ namespace WelleRix.Tests
                 .Row("Sellers", "SellerID", 4242, "Marketplace", "Buy", "UniqueID", "12345", "SellerName", "Gadget Hub", "Country", "UnitedStates")
                 .Row("Sellers", "SellerID", 5151, "Marketplace", "Buy", "UniqueID", "98765", "SellerName", "Elektro Markt", "Country", "Germany")
                 .Row("Sellers", "SellerID", 6060, "Marketplace", "eBay", "UniqueID", "bay_seller", "SellerName", "Bay Seller", "Country", "US")
-                .Row("RegularExpressions", "SellerID", 2, "regExTypeID", (int)WeldeMex.PSCommonLib.Types.RegularExpressionTypes.AmazonSubTotal, "regExName", "subtotal", "regEx", @"Subtotal \(1 item\):\s*\$(?<result>[\d.]+)")
+                .Row("RegularExpressions", "SellerID", 2, "regExTypeID", (int)WeldeMex.PSCommonLib.Types.RegularExpressionTypes.AmazonSubTotal, "regExName", "subtotal", "regEx", @"Subtotal \(1 item\):\s*\$(?<result>[\d.]+)", "beginLocationRegEx", "Subtotal", "endLocationRegEx", "</span>")
                 .Row("SellerPatterns", "SellerID", 2, "RegExType", "MarketplaceSellerRetailer", "RegEx", "<div class=\"olpOffer\">.+?</div>")
                 .Row("SellerPatterns", "SellerID", 2, "RegExType", "MarketplaceSellerRetailerUniqueID", "RegEx", "seller=(?<result>[A-Z0-9]+)")
                 .Row("SellerPatterns", "SellerID", 2, "RegExType", "MarketplaceSellerRetailerName", "RegEx", "<b>(?<result>[^<]+)</b>")
@@ -348,7 +348,7 @@ namespace WelleRix.Tests
             var manager = new ParseManager();
             using (var shop = new LoopbackProxy((url, body) => Interlocked.Increment(ref replies) == 1
                        ? "<h1>Your Shopping Cart is empty.</h1>"
-                       : "<span class=\"subtotal\">Subtotal (1 item): $27.80</span>"))
+                       : "<span class=\"cart\">Cart</span><span class=\"subtotal\">Subtotal (1 item): $27.80</span>"))
             {
                 Assert.True(shop.Serves("http://www.amazon.fr/gp/legacy-handle-buy-box.html"));
 
