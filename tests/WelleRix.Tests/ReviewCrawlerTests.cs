@@ -373,6 +373,14 @@ namespace WelleRix.Tests
         [InlineData(15692467, "<!-- User rating --><div class=\"apn-product-detail-rating\"><span class=\"apn-icon active\"></span><span class=\"apn-icon active\"></span><span class=\"apn-icon\"></span>"
             + "<div class=\"font-weight-bold apn-text-16\">Adam am 12.03.2021</div><div class=\"apn-mb-10 apn-max-width-1200 apn-copy\">Hilft gut</div><div class=\"row align-items-lg-center\">", "Adam12032021")]
         [InlineData(15979876, "<dl class=\"buyer-review\"><input id=\"feedback-new-5001\" class=\"feedback-id\" value=\"5001\"><dt class=\"buyer-feedback\"><span>Muy bueno</span></dt><span class=\"r-time-new\">15 ago. 2021 10:30</span></dl>", "5001")]
+        [InlineData(4569850, "<tr class=\"oddRow\"><td><b><span class=\"ReviewerName\">Anonymous</span></b><br /><span class=\"ReviewerLocation\">Toronto<br /></span><span class=\"ReviewDate\"><br />2021-03-04</span><br /><br />"
+            + "<p><span class=\"fieldHeader\">Warm</span></p><div class=\"productReviewContent\">Soft wool</div><img alt=\"5 star\"></td></tr>"
+            + "<tr class=\"evenRow\"><td><b><span class=\"ReviewerName\">Anonymous</span></b><br /><span class=\"ReviewerLocation\">Toronto<br /></span><span class=\"ReviewDate\"><br />2021-03-05</span><br /><br />"
+            + "<p><span class=\"fieldHeader\">Itchy</span></p><div class=\"productReviewContent\">Scratches</div><img alt=\"2 star\"></td></tr>", "AnonymousToronto,AnonymousToronto#1")]
+        [InlineData(7577964, "<div id=\"cardReviews\" class=\"cardTabsPanel\"><div class=\"reviewList\">"
+            + "<div class=\"reviewListItem\"><div class=\"reviewListItemName\">Ivan</div><div class=\"defRating\"><span style=\"width: 80%;\"></span></div><div class=\"reviewListItemTime\">02.01.2020 в 10:15</div><p><p>Good</p></p><a class=\"reviewListItemReply\" data-id=\"11\">Reply</a></div>"
+            + "<div class=\"reviewListItem\"><div class=\"reviewListItemName\">Olga</div><div class=\"defRating\"><span style=\"width: 40%;\"></span></div><div class=\"reviewListItemTime\">03.01.2020 в 11:20</div><p><p>Loud</p></p><a class=\"reviewListItemReply\" data-id=\"12\">Reply</a></div>"
+            + "</div><form method=\"post\" action=\"/review\"></form></div>", "11,12")]
         public void CrawlersKeepEveryReviewUnderItsOwnId(int retailerId, string page, string ids)
         {
             Assert.Equal(ids, string.Join(",", Parse(retailerId, page).Select(r => r.UniqueReviewId)));

@@ -15,7 +15,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.RU
         public override List<ProductReview> Parse()
         {
             MatchCollection mc = Regex.Matches(webData,
-                @"<div id=""cardReviews"" class=""cardTabsPanel"">.+?<form method=""post""",
+                @"<div class=""reviewListItem[""\s](?<=<div id=""cardReviews"" class=""cardTabsPanel"">(?:(?!<form method=""post"").)*).+?(?=<div class=""reviewListItem[""\s]|<form method=""post"")",
                 RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
             foreach (Match m in mc)

@@ -33,14 +33,14 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
 
                     prodReview.ReviewRatingPointsPossible = 5;
 
-                    Match findHelpfulMatch = Regex.Match(webData, "', 'RM', RMD.Layout, RMD.RatingLabel, RMD.ValueLabel, RMD.YesValueLabel, RMD.NoValueLabel\\);\\n\\s*</script>\\s*</div>\\s*</div>\\s*(?:<span id|<div class)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                    Match findHelpfulMatch = new Regex("(?<m>Y:\\d+,)\\s*(?<n>N:\\d+\\})[^;]*?', 'RM', RMD.Layout, RMD.RatingLabel, RMD.ValueLabel, RMD.YesValueLabel, RMD.NoValueLabel\\);\\n\\s*</script>\\s*</div>\\s*</div>\\s*(?:<span id|<div class)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Match(webData, review.Index);
                     if (Regex.IsMatch(findHelpfulMatch.Groups["m"].Value, "Y:(?<result>\\d+),"))
                     {
-                        prodReview.UsersFoundReviewHelpfulCount = Convert.ToInt32(findHelpfulMatch.Groups["m"].Value);
+                        prodReview.UsersFoundReviewHelpfulCount = Convert.ToInt32(Regex.Match(findHelpfulMatch.Groups["m"].Value, "Y:(?<result>\\d+),").Groups["result"].Value);
                     }
                     if (Regex.IsMatch(findHelpfulMatch.Groups["n"].Value, "N:(?<result>\\d+)\\}"))
                     {
-                        prodReview.UsersFoundReviewHelpfulSampleCount = Convert.ToInt32(findHelpfulMatch.Groups["n"].Value);
+                        prodReview.UsersFoundReviewHelpfulSampleCount = Convert.ToInt32(Regex.Match(findHelpfulMatch.Groups["n"].Value, "N:(?<result>\\d+)\\}").Groups["result"].Value);
                     }
 
                     Match parsedReview = new Regex("'RM',.+?SubmissionTime:\"(?<m>[^\"]+)\".+?Title:\"(?<l>[^\"]+)\".+?ReviewText:\"(?<k>[^\"]+)\".+?UserNickname:\"(?<n>[^\"]+)\".+?UserLocation:(?<j>[^,]+),", RegexOptions.IgnoreCase | RegexOptions.Singleline).Match(webData, review.Index);

@@ -30,7 +30,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.US
                     ProductId = plpId,
                     ReviewTitle = Regex.Match(dataSample, "<h4 class=\"ReviewTitle\">\\s*(?<result>[^<]+)\\s*<", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value.Trim(),
                     ReviewBodyHtml = Regex.Match(dataSample, "<p>(?<result>[^<]+)</p>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups["result"].Value,
-                    ReviewRatingPoints = 5,
+                    ReviewRatingPointsPossible = 5,
                     SellerId = seller.RetailerID
                 };
 
