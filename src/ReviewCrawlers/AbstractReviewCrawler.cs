@@ -44,6 +44,24 @@ namespace WeldeMex.WelleRix.ReviewCrawlers
         /// <summary>The reviews found on the page.</summary>
         public abstract List<ProductReview> Parse();
 
+        /// <summary>
+        /// Adds the review unless one with the same id, title and body is listed. A review that
+        /// only shares its id with listed ones is added as id#n, n being how many share it already.
+        /// </summary>
+        protected void AddReviewKeepingSharedIds(ProductReview review)
+        {
+            var id = review.UniqueReviewId;
+            var sameId = _productReviews.Where(x => x.UniqueReviewId == id || x.UniqueReviewId.StartsWith(id + "#")).ToList();
+            if (sameId.All(x => x.ReviewBodyHtml != review.ReviewBodyHtml || x.ReviewTitle != review.ReviewTitle))
+            {
+                if (sameId.Count > 0)
+                {
+                    review.UniqueReviewId = id + "#" + sameId.Count;
+                }
+                _productReviews.Add(review);
+            }
+        }
+
         /// <summary>True when a review with the same UniqueReviewId is already listed.</summary>
         protected bool ReviewFound(ProductReview review, List<ProductReview> productReviews)
         {

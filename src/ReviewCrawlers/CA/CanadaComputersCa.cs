@@ -43,15 +43,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CA
                     productReview.ReviewRatingPoints = ratingPoints;
                 }
 
-                var sameId = _productReviews.Where(x => x.UniqueReviewId == reviewerName || x.UniqueReviewId.StartsWith(reviewerName + "#")).ToList();
-                if (sameId.All(x => x.ReviewBodyHtml != productReview.ReviewBodyHtml || x.ReviewTitle != productReview.ReviewTitle))
-                {
-                    if (sameId.Count > 0)
-                    {
-                        productReview.UniqueReviewId = reviewerName + "#" + sameId.Count;
-                    }
-                    _productReviews.Add(productReview);
-                }
+                AddReviewKeepingSharedIds(productReview);
             }
 
             return _productReviews;

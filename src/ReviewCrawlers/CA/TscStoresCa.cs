@@ -69,16 +69,7 @@ namespace WeldeMex.WelleRix.ReviewCrawlers.CA
                                                   ProductReviewType          = ProductReviewTypes.Verified
                                               };
 
-                var reviewerId = productReview.UniqueReviewId;
-                var sameId = _productReviews.Where(x => x.UniqueReviewId == reviewerId || x.UniqueReviewId.StartsWith(reviewerId + "#")).ToList();
-                if (sameId.All(x => x.ReviewBodyHtml != productReview.ReviewBodyHtml || x.ReviewTitle != productReview.ReviewTitle))
-                {
-                    if (sameId.Count > 0)
-                    {
-                        productReview.UniqueReviewId = reviewerId + "#" + sameId.Count;
-                    }
-                    _productReviews.Add(productReview);
-                }
+                AddReviewKeepingSharedIds(productReview);
             }
 
             return _productReviews;
